@@ -1,0 +1,300 @@
+using System;
+using System.Collections.Generic;
+using DG.Tweening;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Hotfix;
+using Hotfix.TABLES;
+namespace Hotfix
+{
+	/// <summary>
+	/// Statistics panel listing each building's output, efficiency, seats and queue crowding, and
+	/// flagging the most and least profitable rows.
+	/// </summary>
+	public class StatisticsUI : AnimateUIBase
+	{
+		protected override void _Start()
+		{
+			this.scrollItems = new List<StatisticsUI.ScrollItem>();
+			base.transform.Find("TopItem/Desc").GetComponent<Text>().text = UserDef.GetTextStringByID(11601U);
+			base.transform.Find("Title/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13504U);
+			// Four summary slots in order: total output, parking seats used/total, parking
+			// efficiency, receptionist efficiency.
+			this.profits = new Text[4];
+			for (int i = 0; i < this.profits.Length; i++)
+			{
+				base.transform.Find(string.Format("TopItem/Frame ({0})/Name", i)).GetComponent<Text>().text = UserDef.GetTextStringByID((uint)(11602 + i));
+				this.profits[i] = base.transform.Find(string.Format("TopItem/Frame ({0})/Icon/Value", i)).GetComponent<Text>();
+			}
+			this.content = base.transform.Find("Scroll View/Viewport/Content").GetComponent<RectTransform>();
+			this.itemTemp = this.content.Find("ItemTemp").GetComponent<RectTransform>();
+			this.itemHeight = this.itemTemp.sizeDelta.y;
+			this.itemFullHeight = this.itemHeight + Main.UIItemSpace;
+			this.itemTemp.gameObject.SetActive(false);
+			// crowdTexts runs in step with crowdColors, so both are indexed by GetCrowdImgColorIdx
+			// (0 to 2).
+			this.crowdTexts = new string[StatisticsUI.crowdColors.Length];
+			this.crowdTexts[0] = UserDef.GetTextStringByID(11610U);
+			this.crowdTexts[1] = UserDef.GetTextStringByID(11611U);
+			this.crowdTexts[2] = UserDef.GetTextStringByID(11612U);
+			this.CheckAddItems();
+			this.UpdateScrollItems();
+		}
+
+		private void OnEnable()
+		{
+			this.UpdateScrollItems();
+		}
+
+		private void CheckAddItems()
+		{
+			if (this.scrollItems.Count < UserDataHelper.User.buildingInfos.Count)
+			{
+				// Starting from Count + 2 skips the first two buildingInfos entries, so rows hold
+				// buildings from index 2 onward. Calling this again only appends rows for
+				// buildings added since the last call.
+				for (int i = this.scrollItems.Count + 2; i < UserDataHelper.User.buildingInfos.Count; i++)
+				{
+					this.AddItem(UserDataHelper.User.buildingInfos[i]);
+				}
+			}
+		}
+
+		private void AddItem(UserData.BuildingInfo bi)
+		{
+			config_building buildingConfig = config_building.Tabs[(int)bi.id - 1];
+			RectTransform rectTransform = UnityEngine.Object.Instantiate<RectTransform>(this.itemTemp);
+			rectTransform.gameObject.SetActive(true);
+			rectTransform.SetParent(this.content, false);
+			rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, this.itemHeight);
+			// Rows are placed by building id, with id 3 at the top, so this assumes row order
+			// matches ids from 3 upward.
+			rectTransform.anchoredPosition = new Vector2(0f, -this.itemFullHeight * (float)(bi.id - 3U));
+			rectTransform.Find("Logo").GetComponent<Image>().sprite = UserDef.GetLargeSpriteByID(buildingConfig.titlePicture);
+			rectTransform.Find("Title").GetComponent<Text>().text = UserDef.GetTextStringByID((uint)buildingConfig.text);
+			StatisticsUI.ScrollItem scrollItem = new StatisticsUI.ScrollItem
+			{
+				worthMin = rectTransform.Find("WorthMin").gameObject,
+				worthMax = rectTransform.Find("WorthMax").gameObject,
+				crowdImg = rectTransform.Find("Crowd").GetComponent<Image>(),
+				level = rectTransform.Find("Logo/Lv/Text").GetComponent<Text>(),
+				bi = bi
+			};
+			scrollItem.crowdValue = scrollItem.crowdImg.transform.Find("Text").GetComponent<Text>();
+			scrollItem.crowdCount = scrollItem.crowdImg.transform.Find("Count").GetComponent<Text>();
+			scrollItem.descs = new Text[4];
+			scrollItem.values = new Text[scrollItem.descs.Length];
+			for (int i = 0; i < scrollItem.descs.Length; i++)
+			{
+				scrollItem.descs[i] = rectTransform.Find(string.Format("Desc ({0})", i)).GetComponent<Text>();
+				scrollItem.values[i] = scrollItem.descs[i].transform.Find("Text").GetComponent<Text>();
+			}
+			scrollItem.descs[0].text = UserDef.GetTextStringByID(11606U);
+			scrollItem.descs[1].text = UserDef.GetTextStringByID(11607U);
+			scrollItem.descs[2].text = UserDef.GetTextStringByID(11608U);
+			scrollItem.descs[3].text = UserDef.GetTextStringByID(11609U);
+			this.scrollItems.Add(scrollItem);
+		}
+
+		private void UpdateScrollItems()
+		{
+			// Does nothing before _Start has built at least one row.
+			if (this.scrollItems == null || this.scrollItems.Count == 0)
+			{
+				return;
+			}
+			this.CheckAddItems();
+			this.content.sizeDelta = new Vector2(this.content.sizeDelta.x, this.itemFullHeight * (float)this.scrollItems.Count);
+			this.profits[0].text = UserDataHelper.User.GetAllCommonBuildingOutputAdString();
+			// Stays 0 when there is no parking building, which makes every row's effective rate
+			// below 0.
+			double a = 0.0;
+			if (BuildingManager.parkingBuilding)
+			{
+				if (BuildingManager.parkingBuilding && BuildingManager.parkingBuilding.inited)
+				{
+					this.profits[1].text = string.Format("{0}/{1}", BuildingManager.parkingBuilding.allUsedSeatCount, UserDataHelper.User.GetParkingBuildingSeatCount());
+				}
+				a = (double)UserDataHelper.User.GetParkingBuildingEfficiencyAd();
+				this.profits[2].text = string.Format("{0:f1}{1}", a, UserDef.GetTextStringByID(13415U));
+			}
+			double num = (double)UserDataHelper.User.GetAllReceptionistEfficiencyAd();
+			this.profits[3].text = string.Format("{0:f1}{1}", num, UserDef.GetTextStringByID(13415U));
+			int num2 = 0;
+			double num3 = 0.0;
+			MoneyUnitType moneyUnitType = MoneyUnitType.G;
+			int num4 = 0;
+			double num5 = 0.0;
+			MoneyUnitType moneyUnitType2 = MoneyUnitType.G;
+			for (int i = 0; i < this.scrollItems.Count; i++)
+			{
+				StatisticsUI.ScrollItem scrollItem = this.scrollItems[i];
+				double commonBuildingOutputAd;
+				MoneyUnitType commonBuildingOutputUnitAd;
+				UserDataHelper.User.GetCommonBuildingOutputAd(scrollItem.bi, out commonBuildingOutputAd, out commonBuildingOutputUnitAd);
+				// Building capacity is per-seat efficiency times seat count, e.g. 1.5 × 4 seats =
+				// 6.0.
+				float num6 = UserDataHelper.User.GetCommonBuildingEfficiencyAd(scrollItem.bi.id) * (float)scrollItem.bi.seatNum;
+				// The effective rate is capped by the slowest stage of building, receptionists and
+				// parking, then multiplied by the per-customer output.
+				double num7 = Math.Min((double)num6, Math.Min(num, a));
+				num7 *= commonBuildingOutputAd;
+				MoneyUnitType moneyUnitType3 = commonBuildingOutputUnitAd;
+				// Normalises to a mantissa below 1000 by moving up one unit per factor of 1000,
+				// e.g. 2500 K becomes 2.5 of the next unit.
+				while (num7 >= 1000.0)
+				{
+					num7 /= 1000.0;
+					moneyUnitType3 += 1;
+				}
+				scrollItem.worthMax.SetActive(false);
+				scrollItem.worthMin.SetActive(false);
+				scrollItem.values[0].text = UserDef.MoneyString(commonBuildingOutputAd, commonBuildingOutputUnitAd);
+				scrollItem.values[1].text = UserDef.MoneyString(num7, moneyUnitType3) + UserDef.GetTextStringByID(13419U);
+				scrollItem.values[2].text = string.Format("{0:f1}{1}", num6, UserDef.GetTextStringByID(13415U));
+				scrollItem.values[3].text = scrollItem.bi.seatNum.ToString();
+				int commonBuildingQueuedHumanCount = BuildingManager.GetCommonBuildingQueuedHumanCount(scrollItem.bi.id);
+				int crowdImgColorIdx = this.GetCrowdImgColorIdx(commonBuildingQueuedHumanCount);
+				scrollItem.crowdImg.color = StatisticsUI.crowdColors[crowdImgColorIdx];
+				scrollItem.crowdValue.text = this.crowdTexts[crowdImgColorIdx];
+				scrollItem.crowdCount.text = string.Format(UserDef.GetTextStringByID(13420U), commonBuildingQueuedHumanCount);
+				scrollItem.level.text = "Lv" + scrollItem.bi.level.ToString();
+				// The first row seeds both the maximum and the minimum. After that, ties keep the
+				// earlier row.
+				if (i == 0)
+				{
+					num3 = num7;
+					num5 = num7;
+					moneyUnitType = moneyUnitType3;
+					moneyUnitType2 = moneyUnitType3;
+				}
+				else
+				{
+					if (UserDef.IsM0BigerM1(num7, moneyUnitType3, num3, moneyUnitType))
+					{
+						num2 = i;
+						num3 = num7;
+						moneyUnitType = moneyUnitType3;
+					}
+					if (UserDef.IsM0BigerM1(num5, moneyUnitType2, num7, moneyUnitType3))
+					{
+						num4 = i;
+						num5 = num7;
+						moneyUnitType2 = moneyUnitType3;
+					}
+				}
+			}
+			// When every row has the same value both indices stay 0, so no badge is shown. A
+			// single row gets no badge either.
+			if (num2 != num4)
+			{
+				this.scrollItems[num2].worthMax.SetActive(true);
+				this.scrollItems[num4].worthMin.SetActive(true);
+				this.scrollItems[num2].worthMax.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11613U);
+				this.scrollItems[num4].worthMin.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11614U);
+			}
+		}
+
+		/// <summary>
+		/// 0 to 2 queued is green (index 0), 3 to 6 is amber (index 1), and more than 6 is red
+		/// (index 2).
+		/// </summary>
+		private int GetCrowdImgColorIdx(int count)
+		{
+			if (count > 6)
+			{
+				return 2;
+			}
+			if (count <= 2)
+			{
+				return 0;
+			}
+			return 1;
+		}
+
+		public override void OnReceiveMessage(UIMsgType msgType, int state)
+		{
+			if (msgType == UIMsgType.ChangeSeat)
+			{
+				// A seat change only updates the parking seat summary, and only when a parking
+				// building exists.
+				if (BuildingManager.parkingBuilding)
+				{
+					this.profits[1].text = string.Format("{0}/{1}", BuildingManager.parkingBuilding.allUsedSeatCount, UserDataHelper.User.GetParkingBuildingSeatCount());
+					return;
+				}
+			}
+			else
+			{
+				if (msgType == UIMsgType.Buff_Efficiency || msgType == UIMsgType.Buff_Passenger)
+				{
+					if (this.scrollItems == null || this.scrollItems.Count == 0)
+					{
+						return;
+					}
+					this.UpdateScrollItems();
+					return;
+				}
+				else if (msgType == UIMsgType.ChangeQueue)
+				{
+					if (this.scrollItems == null || this.scrollItems.Count == 0)
+					{
+						return;
+					}
+					this.UpdateScrollItems();
+				}
+			}
+		}
+
+		public Text[] profits;
+
+		private RectTransform itemTemp;
+
+		private float itemHeight;
+
+		private float itemFullHeight;
+
+		private List<StatisticsUI.ScrollItem> scrollItems;
+
+		private RectTransform content;
+
+		private string[] crowdTexts;
+
+		private static UnityEngine.Color[] crowdColors = new UnityEngine.Color[]
+		{
+			new UnityEngine.Color(0.34f, 0.7921569f, 0.3176471f),
+			new UnityEngine.Color(1f, 0.7686275f, 0.5254902f),
+			new UnityEngine.Color(1f, 0.3568628f, 0.3490196f)
+		};
+
+		private class ScrollItem
+		{
+			public uint id
+			{
+				get
+				{
+					return this.bi.id;
+				}
+			}
+
+			public GameObject worthMin;
+
+			public GameObject worthMax;
+
+			public Text[] descs;
+
+			public Text[] values;
+
+			public Image crowdImg;
+
+			public Text crowdValue;
+
+			public Text crowdCount;
+
+			public Text level;
+
+			public UserData.BuildingInfo bi;
+		}
+	}
+}

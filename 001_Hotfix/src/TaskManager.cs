@@ -1,0 +1,293 @@
+using System;
+using System.Collections.Generic;
+using Hotfix.TABLES;
+using UnityEngine;
+using UserData;
+
+namespace Hotfix
+{
+    /// <summary>
+    /// Scene singleton that keeps the player's visible tasks, checks their goals against user data
+    /// and raises update, finish and reward events by task id.
+    /// </summary>
+    public class TaskManager : InstanceMonoBase<TaskManager>
+    {
+        public List<config_task> taskShowList;
+
+        // Start is called before the first frame update
+        void Start()
+        {
+            // The list exists only after Start runs, so calling AddTaskDic or CheckTask earlier in
+            // the same frame as Initialize finds it null.
+            taskShowList = new List<config_task>();
+        }
+
+        public static TaskManager Initialize()
+        {
+            // Creates a fresh GameObject each call; calling this twice gives two managers with
+            // separate lists.
+            var manager = new GameObject() { name = "TaskManager" }.AddComponent<TaskManager>();
+            return manager;
+        }
+
+        /// <summary>
+        /// Null configs are ignored. The same config can be added twice, and a duplicate stays in
+        /// the list.
+        /// </summary>
+        public void AddTaskDic(config_task config)
+        {
+            if (config==null)
+            {
+                return;
+            }
+            taskShowList.Add(config);
+            SortTaskShowList();
+        }
+
+        public void RemoveTaskDic(config_task config)
+        {
+            if (config==null)
+            {
+                return;
+            }
+            // Remove drops only the first matching entry, and the list is not re-sorted
+            // afterwards.
+            taskShowList.Remove(config);
+        }
+
+        public event EventHandler<uint> UpdateTaskEvent;
+        public event EventHandler<uint> FinishTaskEvent;
+        public event EventHandler<uint> RewardTaskEvent;
+        public void SortTaskShowList()
+        {
+            // Moves each finished but unclaimed task to the front. Removing at i and inserting at
+            // 0 puts the item back at index i, so the loop index still points at the next
+            // unvisited entry.
+            for (int i = 0; i < taskShowList.Count; i++)
+            {
+                var user = UserDataHelper.User.GetTask(taskShowList[i].id);
+                if (user.successStatus && !user.getStatus)
+                {
+                    var config = taskShowList[i];
+                    taskShowList.RemoveAt(i);
+                    taskShowList.Insert(0, config);
+                }
+            }
+
+            // List.Sort is not stable, so the order built by the loop above can be rearranged
+            // here.
+            taskShowList.Sort((a, b) =>
+            {
+                if (UserDataHelper.User.GetTask(a.id).successStatus && !UserDataHelper.User.GetTask(b.id).successStatus)
+                {
+                    return 0;
+                }
+
+                // Ids are uint, so the subtraction wraps when a.id is less than b.id before the
+                // cast. With a = 3 and b = 5 the difference is 4294967294, and the cast to int
+                // gives -2.
+                return (int)(a.id - b.id);
+            });
+        }
+
+        /// <summary>
+        /// Re-sorts before reading, because success flags may have changed since the last sort.
+        /// </summary>
+        public config_task GetShowFisrtTask()
+        {
+            SortTaskShowList();
+            if (taskShowList.Count <= 0)
+            {
+                return null;
+            }
+
+            return taskShowList[0];
+        }
+        
+        /// <summary>
+        /// Returns the current head without sorting, for callers that run every frame.
+        /// </summary>
+        public config_task GetShowFisrtTask_Update()
+        {
+            if (taskShowList.Count <= 0)
+            {
+                return null;
+            }
+            return taskShowList[0];
+        }
+
+        public void Goupto(config_task config)
+        {
+            switch (config.taskType)
+            {
+                case (uint)TaskType.UpMap:
+                {
+                    Main.OpenUI("MapUI");
+                    break;
+                }
+                case (uint)TaskType.CreateBuilding:
+                {
+                    Main.OpenUI("CreateBuildingUI");
+                    break;
+                }
+                case (uint)TaskType.BuildingLevelUp:
+                case (uint)TaskType.BuildingOutPut:
+                case (uint)TaskType.BuildingStaffNum:
+                case (uint)TaskType.BuildingStaffLevel:
+                {
+                    // Parking and reception have their own screens. Any other region is shifted
+                    // down by 3 to get the building UI index.
+                    if (config.region == (uint)RegionType.StationParking)
+                    {
+                        Main.OpenUI("ParkingUI");
+                    }
+                    else if (config.region == (uint)RegionType.StationReception)
+                    {
+                        Main.OpenUI("CheckinUI");
+                    }
+                    else
+                    {
+                        Main.OpenBuildingUI((int)config.region - 3);
+                    }
+                    break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Checks every shown task of the given type. Check can raise events whose handlers may
+        /// change the list while this loop runs.
+        /// </summary>
+        public void CheckTask(uint taskType)
+        {
+            for (int i = 0; i < taskShowList.Count; i++)
+            {
+                if (taskShowList[i].taskType == taskType)
+                {
+                    Check(taskShowList[i]);
+                }
+            }
+        }
+
+        public void Check(config_task e)
+        {
+            // Each case returns early while its goal is unmet. Breaking out of the switch means
+            // the goal is met, and task types not listed here count as met immediately.
+            switch (e.taskType)
+            {
+                case (uint)TaskType.UpMap:
+                {
+                    if (UserDataHelper.User.MapLv < e.map)
+                    {
+                        // Invoke is called directly, so this throws if no handler is subscribed to
+                        // the event.
+                        UpdateTaskEvent.Invoke(this, e.id);
+                        return;
+                    }
+                    break;
+                }
+                case (uint)TaskType.CreateBuilding:
+                {
+                    if (UserDataHelper.User.GetBuildingInfo(e.region) == null)
+                    {
+                        UpdateTaskEvent.Invoke(this, e.id);
+                        return;
+                    }
+                    break;
+                }
+                case (uint)TaskType.BuildingLevelUp:
+                {
+                    // GetBuildingInfo is dereferenced without a null check, so the building must
+                    // already exist for this region.
+                    if (UserDataHelper.User.GetBuildingInfo(e.region).level < e.demandLevel)
+                    {
+                        UpdateTaskEvent.Invoke(this, e.id);
+                        return;
+                    }
+                    break;
+                }
+                case (uint)TaskType.BuildingOutPut:
+                {
+                    // For reception, one receptionist at or above demandLevel is enough, and
+                    // success is set here without going through the auto-done notice below.
+                    if (e.region == (int)RegionType.StationReception)
+                    {
+                        for (int i = 0; i < UserDataHelper.User.receptionists.Count; i++)
+                        {
+                            if (UserDataHelper.User.receptionists[i].level >= e.demandLevel)
+                            {
+                                UserDataHelper.User.GetTask(e.id).SetSuccessStatus(true);
+                                FinishTaskEvent.Invoke(this,e.id);
+                                return;
+                            }
+                        }
+                        UpdateTaskEvent.Invoke(this,e.id);
+                        return;
+                    }
+                    else
+                    {
+                        if (UserDataHelper.User.GetBuildingInfo(e.region).efficiency < e.demandLevel)
+                        {
+                            UpdateTaskEvent.Invoke(this,e.id);
+                            return;
+                        }
+                    }
+                    break;
+                }
+                case (uint)TaskType.BuildingStaffNum:
+                {
+                    if (e.region == (int)RegionType.StationReception)
+                    {
+                        if (UserDataHelper.User.receptionists.Count < e.demandLevel)
+                        {
+                            UpdateTaskEvent.Invoke(this,e.id);
+                            return;
+                        }
+                    }
+                    else
+                    {
+                        if (UserDataHelper.User.GetBuildingInfo(e.region).seatNum < e.demandLevel)
+                        {
+                            UpdateTaskEvent.Invoke(this,e.id);
+                            return;
+                        }
+                    }
+
+                    break;
+                }
+            }
+
+            // The notice box is shown only when AutoDoNoticed says so, before the task is marked
+            // as succeeded.
+            if(UserDataHelper.User.AutoDoNoticed(e.id))
+            {
+                MessageBoxUI.Show(UserDef.GetTextStringByID(11705));
+            }
+            UserDataHelper.User.GetTask(e.id).SetSuccessStatus(true);
+            FinishTaskEvent.Invoke(this,e.id);
+        }
+
+        public void GetReward(config_task config, bool isAds)
+        {
+            switch (config.rewardType)
+            {
+                case CurrencyType.Diamond:
+                {
+                    // Watching an ad doubles the reward. The diamond amount is cast to int, while
+                    // money keeps its value plus a unit.
+                    EffectManager.PlayMoveDiamondUIEffect((int)(isAds ? config.reward*2 : config.reward));
+                    break;
+                }
+                case CurrencyType.Money:
+                {
+                    EffectManager.PlayMoveMoneyUIEffect(isAds ? config.reward*2 : config.reward , config.rewardUnit);
+                    break;
+                }
+            }
+            // The claim is recorded even when rewardType matches neither case and no effect plays.
+            UserDataHelper.User.GetTask(config.id).SetGetStatus(true);
+            RewardTaskEvent.Invoke(this,config.id);
+        }
+        
+    }
+}
