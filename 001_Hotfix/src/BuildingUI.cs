@@ -536,7 +536,7 @@ namespace Hotfix
         /// </summary>
         public override void OnReceiveMessage(UIMsgType msgType, int state)
         {
-            if (msgType == UIMsgType.BuildingInfo)
+            if (msgType == UIMsgType.ChangeMoney)
             {
                 if (state > 0)
                 {

@@ -268,7 +268,7 @@ namespace Hotfix
         {
             switch (msgType)
             {
-                case UIMsgType.UpdateMoneyLabel: //钱数目发生变化
+                case UIMsgType.ChangeMoney: //钱数目发生变化
                     UpdateScrollItems();        //升级按钮状态发生变化
                     break;
                 case UIMsgType.ChecinChangeQueue:   //计算前台排队人数

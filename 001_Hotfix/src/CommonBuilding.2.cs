@@ -582,7 +582,7 @@ namespace Hotfix
 
         public override void OnReceiveMessage(BuildingMsgType type, int state = 0)
         {
-            if (type == BuildingMsgType.Enabled)
+            if (type == BuildingMsgType.Create)
             {
                 BuildingManager.EnabledCommonBuilding(this);
                 // Restarts the efficiency buff visual if the buff is still running when the

@@ -19,7 +19,7 @@ namespace Hotfix
         protected override void _Start()
         {
             config = Hotfix.TABLES.config_ad.Tabs[2];
-            cardBuffUp = UserDataHelper.User.GetCardBuffByRedion(CardType.Passenger, RegionType.Other);
+            cardBuffUp = (float)UserDataHelper.User.GetCardBuffByRedion(CardType.Passenger, RegionType.Other);
             transform.Find("TitleText").GetComponent<Text>().text = UserDef.GetTextByID(13514).text;
             transform.Find("InfoBg/Text").GetComponent<Text>().text = string.Format(UserDef.GetTextStringByID(12004), config.effect);
             // Duration shown is stayTime scaled by the passenger card buff, so a stayTime of 600
@@ -57,7 +57,7 @@ namespace Hotfix
 
             // Card buffs can change while the panel is hidden, so the multiplier and text are
             // refreshed on each show.
-            cardBuffUp = UserDataHelper.User.GetCardBuffByRedion(CardType.Passenger, RegionType.Other);
+            cardBuffUp = (float)UserDataHelper.User.GetCardBuffByRedion(CardType.Passenger, RegionType.Other);
             transform.Find("Des").GetComponent<Text>().text = string.Format(UserDef.GetTextStringByID(12001), config.effect) + TimeTool.FormatTime2(config.stayTime * cardBuffUp);
             dragonBone.animation.Play("Anim0", 1);
         }

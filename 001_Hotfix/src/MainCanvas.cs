@@ -692,10 +692,10 @@ namespace Hotfix
 
         public override void OnReceiveMessage(UIMsgType msgType, Int32 state = 0)
         {
-            if (msgType == UIMsgType.ChangeDiamond || msgType == UIMsgType.ChangeAll)
+            if (msgType == UIMsgType.ChangeDiamond || msgType == UIMsgType.ChangeMoney)
             {
                 UpdateTexts();
-                if (msgType == UIMsgType.ChangeAll)
+                if (msgType == UIMsgType.ChangeMoney)
                 {
                     if (GuideManager.IsGuideEx)
                     {

@@ -297,7 +297,7 @@ namespace Hotfix
 
         public void OnPickupRed(InteractiveRed red)
         {
-            if (red.currencyType == RedCurrencyType.Money)
+            if (red.currencyType == CurrencyType.Money)
             {
                 double money;
                 MoneyUnitType unit;

@@ -109,12 +109,12 @@ namespace Hotfix
                 {
                     // The +1 makes the display round up, so it shows 1 rather than 0 during the
                     // final second.
-                    mainText.text = HelperFuncs.SecondsToTimeString((int)(nextTime - Time.time + 1));
+                    mainText.text = TimeTool.SecondsToTimeString((int)(nextTime - Time.time + 1));
 
                     if (gameObject.activeSelf)
                     {
                         counterNameText.text = UserDef.GetTextStringByID(12802);
-                        counterText.text = HelperFuncs.SecondsToTimeString((int)(nextTime - Time.time + 1));
+                        counterText.text = TimeTool.SecondsToTimeString((int)(nextTime - Time.time + 1));
                     }
                 }
                 else if (state == 2)

@@ -199,7 +199,7 @@ namespace Hotfix
 
         public override void OnReceiveMessage(UIMsgType msgType, int state)
         {
-            if (msgType == UIMsgType.Money)
+            if (msgType == UIMsgType.ChangeMoney)
             {
                 // Only positive money events refresh the panel, so a drop in money does not change
                 // the affordability colours here.

@@ -8,6 +8,7 @@ namespace Hotfix
     [Serializable]
     public enum MoneyUnitType
     {
+        None = -1,  //未显示过; 不是存档里的单位, G 仍是 0
         G,
         K,
         M,

@@ -189,7 +189,7 @@ namespace Hotfix
 
         public override void OnReceiveMessage(UIMsgType msgType, int state)
         {
-            if (msgType == UIMsgType.Money)
+            if (msgType == UIMsgType.ChangeMoney)
             {
                 if (state > 0)
                 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Hotfix.TABLES;
 using UnityEngine;
-using UserData;
 
 namespace Hotfix
 {
@@ -137,11 +136,11 @@ namespace Hotfix
                 {
                     // Parking and reception have their own screens. Any other region is shifted
                     // down by 3 to get the building UI index.
-                    if (config.region == (uint)RegionType.StationParking)
+                    if (config.region == (uint)RegionType.Parking)
                     {
                         Main.OpenUI("ParkingUI");
                     }
-                    else if (config.region == (uint)RegionType.StationReception)
+                    else if (config.region == (uint)RegionType.Checkin)
                     {
                         Main.OpenUI("CheckinUI");
                     }
@@ -210,7 +209,7 @@ namespace Hotfix
                 {
                     // For reception, one receptionist at or above demandLevel is enough, and
                     // success is set here without going through the auto-done notice below.
-                    if (e.region == (int)RegionType.StationReception)
+                    if (e.region == (int)RegionType.Checkin)
                     {
                         for (int i = 0; i < UserDataHelper.User.receptionists.Count; i++)
                         {
@@ -236,7 +235,7 @@ namespace Hotfix
                 }
                 case (uint)TaskType.BuildingStaffNum:
                 {
-                    if (e.region == (int)RegionType.StationReception)
+                    if (e.region == (int)RegionType.Checkin)
                     {
                         if (UserDataHelper.User.receptionists.Count < e.demandLevel)
                         {

@@ -367,7 +367,7 @@ namespace Hotfix
                 // need starts at 1 so that, if the call sets nothing else, the slider max is not
                 // zero.
                 uint now = 0, need = 1;
-                UserDataHelper.User.GetNowAndNeedBy(config, out now, out need);
+                UserDataHelper.User.GetNowAndNeedBy(config, ref now, ref need);
                 progress.text = string.Format("{0}/{1}", now, need);
                 slider.minValue = 0f;
                 slider.maxValue = need;

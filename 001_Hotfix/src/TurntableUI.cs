@@ -224,7 +224,7 @@ namespace Hotfix
                     EffectManager.PlayMoveDiamondUIEffect(((int)config.number));
                     break;
                 case 2://卡包
-                    CardboxUI.AutoShow((int)config.number);
+                    CardboxUI.AutoShow((int)config.number, false);
                     break;
                 default:
                     break;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using DG.Tweening;
-using DG.Tweening.Sequences;
 using DG.Tweening.Core;
 namespace Hotfix
 {

@@ -1,5 +1,5 @@
 using UnityEngine;
-using PangleBase;
+using static PangleBase;
 using ByteDance.Union;
 
 public class SDKInstance : MonoBehaviour

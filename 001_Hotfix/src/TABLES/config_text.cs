@@ -25,7 +25,7 @@ namespace Hotfix.TABLES
             this.id = tr.GetItemUInt32(idx, "id");
 			// The text and title columns are picked by the current language, so languageId must be
 			// set before loading, and each language needs a text_ and title_ column.
-			string language = MainConfig.languages[MainConfig.languageId];
+			string language = AppConfig.languages[AppConfig.languageId];
 			text = tr.GetString(idx, "text_" + language);
 			title = tr.GetString(idx, "title_" + language);
 			explanation = tr.GetString(idx, "explanation");

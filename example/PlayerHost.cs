@@ -1,0 +1,116 @@
+// The Unity player's part: packs the asset folders into bundles, creates the boot scene, runs
+// frames and reads the commands that stand in for the player's finger and eyes. No game rule
+// lives here.
+using System;
+using System.Collections.Concurrent;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class PlayerHost
+{
+    /// <summary>Packs each folder of assets into persistentDataPath/name.ab behind the game's offset, and copies hotfix.dll there.</summary>
+    public static void Install(string assets, string persistent)
+    {
+        Directory.CreateDirectory(persistent);
+        Application.persistentDataPath = persistent;
+        foreach (var dir in Directory.GetDirectories(assets))
+        {
+            var name = Path.GetFileName(dir);
+            var zip = new MemoryStream();
+            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+                foreach (var file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                    using (var entry = archive.CreateEntry(Path.GetRelativePath(dir, file).Replace('\\', '/')).Open())
+                        entry.Write(File.ReadAllBytes(file));
+            using var ab = File.Create(Path.Combine(persistent, name + ".ab"));
+            ab.Write(new byte[Hotfix.ResourcesMgr.OffsetEncyptLength(name)]);
+            zip.WriteTo(ab);
+        }
+        File.Copy(Path.Combine(AppContext.BaseDirectory, AppConfig.DLLName + ".dll"), Path.Combine(persistent, AppConfig.DLLName + ".dll"), true);
+    }
+
+    /// <summary>The boot scene: the main camera and the object with EnterpointSelecter.</summary>
+    public static void Boot()
+    {
+        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
+        cam.AddComponent<Camera>();
+        new GameObject("Enterpoint").AddComponent<EnterpointSelecter>();
+    }
+
+    public static void Tap(string path)
+    {
+        var go = GameObject.Find(path);
+        if (go == null) { Console.WriteLine("tap: no active object " + path); return; }
+        if (go.GetComponentInParent<Canvas>() != null)
+        {
+            var data = new PointerEventData(EventSystem.current) { pointerPress = go };
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
+            ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
+        }
+        else
+        {
+            var cam = Camera.main;
+            Input.Tap(cam.WorldToScreenPoint(go.transform.position));
+        }
+    }
+
+    /// <summary>The active objects under path with their texts, slider values and sprites.</summary>
+    public static string Show(string path)
+    {
+        var sb = new StringBuilder();
+        var roots = string.IsNullOrEmpty(path)
+            ? UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null && t.gameObject.activeInHierarchy).ToArray()
+            : new[] { GameObject.Find(path)?.transform };
+        foreach (var r in roots.Where(r => r != null)) Show(r, 0, sb);
+        return sb.ToString();
+    }
+    static void Show(Transform t, int depth, StringBuilder sb)
+    {
+        if (!t.gameObject.activeInHierarchy) return;
+        sb.Append(' ', depth * 2).Append(t.name);
+        var text = t.GetComponents<Text>().FirstOrDefault();
+        if (text != null) sb.Append(" \"").Append(text.text.Replace("\n", "\\n")).Append('"');
+        var slider = t.GetComponents<Slider>().FirstOrDefault();
+        if (slider != null) sb.Append(" slider=").Append(slider.value.ToString("0.###"));
+        var image = t.GetComponents<Image>().FirstOrDefault();
+        if (image != null && image.sprite) sb.Append(" sprite=").Append(image.sprite.name);
+        sb.AppendLine();
+        for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), depth + 1, sb);
+    }
+
+    public static int Main(string[] args)
+    {
+        var assets = args.FirstOrDefault(a => !a.StartsWith("--")) ?? Path.Combine("001_Hotfix", "Bundles");
+        var dataIndex = Array.IndexOf(args, "--data");
+        var persistent = Path.GetFullPath(dataIndex >= 0 ? args[dataIndex + 1] : Path.Combine("example", "data"));
+        Install(assets, persistent);
+        Boot();
+
+        var commands = new BlockingCollection<string>();
+        new Thread(() => { string l; while ((l = Console.ReadLine()) != null) commands.Add(l); commands.CompleteAdding(); }) { IsBackground = true }.Start();
+        while (true)
+        {
+            Player.Run(0);
+            if (!commands.TryTake(out var line, 1) && !commands.IsCompleted) continue;
+            var parts = (line ?? "quit").Trim().Split(' ', 2);
+            var arg = parts.Length > 1 ? parts[1].Trim() : "";
+            switch (parts[0])
+            {
+                case "": break;
+                case "tap": Tap(arg); break;
+                case "wait": Player.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+                case "show": Console.Write(Show(arg)); break;
+                case "pause": Player.Broadcast("OnApplicationPause", true); break;
+                case "resume": Player.Broadcast("OnApplicationPause", false); break;
+                case "quit": Player.Quit(); return 0;
+                default: Console.WriteLine("commands: tap PATH, wait SECONDS, show [PATH], pause, resume, quit"); break;
+            }
+        }
+    }
+}

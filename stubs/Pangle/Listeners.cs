@@ -1,0 +1,49 @@
+// Stand-in for the Pangle SDK's listener interfaces that the game implements.
+namespace ByteDance.Union
+{
+    public interface IRewardVideoAdListener
+    {
+        void OnError(int code, string message);
+        void OnRewardVideoAdLoad(RewardVideoAd ad);
+        void OnExpressRewardVideoAdLoad(ExpressRewardVideoAd ad);
+        void OnRewardVideoCached();
+    }
+
+    public interface IRewardAdInteractionListener
+    {
+        void OnAdShow();
+        void OnAdVideoBarClick();
+        void OnAdClose();
+        void OnVideoComplete();
+        void OnVideoError();
+        void OnRewardVerify(bool rewardVerify, int rewardAmount, string rewardName);
+    }
+
+    public interface IFullScreenVideoAdListener
+    {
+        void OnError(int code, string message);
+        void OnFullScreenVideoAdLoad(FullScreenVideoAd ad);
+        void OnExpressFullScreenVideoAdLoad(ExpressFullScreenVideoAd ad);
+        void OnFullScreenVideoCached();
+    }
+
+    public interface IFullScreenVideoAdInteractionListener
+    {
+        void OnAdShow();
+        void OnAdVideoBarClick();
+        void OnAdClose();
+        void OnVideoComplete();
+        void OnVideoError();
+        void OnSkippedVideo();
+    }
+
+    public interface IAppDownloadListener
+    {
+        void OnIdle();
+        void OnDownloadActive(long totalBytes, long currBytes, string fileName, string appName);
+        void OnDownloadPaused(long totalBytes, long currBytes, string fileName, string appName);
+        void OnDownloadFailed(long totalBytes, long currBytes, string fileName, string appName);
+        void OnDownloadFinished(long totalBytes, string fileName, string appName);
+        void OnInstalled(string fileName, string appName);
+    }
+}

@@ -1,0 +1,140 @@
+// Stand-in for the Unity engine: Application, Debug, PlayerPrefs, Screen, QualitySettings, Input and Resources.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { WindowsEditor = 7, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11 }
+
+    public static class Application
+    {
+        static string persistent = Path.Combine(Directory.GetCurrentDirectory(), "persistent");
+        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        /// <summary>Set by the host before the game starts.</summary>
+        public static string persistentDataPath { get { return persistent; } set { persistent = value; PlayerPrefs.Reload(); } }
+        public static string streamingAssetsPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "StreamingAssets");
+        public static string dataPath { get { return Directory.GetCurrentDirectory(); } }
+        public static int targetFrameRate { get; set; } = -1;
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void Log(string message, string stack, LogType type) { logMessageReceived?.Invoke(message, stack, type); }
+    }
+
+    public enum LogType { Error, Assert, Warning, Log, Exception }
+
+    public static class Debug
+    {
+        static void Write(LogType type, object message, string stack = "")
+        {
+            var text = message?.ToString() ?? "Null";
+            Console.Error.WriteLine((type == LogType.Log ? "" : type + ": ") + text);
+            Application.Log(text, stack, type);
+        }
+        public static void Log(object message) { Write(LogType.Log, message); }
+        public static void LogWarning(object message) { Write(LogType.Warning, message); }
+        public static void LogError(object message) { Write(LogType.Error, message); }
+        public static void LogFormat(string format, params object[] args) { Write(LogType.Log, string.Format(format, args)); }
+        public static void LogException(Exception e) { Write(LogType.Exception, e.GetType().Name + ": " + e.Message, e.StackTrace); }
+    }
+
+    /// <summary>Saved as a JSON file in persistentDataPath, written on each change.</summary>
+    public static class PlayerPrefs
+    {
+        static Dictionary<string, string> values;
+        static string FilePath { get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); } }
+        internal static void Reload() { values = null; }
+        static Dictionary<string, string> Values
+        {
+            get
+            {
+                if (values == null)
+                    values = File.Exists(FilePath) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(FilePath)) : new Dictionary<string, string>();
+                return values;
+            }
+        }
+        static void Set(string key, string value)
+        {
+            Values[key] = value;
+            Save();
+        }
+        public static void Save()
+        {
+            Directory.CreateDirectory(Application.persistentDataPath);
+            File.WriteAllText(FilePath, JsonSerializer.Serialize(Values));
+        }
+        public static void SetInt(string key, int value) { Set(key, value.ToString()); }
+        public static void SetString(string key, string value) { Set(key, value); }
+        public static void SetFloat(string key, float value) { Set(key, value.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
+        public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue; }
+        public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
+        public static float GetFloat(string key, float defaultValue = 0)
+        {
+            return Values.TryGetValue(key, out var v) && float.TryParse(v, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var f) ? f : defaultValue;
+        }
+        public static bool HasKey(string key) { return Values.ContainsKey(key); }
+        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1080;
+        public static int height { get; set; } = 1920;
+    }
+
+    public static class QualitySettings
+    {
+        static int level = 2;
+        public static string[] names { get; } = { "Low", "Medium", "High" };
+        public static int GetQualityLevel() { return level; }
+        public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) { level = Mathf.Clamp(index, 0, names.Length - 1); }
+        public static int antiAliasing { get; set; }
+        public static int masterTextureLimit { get; set; }
+        public static int pixelLightCount { get; set; } = 1;
+    }
+
+    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+
+    public struct Touch
+    {
+        public int fingerId { get; set; }
+        public Vector2 position { get; set; }
+        public TouchPhase phase { get; set; }
+    }
+
+    public enum KeyCode { Mouse0 = 323, Mouse1 = 324 }
+
+    public static class Input
+    {
+        static readonly Queue<Touch> queued = new Queue<Touch>();
+        static readonly List<Touch> touches = new List<Touch>();
+        /// <summary>The host's finger: a touch that begins on the next frame and ends on the one after.</summary>
+        public static void Tap(Vector2 position)
+        {
+            queued.Enqueue(new Touch { position = position, phase = TouchPhase.Began });
+            queued.Enqueue(new Touch { position = position, phase = TouchPhase.Ended });
+        }
+        internal static void BeginFrame()
+        {
+            touches.Clear();
+            if (queued.Count > 0) touches.Add(queued.Dequeue());
+        }
+        internal static void EndFrame() { }
+        public static int touchCount { get { return touches.Count; } }
+        public static Touch GetTouch(int index) { return touches[index]; }
+        public static Vector3 mousePosition { get { return touches.Count > 0 ? (Vector3)touches[0].position : Vector3.zero; } }
+        public static bool GetMouseButtonDown(int button) { return button == 0 && touches.Any(t => t.phase == TouchPhase.Began); }
+        public static bool GetMouseButtonUp(int button) { return button == 0 && touches.Any(t => t.phase == TouchPhase.Ended); }
+        public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 && touches.Count > 0; }
+        public static float GetAxis(string axisName) { return 0; }
+    }
+
+    public static class Resources
+    {
+        // The game ships no Resources folder: every load answers null, as Unity does for a missing asset.
+        public static Object Load(string path) { return null; }
+        public static T Load<T>(string path) where T : Object { return null; }
+    }
+}
