@@ -86,8 +86,8 @@ public static class PlayerHost
 
     public static int Main(string[] args)
     {
-        var assets = args.FirstOrDefault(a => !a.StartsWith("--")) ?? Path.Combine("001_Hotfix", "Bundles");
         var dataIndex = Array.IndexOf(args, "--data");
+        var assets = args.Where((a, i) => !a.StartsWith("--") && i != dataIndex + 1).FirstOrDefault() ?? Path.Combine("001_Hotfix", "Bundles");
         var persistent = Path.GetFullPath(dataIndex >= 0 ? args[dataIndex + 1] : Path.Combine("example", "data"));
         Install(assets, persistent);
         Boot();

@@ -112,7 +112,7 @@ namespace UnityEngine
     {
         readonly byte[] data;
         public TextAsset() : this(new byte[0]) { }
-        internal TextAsset(byte[] data) { this.data = data; }
+        public TextAsset(byte[] data) { this.data = data; }
         public string text { get { return Encoding.UTF8.GetString(data); } }
         public byte[] bytes { get { return data; } }
     }
@@ -164,7 +164,8 @@ namespace UnityEngine
 
     /// <summary>
     /// A placeholder prefab or scene: one object a line, its path from the root, then optionally
-    /// its local position x y z and stand-in component type names.
+    /// its local position x y z and component type names (a stand-in's, or the game's own that
+    /// the prefab carries).
     /// </summary>
     internal static class Prefab
     {
@@ -174,7 +175,8 @@ namespace UnityEngine
             root.transform.BecomeRect();
             foreach (var line in text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
             {
-                var parts = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                // Fields are split by tabs where the line has one (paths may hold spaces), else by spaces.
+                var parts = line.Split(line.Contains('\t') ? '\t' : ' ', StringSplitOptions.RemoveEmptyEntries);
                 var t = root.transform.Find(parts[0]);
                 int next = 1;
                 if (parts.Length >= 4 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var x))
@@ -184,18 +186,18 @@ namespace UnityEngine
                 }
                 foreach (var typeName in parts.Skip(next))
                 {
-                    var type = StandInType(typeName);
-                    if (type == null) throw new InvalidDataException("no stand-in component " + typeName);
+                    var type = ComponentType(typeName);
+                    if (type == null) throw new InvalidDataException("no component " + typeName);
                     t.gameObject.AddComponent(type);
                 }
             }
             return root;
         }
         static float Parse(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
-        static Type StandInType(string name)
+        static Type ComponentType(string name)
         {
             return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => { try { return a.GetTypes(); } catch { return new Type[0]; } })
-                .FirstOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && GameObject.IsStandInType(t));
+                .LastOrDefault(t => t.Name == name && typeof(Component).IsAssignableFrom(t) && !t.IsAbstract);
         }
     }
 }
@@ -218,6 +220,7 @@ namespace UnityEngine.U2D
         public static event Action<string, Action<SpriteAtlas>> atlasRequested;
         public static event Action<SpriteAtlas> atlasRegistered;
         internal static void Register(SpriteAtlas atlas) { atlasRegistered?.Invoke(atlas); }
+        internal static void Reset() { atlasRequested = null; atlasRegistered = null; }
         internal static bool Request(string tag, Action<SpriteAtlas> callback) { atlasRequested?.Invoke(tag, callback); return atlasRequested != null; }
     }
 }

@@ -166,7 +166,7 @@ namespace UnityEngine
             var c = (Component)Activator.CreateInstance(type, true);
             c.owner = this;
             components.Add(c);
-            c.Init();
+            c.NewEvents();
             foreach (var req in type.GetCustomAttributes<RequireComponent>(true))
                 foreach (var rt in req.types)
                     if (rt != null && GetComponent(rt) == null) AddComponent(rt);
@@ -332,7 +332,6 @@ namespace UnityEngine
     public class Component : Object
     {
         internal GameObject owner;
-        internal virtual void Init() { }
 
         public GameObject gameObject { get { return owner; } }
         public Transform transform { get { return owner.transform; } }
@@ -373,9 +372,14 @@ namespace UnityEngine
         internal virtual void AfterClone()
         {
             if (this is Behaviour b) b.ResetState();
+            NewEvents();
+        }
+        // Unity's serializer gives each component its own instance of every serialized event.
+        internal void NewEvents()
+        {
             for (var t = GetType(); t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && f.GetValue(this) != null)
+                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && (f.GetValue(this) != null || f.IsPublic || f.IsDefined(typeof(SerializeField))))
                         f.SetValue(this, Activator.CreateInstance(f.FieldType));
         }
         internal void RemapFields(Dictionary<Object, Object> map)

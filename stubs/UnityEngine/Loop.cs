@@ -81,11 +81,13 @@ namespace UnityEngine
             foreach (var b in behaviours.ToList()) if (!b.destroyed) b.Call(message, arg);
         }
 
-        /// <summary>Quits the player: OnApplicationQuit to every behaviour, then every object is destroyed.</summary>
+        /// <summary>Quits the player: OnApplicationQuit to every behaviour, then every object, bundle and engine event is let go, as when the process ends.</summary>
         public static void Quit()
         {
             Broadcast("OnApplicationQuit");
             foreach (var r in GameObject.AllRoots()) r.DestroyTree();
+            foreach (var b in AssetBundle.loaded.ToList()) b.Unload(true);
+            U2D.SpriteAtlasManager.Reset();
             behaviours.Clear();
             timed.Clear();
             endOfFrame.Clear();
