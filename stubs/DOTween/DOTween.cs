@@ -55,12 +55,12 @@ namespace DG.Tweening
         internal static void Tick()
         {
             if (tweens.Count == 0) return;
-            float scaled = Time.deltaTime, unscaled = Time.unscaledDeltaTime;
+            float dt = Time.deltaTime;
             foreach (var t in tweens.ToArray())
             {
                 if (!t.active || !t.playing) continue;
                 if (t.TargetDestroyed) { t.KillNow(); continue; }
-                try { t.Tick(t.isIndependentUpdate ? unscaled : scaled); }
+                try { t.Tick(dt); }
                 catch (Exception e) { Debug.LogException(e); }
             }
         }

@@ -245,7 +245,7 @@ namespace DG.Tweening
         public static int DOComplete(this Component target, bool withCallbacks = false)
         {
             var list = DOTween.ByTarget(target);
-            foreach (var t in list) t.Complete(withCallbacks);
+            foreach (var t in list) t.CompleteNow(withCallbacks);
             return list.Length;
         }
 

@@ -22,14 +22,13 @@ namespace DG.Tweening
         internal LoopType loopType = LoopType.Restart;
         internal Ease ease = Ease.OutQuad;
         internal bool autoKill = true;
-        internal bool isIndependentUpdate;
-        internal TweenCallback onStart, onUpdate, onComplete, onKill;
+        internal TweenCallback onComplete;
 
         internal bool active = true;     // false once killed
         internal bool playing = true;
         internal bool backwards;
         internal bool startupDone;       // start values captured
-        internal bool started;           // OnStart fired
+        internal bool started;           // first position reached
         internal bool completed;
         internal bool inSequence;
         internal float elapsed;          // position without the delay, 0..FullDuration
@@ -66,16 +65,15 @@ namespace DG.Tweening
             GotoElapsed(elapsed + dt);
         }
 
-        /// <summary>Moves to a position (without delay), firing OnStart/OnUpdate/OnComplete and autokilling on completion.</summary>
+        /// <summary>Moves to a position (without delay), firing OnComplete and autokilling on completion.</summary>
         internal void GotoElapsed(float e, bool callbacks = true)
         {
             if (!startupDone) { startupDone = true; Startup(); }
-            if (!started) { started = true; if (callbacks) onStart?.Invoke(); if (!active) return; }
+            started = true;
             float full = FullDuration;
             bool done = !backwards && e >= full;
             elapsed = done ? full : Math.Max(0f, e);
             RenderElapsed(elapsed);
-            if (callbacks) onUpdate?.Invoke();
             if (!done || completed || !active) return;
             completed = true;
             if (!inSequence) playing = false;
@@ -99,7 +97,6 @@ namespace DG.Tweening
             active = false;
             playing = false;
             DOTween.tweens.Remove(this);
-            onKill?.Invoke();
         }
 
         /// <summary>Sends the tween to its end (endless loops cannot complete).</summary>
@@ -110,16 +107,13 @@ namespace DG.Tweening
             delayLeft = 0f;
             GotoElapsed(FullDuration, withCallbacks);
         }
+    }
 
-        internal void RestartNow(bool includeDelay)
-        {
-            if (!active) return;
-            backwards = false;
-            completed = false;
-            playing = true;
-            delayLeft = includeDelay ? delay : 0f;
-            if (startupDone) { elapsed = 0f; RenderElapsed(0f); }
-        }
+    /// <summary>One entry of a sequence: a nested tween at a time.</summary>
+    internal sealed class SequenceItem
+    {
+        internal float start;
+        internal Tween tween;
     }
 
     /// <summary>A tween that animates one value.</summary>
@@ -128,28 +122,23 @@ namespace DG.Tweening
         internal bool isFrom;
     }
 
-    /// <summary>Tweens and callbacks laid out on one timeline.</summary>
+    /// <summary>Tweens laid out on one timeline.</summary>
     public sealed class Sequence : Tween
     {
-        internal readonly List<Sequences.SequenceItem> items = new List<Sequences.SequenceItem>();
-        internal float lastStart;
+        internal readonly List<SequenceItem> items = new List<SequenceItem>();
         float lastPos = -1f;
 
         internal Sequence() { ease = Ease.Linear; }
 
-        internal void Add(float start, Tween t, TweenCallback callback)
+        internal void Add(float start, Tween t)
         {
-            if (t != null)
-            {
-                DOTween.tweens.Remove(t);
-                t.inSequence = true;
-                t.playing = false;
-            }
-            float span = t == null ? 0f : t.delay + t.FullDuration;
+            DOTween.tweens.Remove(t);
+            t.inSequence = true;
+            t.playing = false;
+            float span = t.delay + t.FullDuration;
             int at = items.Count;
             while (at > 0 && items[at - 1].start > start) at--;
-            items.Insert(at, new Sequences.SequenceItem { start = start, tween = t, callback = callback });
-            lastStart = start;
+            items.Insert(at, new SequenceItem { start = start, tween = t });
             duration = Math.Max(duration, start + span);
         }
 
@@ -163,11 +152,6 @@ namespace DG.Tweening
                 foreach (var it in items.ToArray())
                 {
                     if (!active) return;
-                    if (it.callback != null)
-                    {
-                        if (it.start > lastPos && it.start <= pos) it.callback();
-                        continue;
-                    }
                     var t = it.tween;
                     float local = pos - it.start - t.delay;
                     if (local < 0f || (t.completed && local >= t.FullDuration) || !t.active) continue;
@@ -180,7 +164,7 @@ namespace DG.Tweening
                 for (int i = items.Count - 1; i >= 0; i--)
                 {
                     var t = items[i].tween;
-                    if (t == null || !t.startupDone || t.TargetDestroyed) continue;
+                    if (!t.startupDone || t.TargetDestroyed) continue;
                     t.completed = false;
                     t.elapsed = Math.Clamp(pos - items[i].start - t.delay, 0f, t.FullDuration);
                     t.RenderElapsed(t.elapsed);
@@ -192,16 +176,6 @@ namespace DG.Tweening
     }
 }
 
-namespace DG.Tweening.Sequences
-{
-    /// <summary>One entry of a sequence: a nested tween or a callback at a time.</summary>
-    internal sealed class SequenceItem
-    {
-        internal float start;
-        internal DG.Tweening.Tween tween;
-        internal DG.Tweening.TweenCallback callback;
-    }
-}
 
 namespace DG.Tweening.Core
 {

@@ -24,13 +24,7 @@ namespace DG.Tweening
 
         public static T SetAutoKill<T>(this T t, bool autoKillOnCompletion) where T : Tween { t.autoKill = autoKillOnCompletion; return t; }
 
-        /// <summary>true: the tween runs on unscaled time (ignores Time.timeScale).</summary>
-        public static T SetUpdate<T>(this T t, bool isIndependentUpdate) where T : Tween { t.isIndependentUpdate = isIndependentUpdate; return t; }
-
-        public static T OnStart<T>(this T t, TweenCallback action) where T : Tween { t.onStart = action; return t; }
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween { t.onUpdate = action; return t; }
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween { t.onComplete = action; return t; }
-        public static T OnKill<T>(this T t, TweenCallback action) where T : Tween { t.onKill = action; return t; }
 
         /// <summary>Turns the tween around: the target jumps to the given value now and tweens back to its current value.</summary>
         public static T From<T>(this T t) where T : Tweener
@@ -45,32 +39,13 @@ namespace DG.Tweening
 
         public static Sequence Append(this Sequence s, Tween t)
         {
-            if (Usable(s, t)) s.Add(s.duration, t, null);
-            return s;
-        }
-
-        /// <summary>Starts together with the previously added tween.</summary>
-        public static Sequence Join(this Sequence s, Tween t)
-        {
-            if (Usable(s, t)) s.Add(s.lastStart, t, null);
+            if (Usable(s, t)) s.Add(s.duration, t);
             return s;
         }
 
         public static Sequence Insert(this Sequence s, float atPosition, Tween t)
         {
-            if (Usable(s, t)) s.Add(atPosition, t, null);
-            return s;
-        }
-
-        public static Sequence AppendCallback(this Sequence s, TweenCallback callback)
-        {
-            if (s.active && !s.startupDone && callback != null) s.Add(s.duration, null, callback);
-            return s;
-        }
-
-        public static Sequence AppendInterval(this Sequence s, float interval)
-        {
-            if (s.active && !s.startupDone) s.duration += interval;
+            if (Usable(s, t)) s.Add(atPosition, t);
             return s;
         }
 
@@ -98,16 +73,6 @@ namespace DG.Tweening
             if (t == null || !t.active || t.inSequence) return;
             if (complete) t.CompleteNow(true);
             t.KillNow();
-        }
-
-        public static void Complete(this Tween t, bool withCallbacks = false)
-        {
-            if (t != null && !t.inSequence) t.CompleteNow(withCallbacks);
-        }
-
-        public static void Restart(this Tween t, bool includeDelay = true)
-        {
-            if (t != null && !t.inSequence) t.RestartNow(includeDelay);
         }
 
         internal static void PlayForward(Tween t)

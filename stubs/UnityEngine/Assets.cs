@@ -240,8 +240,6 @@ namespace UnityEngine.SceneManagement
         internal static readonly Scene dontDestroy = new Scene { data = new SceneData { name = "DontDestroyOnLoad", isLoaded = true } };
         public string name { get { return data?.name; } }
         public bool isLoaded { get { return data != null && data.isLoaded; } }
-        public bool IsValid() { return data != null; }
-        public GameObject[] GetRootGameObjects() { var d = data; return GameObject.AllRoots().Where(g => g.scene.data == d).ToArray(); }
         public static bool operator ==(Scene a, Scene b) { return a.data == b.data; }
         public static bool operator !=(Scene a, Scene b) { return a.data != b.data; }
         public override bool Equals(object o) { return o is Scene s && s == this; }
@@ -255,7 +253,6 @@ namespace UnityEngine.SceneManagement
         static Scene active = boot;
         internal static Scene? loadingScene;
         public static Scene GetActiveScene() { return active; }
-        public static bool SetActiveScene(Scene scene) { active = scene; return true; }
 
         /// <summary>Loads the scene entry of that name from a loaded bundle, or a blank scene where there is none.</summary>
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)

@@ -39,14 +39,12 @@ namespace UnityEngine
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100;
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
     }
 
     public class CanvasGroup : Behaviour
     {
         public float alpha { get; set; } = 1;
         public bool interactable { get; set; } = true;
-        public bool blocksRaycasts { get; set; } = true;
     }
 
     public static class RectTransformUtility
@@ -150,7 +148,6 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IPointerClickHandler> pointerClickHandler { get; } = (h, e) => h.OnPointerClick((PointerEventData)e);
         public static EventFunction<IPointerDownHandler> pointerDownHandler { get; } = (h, e) => h.OnPointerDown((PointerEventData)e);
         public static EventFunction<IPointerUpHandler> pointerUpHandler { get; } = (h, e) => h.OnPointerUp((PointerEventData)e);
-        public static EventFunction<IPointerExitHandler> pointerExitHandler { get; } = (h, e) => h.OnPointerExit((PointerEventData)e);
 
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
@@ -173,11 +170,9 @@ namespace UnityEngine.UI
     public class Graphic : UIBehaviour
     {
         public virtual Color color { get; set; } = Color.white;
-        public bool raycastTarget { get; set; } = true;
         public virtual Material material { get; set; }
         public RectTransform rectTransform { get { return transform.BecomeRect(); } }
         public virtual void SetNativeSize() { }
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
     }
     public class MaskableGraphic : Graphic { }
 
@@ -193,7 +188,6 @@ namespace UnityEngine.UI
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public Sprite sprite { get; set; }
-        public Sprite overrideSprite { get { return sprite; } set { sprite = value; } }
         public Type type { get; set; }
         public float fillAmount { get; set; } = 1;
     }
@@ -203,10 +197,7 @@ namespace UnityEngine.UI
         public Texture texture { get; set; }
     }
 
-    public class Mask : UIBehaviour
-    {
-        public bool showMaskGraphic { get; set; } = true;
-    }
+    public class Mask : UIBehaviour { }
 
     public class LayoutGroup : UIBehaviour
     {
@@ -228,9 +219,7 @@ namespace UnityEngine.UI
 
     public struct SpriteState
     {
-        public Sprite highlightedSprite { get; set; }
         public Sprite pressedSprite { get; set; }
-        public Sprite selectedSprite { get; set; }
         public Sprite disabledSprite { get; set; }
     }
     public struct ColorBlock
@@ -312,16 +301,11 @@ namespace UnityEngine.UI
             get { return current; }
             set { var v = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1)); if (v == current) return; current = v; RefreshShownValue(); onValueChanged.Invoke(v); }
         }
-        public void AddOptions(List<string> names) { options.AddRange(names.Select(n => new OptionData(n))); RefreshShownValue(); }
-        public void AddOptions(List<OptionData> data) { options.AddRange(data); RefreshShownValue(); }
-        public void ClearOptions() { options.Clear(); current = 0; RefreshShownValue(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = current < options.Count ? options[current].text : ""; }
     }
 
     public class InputField : Selectable
     {
-        public class SubmitEvent : UnityEvent<string> { }
         public string text { get; set; } = "";
-        public SubmitEvent onEndEdit { get; set; } = new SubmitEvent();
     }
 }

@@ -59,7 +59,6 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
-        public bool isTrigger { get; set; }
     }
 
     public class BoxCollider : Collider
@@ -107,15 +106,11 @@ namespace UnityEngine
             hitInfo = hits.FirstOrDefault();
             return hits.Length > 0;
         }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance) { return Raycast(ray, out hitInfo, maxDistance, ~0); }
-        public static bool Raycast(Ray ray, out RaycastHit hitInfo) { return Raycast(ray, out hitInfo, float.PositiveInfinity, ~0); }
     }
 
     public struct AnimatorStateInfo
     {
-        internal string state;
         public float normalizedTime { get; internal set; }
-        public bool IsName(string name) { return state == name; }
     }
     public class AnimationClip : Object
     {
@@ -138,11 +133,6 @@ namespace UnityEngine
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetInteger(string name, int value) { parameters[name] = value; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && (bool)v; }
-        public int GetInteger(string name) { return parameters.TryGetValue(name, out var v) ? (int)v : 0; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) ? (float)v : 0; }
-        public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { state = state, normalizedTime = 1 }; }
         public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new[] { new AnimatorClipInfo { clip = new AnimationClip { name = state } } }; }
     }
 
@@ -159,7 +149,6 @@ namespace UnityEngine
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
         public float volume { get; set; } = 1;
-        public bool mute { get; set; }
         // Blank clips have no length: only a looping source keeps playing.
         public bool isPlaying { get { return playing && loop && clip; } }
         public void Play() { playing = true; }
@@ -185,9 +174,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Color color { get; set; } = Color.white;
-        public Vector2 mainTextureOffset { get; set; }
         public void SetFloat(string name, float value) { }
-        public void SetTextureOffset(string name, Vector2 value) { mainTextureOffset = value; }
     }
 
     public class Renderer : Component
@@ -195,7 +182,6 @@ namespace UnityEngine
         Material mat;
         public bool enabled { get; set; } = true;
         public Material material { get { return mat ?? (mat = new Material()); } set { mat = value; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
         public int sortingOrder { get; set; }
     }
     public class MeshRenderer : Renderer { }
@@ -223,14 +209,11 @@ namespace UnityEngine.AI
         bool hasPath;
         public float speed { get; set; } = 3.5f;
         public float angularSpeed { get; set; } = 120;
-        public float stoppingDistance { get; set; }
         public bool isStopped { get; set; }
         public bool pathPending { get { return false; } }
         public Vector3 destination { get { return hasPath ? target : transform.position; } set { SetDestination(value); } }
         public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, target) : 0; } }
         public bool SetDestination(Vector3 target) { this.target = target; hasPath = true; return true; }
-        public bool Warp(Vector3 newPosition) { transform.position = newPosition; hasPath = false; return true; }
-        public void ResetPath() { hasPath = false; }
 
         void Update()
         {
