@@ -28,29 +28,32 @@ namespace Hotfix
             if (null != fs)
             {
                 System.IO.StreamReader sr = new System.IO.StreamReader(fs);
-                string sTemp;
-                while ((sTemp = sr.ReadLine()) != null)
-                {
-                    // Only lines whose first character is "#" count as comments. Blank and
-                    // whitespace-only lines are skipped.
-                    if(sTemp.StartsWith(FLAG_COMMENT) || string.Empty == sTemp.Trim() || string.IsNullOrEmpty(sTemp))
-                        continue;
-                    // Splits on every '=' and drops empty parts. Any line that does not give
-                    // exactly two parts is ignored.
-                    string[] arrString = sTemp.Split(FLAG_FIELD, StringSplitOptions.RemoveEmptyEntries);
-                    if (null != arrString && arrString.Length == 2)
-                    {
-                        // Keys and values are not trimmed, so "a = b" stores the key "a ". A
-                        // duplicate key throws.
-                        m_dictField.Add(arrString[0], arrString[1]);
-                    }
-
-                    continue;
-                }
-
+                Read(sr);
                 sr.Close();
             }
 
+        }
+        protected void Read(System.IO.TextReader sr)
+        {
+            string sTemp;
+            while ((sTemp = sr.ReadLine()) != null)
+            {
+                // Only lines whose first character is "#" count as comments. Blank and
+                // whitespace-only lines are skipped.
+                if(sTemp.StartsWith(FLAG_COMMENT) || string.Empty == sTemp.Trim() || string.IsNullOrEmpty(sTemp))
+                    continue;
+                // Splits on every '=' and drops empty parts. Any line that does not give
+                // exactly two parts is ignored.
+                string[] arrString = sTemp.Split(FLAG_FIELD, StringSplitOptions.RemoveEmptyEntries);
+                if (null != arrString && arrString.Length == 2)
+                {
+                    // Keys and values are not trimmed, so "a = b" stores the key "a ". A
+                    // duplicate key throws.
+                    m_dictField.Add(arrString[0], arrString[1]);
+                }
+
+                continue;
+            }
         }
         public int recordCount
         {

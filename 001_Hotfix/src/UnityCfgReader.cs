@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 namespace Hotfix
@@ -11,19 +10,7 @@ namespace Hotfix
     {
         public void ReadFromTextAsset(TextAsset textAsset)
         {
-            System.IO.StringReader sr = new System.IO.StringReader(textAsset.text);
-            string sTemp;
-            while ((sTemp = sr.ReadLine()) != null)
-            {
-                if (sTemp.StartsWith(FLAG_COMMENT) || string.Empty == sTemp.Trim() || string.IsNullOrEmpty(sTemp))
-                    continue;
-                string[] arrString = sTemp.Split(FLAG_FIELD, StringSplitOptions.RemoveEmptyEntries);
-                if (null != arrString && arrString.Length == 2)
-                {
-                    m_dictField.Add(arrString[0], arrString[1]);
-                }
-            }
-            sr.Close();
+            Read(new System.IO.StringReader(textAsset.text));
         }
     }
 }

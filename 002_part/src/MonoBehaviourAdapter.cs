@@ -5,7 +5,7 @@ using AppDomain = ILRuntime.Runtime.Enviorment.AppDomain;
 
 /// <summary>
 /// Lets hotfix classes inherit MonoBehaviour: the component on the GameObject is an Adaptor that
-/// passes Unity's messages on to the hotfix object.
+/// holds the hotfix object.
 /// </summary>
 public class MonoBehaviourAdapter : CrossBindingAdaptor
 {
@@ -32,20 +32,6 @@ public class MonoBehaviourAdapter : CrossBindingAdaptor
 
         public AppDomain AppDomain { get; set; }
 
-        /// <summary>Set after AddComponent, so Awake and OnEnable of that call find it null.</summary>
         public ILTypeInstance ILInstance { get; set; }
-
-        void Awake() => Call("Awake");
-        void OnEnable() => Call("OnEnable");
-        void Start() => Call("Start");
-        void Update() => Call("Update");
-        void OnDisable() => Call("OnDisable");
-        void OnDestroy() => Call("OnDestroy");
-
-        void Call(string method)
-        {
-            if (ILInstance != null)
-                AppDomain.Invoke(ILInstance.Type.FullName, method, ILInstance);
-        }
     }
 }

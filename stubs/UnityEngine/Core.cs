@@ -291,7 +291,6 @@ namespace UnityEngine
             map[this] = go;
             var tr = (Transform)transform.CloneComponent(go);
             go.AttachTransform(tr);
-            tr.children.Clear();
             tr.parentValue = parent;
             parent?.children.Add(tr);
             map[transform] = tr;
@@ -354,36 +353,44 @@ namespace UnityEngine
             return methods[(type, name)] = m;
         }
 
+        // As Unity's serializer: a new instance that gets the engine's own state and the script's
+        // public and [SerializeField] fields (lists and arrays copied), and fresh events.
         internal Component CloneComponent(GameObject newOwner)
         {
-            var c = (Component)MemberwiseClone();
+            var c = (Component)Activator.CreateInstance(GetType(), true);
             c.owner = newOwner;
-            c.destroyed = false;
-            c.AfterClone();
+            foreach (var f in Fields())
+            {
+                bool engine = f.DeclaringType.Assembly == typeof(Object).Assembly;
+                if (f.IsInitOnly || !(engine || f.IsPublic || f.IsDefined(typeof(SerializeField)))) continue;
+                var v = f.GetValue(this);
+                if (v is Array a) v = a.Clone();
+                else if (v is IList && v.GetType().IsGenericType) v = Activator.CreateInstance(v.GetType(), v);
+                f.SetValue(c, v);
+            }
+            if (c is Behaviour b) b.ResetState();
+            if (c is Transform t) t.children = new List<Transform>();
+            c.NewEvents();
             return c;
         }
-        internal virtual void AfterClone()
+        IEnumerable<FieldInfo> Fields()
         {
-            if (this is Behaviour b) b.ResetState();
-            NewEvents();
+            for (var t = GetType(); t != typeof(Object); t = t.BaseType)
+                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.Name != nameof(owner)) yield return f;
         }
         // Unity's serializer gives each component its own instance of every serialized event.
         internal void NewEvents()
         {
-            for (var t = GetType(); t != typeof(Component); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && (f.GetValue(this) != null || f.IsPublic || f.IsDefined(typeof(SerializeField))))
-                        f.SetValue(this, Activator.CreateInstance(f.FieldType));
+            foreach (var f in Fields())
+                if (typeof(Events.UnityEventBase).IsAssignableFrom(f.FieldType) && (f.GetValue(this) != null || f.IsPublic || f.IsDefined(typeof(SerializeField))))
+                    f.SetValue(this, Activator.CreateInstance(f.FieldType));
         }
         internal void RemapFields(Dictionary<Object, Object> map)
         {
-            for (var t = GetType(); t != typeof(Component); t = t.BaseType)
-                foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                {
-                    if (f.IsInitOnly && f.DeclaringType.Assembly == typeof(Object).Assembly) continue;
-                    if (typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(this) is Object o && map.TryGetValue(o, out var n))
-                        f.SetValue(this, n);
-                }
+            foreach (var f in Fields())
+                if (!f.IsInitOnly && typeof(Object).IsAssignableFrom(f.FieldType) && f.GetValue(this) is Object o && map.TryGetValue(o, out var n))
+                    f.SetValue(this, n);
         }
     }
 
@@ -421,13 +428,6 @@ namespace UnityEngine
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal readonly List<(string method, float time, float repeat)> invokes = new List<(string, float, float)>();
-
-        internal override void AfterClone()
-        {
-            base.AfterClone();
-            typeof(MonoBehaviour).GetField(nameof(coroutines), BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, new List<Coroutine>());
-            typeof(MonoBehaviour).GetField(nameof(invokes), BindingFlags.Instance | BindingFlags.NonPublic).SetValue(this, new List<(string, float, float)>());
-        }
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {

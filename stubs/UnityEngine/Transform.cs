@@ -13,8 +13,6 @@ namespace UnityEngine
         public Quaternion localRotation { get; set; } = Quaternion.identity;
         public Vector3 localScale { get; set; } = Vector3.one;
 
-        internal override void AfterClone() { children = new List<Transform>(children); }
-
         public Transform parent { get { return parentValue; } set { SetParent(value, true); } }
         public Transform root { get { var t = this; while (t.parentValue != null) t = t.parentValue; return t; } }
         public int childCount { get { return children.Count; } }
