@@ -37,8 +37,7 @@ public static class PlayerHost
     /// <summary>The boot scene: the main camera and the object with EnterpointSelecter.</summary>
     public static void Boot()
     {
-        var cam = new GameObject("Main Camera") { tag = "MainCamera" };
-        cam.AddComponent<Camera>();
+        new GameObject("Main Camera").AddComponent<Camera>();
         new GameObject("Enterpoint").AddComponent<EnterpointSelecter>();
     }
 
@@ -55,7 +54,7 @@ public static class PlayerHost
         }
         else
         {
-            var cam = Camera.main;
+            var cam = GameObject.Find("Main Camera").GetComponent<Camera>();
             Input.Tap(cam.WorldToScreenPoint(go.transform.position));
         }
     }

@@ -258,37 +258,32 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
             var scene = new Scene { data = new SceneData { name = sceneName } };
-            return new SceneLoad(() =>
+            string text = "";
+            var op = new AsyncOperation();
+            // The scene's data is read while loading; its objects appear on activation.
+            op.SetWork(() => text = AssetBundle.loaded.FirstOrDefault(b => b.HasScene(sceneName))?.SceneText(sceneName) ?? "", () =>
             {
                 if (mode == LoadSceneMode.Single)
                     foreach (var r in GameObject.AllRoots().Where(r => r.scene != Scene.dontDestroy)) r.DestroyTree();
-                var bundle = AssetBundle.loaded.FirstOrDefault(b => b.HasScene(sceneName));
                 loadingScene = scene;
                 try
                 {
-                    if (bundle != null)
-                    {
-                        var root = Prefab.Build(sceneName, bundle.SceneText(sceneName), false);
-                        foreach (var t in root.transform.children.ToList()) t.SetParent(null, false);
-                        root.DestroyTree();
-                    }
+                    var root = Prefab.Build(sceneName, text, false);
+                    foreach (var t in root.transform.children.ToList()) t.SetParent(null, false);
+                    root.DestroyTree();
                 }
                 finally { loadingScene = null; }
                 scene.data.isLoaded = true;
                 if (mode == LoadSceneMode.Single) active = scene;
             });
+            return op;
         }
         public static AsyncOperation UnloadSceneAsync(string sceneName)
         {
-            return new SceneLoad(() =>
-            {
-                foreach (var r in GameObject.AllRoots().Where(r => r.scene.name == sceneName)) r.DestroyTree();
-            });
+            var op = new AsyncOperation();
+            op.SetWork(() => { foreach (var r in GameObject.AllRoots().Where(r => r.scene.name == sceneName)) r.DestroyTree(); });
+            return op;
         }
 
-        sealed class SceneLoad : AsyncOperation
-        {
-            internal SceneLoad(Action activate) { SetWork(null, activate); }
-        }
     }
 }

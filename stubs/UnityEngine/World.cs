@@ -12,7 +12,6 @@ namespace UnityEngine
         public float nearClipPlane { get; set; } = 0.3f;
         public float farClipPlane { get; set; } = 1000;
         public float aspect { get { return (float)Screen.width / Screen.height; } }
-        public static Camera main { get { return FindObjectsOfType<Camera>().FirstOrDefault(c => c.isActiveAndEnabled && c.CompareTag("MainCamera")); } }
 
         // Orthographic: a screen point is a point on the view plane, looking along forward.
         public Ray ScreenPointToRay(Vector3 pos)
