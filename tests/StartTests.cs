@@ -19,6 +19,20 @@ public class StartTests
         finally { Player.Quit(); }
     }
 
+    [Fact]
+    public void ReflectionLoaderStartsTheSameGame()
+    {
+        var data = Game.NewDataFolder();
+        PlayerHost.Install(Game.Bundles, data);
+        new GameObject("Main Camera").AddComponent<Camera>();
+        new GameObject("Enterpoint").AddComponent<RefAssemblyEnterpoint>();
+        try
+        {
+            Assert.True(Game.RunUntil(() => Game.Text(Money) == "20.0K"), "money shown: " + Game.Text(Money));
+        }
+        finally { Player.Quit(); }
+    }
+
     // A returning player (first guide step done, so the game saves) earns an ad reward,
     // quits, and finds it again at the next start.
     [Fact]
