@@ -10,7 +10,6 @@ namespace Hotfix
     /// </summary>
     public class TabReader
     {
-        public static string FLAG_COMMENT = "#";
         public static char[] FLAG_FIELD = new char[] { '\t' };
 
         protected Dictionary<string, int> m_dictColumn = new Dictionary<string, int>();
@@ -22,7 +21,7 @@ namespace Hotfix
             while ((sTemp = sr.ReadLine()) != null)
             {
                 // 注释行和空行跳过, 同 CfgReader
-                if (sTemp.StartsWith(FLAG_COMMENT) || string.Empty == sTemp.Trim())
+                if (sTemp.StartsWith(CfgReader.FLAG_COMMENT) || string.Empty == sTemp.Trim())
                     continue;
                 string[] arrString = sTemp.Split(FLAG_FIELD);
                 // 第一行是列名
