@@ -1,4 +1,4 @@
-// Stand-in replacement for DOTween: the tween core (Tween, Tweener, Sequence, TweenerCore) and the frame-loop runner.
+// Stand-in replacement for DOTween: the tween core (Tween, Tweener, Sequence, TweenerCore).
 using System;
 using System.Collections.Generic;
 using DG.Tweening.Core;

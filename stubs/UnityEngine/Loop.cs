@@ -14,7 +14,7 @@ namespace UnityEngine
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
         static readonly List<(float time, bool unscaled, Action action)> timed = new List<(float, bool, Action)>();
         static List<Action> endOfFrame = new List<Action>();
-        static readonly Stopwatch clock = Stopwatch.StartNew();
+        internal static readonly Stopwatch clock = Stopwatch.StartNew();
 
         internal static void Register(Behaviour b) { behaviours.Add(b); }
         internal static void After(float seconds, Action action) { timed.Add((Time.time + seconds, false, action)); }
@@ -26,7 +26,6 @@ namespace UnityEngine
             Time.frameCount++;
             Time.deltaTime = Math.Min(dt, 1f / 3) * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.realtimeSinceStartup += dt;
             Input.BeginFrame();
 
             foreach (var t in timed.Where(t => t.time <= Time.time).ToList())
@@ -101,7 +100,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float realtimeSinceStartup { get; internal set; }
+        public static float realtimeSinceStartup { get { return (float)Player.clock.Elapsed.TotalSeconds; } }
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }
     }
