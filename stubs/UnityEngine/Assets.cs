@@ -90,8 +90,12 @@ namespace UnityEngine
             return asset;
         }
 
-        internal bool HasScene(string sceneName) { return FindEntry(sceneName) != null && FindEntry(sceneName).EndsWith(".unity") || FindEntry(sceneName + ".unity") != null; }
-        internal string SceneText(string sceneName) { return Encoding.UTF8.GetString(entries[FindEntry(sceneName + ".unity") ?? FindEntry(sceneName)]); }
+        /// <summary>The scene entry name.unity, or null where the bundle has none.</summary>
+        internal string SceneText(string sceneName)
+        {
+            var key = FindEntry(sceneName + ".unity");
+            return key == null ? null : Encoding.UTF8.GetString(entries[key]);
+        }
 
         public void Unload(bool unloadAllLoadedObjects)
         {
@@ -261,7 +265,7 @@ namespace UnityEngine.SceneManagement
             string text = "";
             var op = new AsyncOperation();
             // The scene's data is read while loading; its objects appear on activation.
-            op.SetWork(() => text = AssetBundle.loaded.FirstOrDefault(b => b.HasScene(sceneName))?.SceneText(sceneName) ?? "", () =>
+            op.SetWork(() => text = AssetBundle.loaded.Select(b => b.SceneText(sceneName)).FirstOrDefault(t => t != null) ?? "", () =>
             {
                 if (mode == LoadSceneMode.Single)
                     foreach (var r in GameObject.AllRoots().Where(r => r.scene != Scene.dontDestroy)) r.DestroyTree();

@@ -420,7 +420,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         internal readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal readonly List<(string method, float time, float repeat)> invokes = new List<(string, float, float)>();
+        internal readonly List<(string method, float time)> invokes = new List<(string, float)>();
 
         public Coroutine StartCoroutine(IEnumerator routine)
         {
@@ -437,7 +437,7 @@ namespace UnityEngine
         public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.Where(c => c.Runs(routine)).ToList()) StopCoroutine(c); }
         public void StopAllCoroutines() { foreach (var c in coroutines) c.done = true; coroutines.Clear(); }
 
-        public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time, -1)); }
+        public void Invoke(string methodName, float time) { invokes.Add((methodName, Time.time + time)); }
         public void CancelInvoke() { invokes.Clear(); }
         public void CancelInvoke(string methodName) { invokes.RemoveAll(i => i.method == methodName); }
 
@@ -446,7 +446,6 @@ namespace UnityEngine
             foreach (var inv in invokes.Where(i => i.time <= Time.time).ToList())
             {
                 invokes.Remove(inv);
-                if (inv.repeat >= 0) invokes.Add((inv.method, inv.time + Math.Max(inv.repeat, 0.0001f), inv.repeat));
                 Call(inv.method);
             }
         }

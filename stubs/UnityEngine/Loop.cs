@@ -12,12 +12,12 @@ namespace UnityEngine
     public static class Player
     {
         static readonly List<Behaviour> behaviours = new List<Behaviour>();
-        static readonly List<(float time, bool unscaled, Action action)> timed = new List<(float, bool, Action)>();
+        static readonly List<(float time, Action action)> timed = new List<(float, Action)>();
         static List<Action> endOfFrame = new List<Action>();
         internal static readonly Stopwatch clock = Stopwatch.StartNew();
 
         internal static void Register(Behaviour b) { behaviours.Add(b); }
-        internal static void After(float seconds, Action action) { timed.Add((Time.time + seconds, false, action)); }
+        internal static void After(float seconds, Action action) { timed.Add((Time.time + seconds, action)); }
         internal static void EndOfFrame(Action action) { endOfFrame.Add(action); }
 
         /// <summary>Runs one frame that lasted dt seconds of real time.</summary>
