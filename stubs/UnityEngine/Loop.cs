@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: the frame loop (Start, Update, LateUpdate, coroutines, Invoke), Time and async operations.
+// Stand-in for the Unity engine: the frame loop (Start, FixedUpdate, Update, LateUpdate, coroutines, Invoke), Time and async operations.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -37,6 +37,10 @@ namespace UnityEngine
             var live = behaviours.ToList();
             foreach (var b in live)
                 if (!b.started && b.isActiveAndEnabled) { b.started = true; b.Call("Start"); }
+            // One fixed step a frame, none while the game is paused by timeScale.
+            if (Time.timeScale > 0)
+                foreach (var b in live)
+                    if (b.started && b.isActiveAndEnabled) b.Call("FixedUpdate");
             foreach (var b in live)
                 if (b.started && b.isActiveAndEnabled) b.Call("Update");
             foreach (var m in live.OfType<MonoBehaviour>())

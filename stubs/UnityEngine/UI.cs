@@ -152,7 +152,9 @@ namespace UnityEngine.EventSystems
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             var handlers = target.GetComponents<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToList();
-            foreach (var h in handlers) functor(h, eventData);
+            // As in Unity, a handler's exception is logged and the event system goes on.
+            foreach (var h in handlers)
+                try { functor(h, eventData); } catch (Exception e) { Debug.LogException(e); }
             return handlers.Count > 0;
         }
         /// <summary>Runs on the nearest object up the hierarchy that handles T.</summary>
@@ -299,8 +301,10 @@ namespace UnityEngine.UI
         public int value
         {
             get { return current; }
-            set { var v = Mathf.Clamp(value, 0, Math.Max(0, options.Count - 1)); if (v == current) return; current = v; RefreshShownValue(); onValueChanged.Invoke(v); }
+            set { if (value == current || options.Count == 0) return; current = Mathf.Clamp(value, 0, options.Count - 1); RefreshShownValue(); onValueChanged.Invoke(current); }
         }
+        // A prefab's dropdown has its caption wired to the Text of its "Label" child.
+        protected override void Awake() { base.Awake(); if (captionText == null && gameObject.placeholder) captionText = transform.Find("Label").GetComponent<Text>(); }
         public void RefreshShownValue() { if (captionText != null) captionText.text = current < options.Count ? options[current].text : ""; }
     }
 
