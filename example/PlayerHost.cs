@@ -41,7 +41,8 @@ public static class PlayerHost
         new GameObject("Enterpoint").AddComponent<EnterpointSelecter>();
     }
 
-    public static void Tap(string path)
+    /// <summary>A finger on an object: pointer down, up (after the given seconds) and click on a UI object, or a touch at a world object's screen point.</summary>
+    public static void Tap(string path, float seconds = 0)
     {
         var go = GameObject.Find(path);
         if (go == null) { Console.WriteLine("tap: no active object " + path); return; }
@@ -49,14 +50,35 @@ public static class PlayerHost
         {
             var data = new PointerEventData(EventSystem.current) { pointerPress = go };
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
+            if (seconds > 0) Player.Run(seconds);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
         }
         else
         {
-            var cam = GameObject.Find("Main Camera").GetComponent<Camera>();
-            Input.Tap(cam.WorldToScreenPoint(go.transform.position));
+            var p = ScreenPoint(go);
+            Input.Touches(new[] { p, p });
         }
+    }
+
+    static Vector2 ScreenPoint(GameObject go) { return GameObject.Find("Main Camera").GetComponent<Camera>().WorldToScreenPoint(go.transform.position); }
+    const int Steps = 15;
+
+    /// <summary>One finger from one object's screen point to another's, in Steps frames.</summary>
+    public static void Drag(string from, string to)
+    {
+        GameObject a = GameObject.Find(from), b = GameObject.Find(to);
+        if (a == null || b == null) { Console.WriteLine("drag: no active object " + (a == null ? from : to)); return; }
+        Vector2 p = ScreenPoint(a), q = ScreenPoint(b);
+        Input.Touches(Enumerable.Range(0, Steps + 2).Select(i => p + (q - p) * (Math.Min(i, Steps) / (float)Steps)).ToArray());
+    }
+
+    /// <summary>Two fingers 200 pixels apart around the screen's centre spread to factor times that; the second lifts a frame before the first.</summary>
+    public static void Pinch(float factor)
+    {
+        var c = new Vector2(Screen.width / 2f, Screen.height / 2f);
+        Vector2[] Finger(float side) => Enumerable.Range(0, Steps + 2).Select(i => c + new Vector2(side * 100 * (1 + (factor - 1) * Math.Min(i, Steps) / Steps), 0)).ToArray();
+        Input.Touches(Finger(-1), Finger(1).Take(Steps + 1).ToArray());
     }
 
     /// <summary>The active objects under path with their texts, slider values and sprites.</summary>
@@ -79,9 +101,13 @@ public static class PlayerHost
         if (slider != null) sb.Append(" slider=").Append(slider.value.ToString("0.###"));
         var image = t.GetComponents<Image>().FirstOrDefault();
         if (image != null && image.sprite) sb.Append(" sprite=").Append(image.sprite.name);
+        var cam = t.GetComponents<Camera>().FirstOrDefault();
+        if (cam != null) sb.Append(" position=").Append(t.position).Append(" size=").Append(cam.orthographicSize.ToString("0.###"));
         sb.AppendLine();
         for (int i = 0; i < t.childCount; i++) Show(t.GetChild(i), depth + 1, sb);
     }
+
+    static float Number(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }
 
     public static int Main(string[] args)
     {
@@ -103,12 +129,15 @@ public static class PlayerHost
             {
                 case "": break;
                 case "tap": Tap(arg); break;
-                case "wait": Player.Run(float.Parse(arg, System.Globalization.CultureInfo.InvariantCulture)); break;
+                case "hold": Tap(arg.Substring(0, Math.Max(0, arg.LastIndexOf(' '))), Number(arg.Substring(arg.LastIndexOf(' ') + 1))); break;
+                case "drag": var ends = arg.Split(arg.Contains('\t') ? '\t' : ' ', 2); Drag(ends[0], ends.Length > 1 ? ends[1] : ""); break;
+                case "pinch": Pinch(Number(arg)); break;
+                case "wait": Player.Run(Number(arg)); break;
                 case "show": Console.Write(Show(arg)); break;
                 case "pause": Player.Broadcast("OnApplicationPause", true); break;
                 case "resume": Player.Broadcast("OnApplicationPause", false); break;
                 case "quit": Player.Quit(); return 0;
-                default: Console.WriteLine("commands: tap PATH, wait SECONDS, show [PATH], pause, resume, quit"); break;
+                default: Console.WriteLine("commands: tap PATH, hold PATH SECONDS, drag PATH PATH, pinch FACTOR, wait SECONDS, show [PATH], pause, resume, quit"); break;
             }
         }
     }

@@ -184,9 +184,9 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// A placeholder prefab or scene: one object a line, its path from the root, then optionally
-    /// its local position x y z and component type names (a stand-in's, or the game's own that
-    /// the prefab carries).
+    /// A placeholder prefab or scene: one object a line, its path from the root ("." for the root
+    /// itself), then optionally its local position x y z, then component type names (a
+    /// stand-in's, or the game's own that the prefab carries), layer=NAME and scale=X,Y,Z.
     /// </summary>
     internal static class Prefab
     {
@@ -198,7 +198,7 @@ namespace UnityEngine
             {
                 // Fields are split by tabs where the line has one (paths may hold spaces), else by spaces.
                 var parts = line.Split(line.Contains('\t') ? '\t' : ' ', StringSplitOptions.RemoveEmptyEntries);
-                var t = root.transform.Find(parts[0]);
+                var t = parts[0] == "." ? root.transform : root.transform.Find(parts[0]);
                 int next = 1;
                 if (parts.Length >= 4 && float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var x))
                 {
@@ -207,6 +207,13 @@ namespace UnityEngine
                 }
                 foreach (var typeName in parts.Skip(next))
                 {
+                    if (typeName.StartsWith("layer=")) { t.gameObject.layer = LayerMask.NameToLayer(typeName.Substring(6)); continue; }
+                    if (typeName.StartsWith("scale="))
+                    {
+                        var v = typeName.Substring(6).Split(',').Select(Parse).ToArray();
+                        t.localScale = new Vector3(v[0], v[1], v[2]);
+                        continue;
+                    }
                     var type = ComponentType(typeName);
                     if (type == null) throw new InvalidDataException("no component " + typeName);
                     t.gameObject.AddComponent(type);

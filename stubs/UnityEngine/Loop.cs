@@ -56,7 +56,6 @@ namespace UnityEngine
             var actions = endOfFrame;
             endOfFrame = new List<Action>();
             foreach (var a in actions) Safe(a);
-            Input.EndFrame();
         }
 
         /// <summary>Runs frames in real time at Application.targetFrameRate for the given seconds.</summary>

@@ -99,26 +99,30 @@ namespace UnityEngine
 
     public static class Input
     {
-        static readonly Queue<Touch> queued = new Queue<Touch>();
-        static readonly List<Touch> touches = new List<Touch>();
-        /// <summary>The host's finger: a touch that begins on the next frame and ends on the one after.</summary>
-        public static void Tap(Vector2 position)
+        static readonly Queue<Touch[]> queued = new Queue<Touch[]>();
+        static Touch[] touches = new Touch[0];
+        /// <summary>
+        /// The host's fingers, from the next frame on: each path is one finger's screen points,
+        /// one a frame; it begins at the first, moves through the others and ends at the last, so
+        /// a shorter path lifts its finger earlier.
+        /// </summary>
+        public static void Touches(params Vector2[][] paths)
         {
-            queued.Enqueue(new Touch { position = position, phase = TouchPhase.Began });
-            queued.Enqueue(new Touch { position = position, phase = TouchPhase.Ended });
+            for (int i = 0; i < paths.Max(p => p.Length); i++)
+                queued.Enqueue(paths.Select((p, id) => (p, id)).Where(f => i < f.p.Length).Select(f => new Touch
+                {
+                    fingerId = f.id,
+                    position = f.p[i],
+                    phase = i == 0 ? TouchPhase.Began : i == f.p.Length - 1 ? TouchPhase.Ended : f.p[i] != f.p[i - 1] ? TouchPhase.Moved : TouchPhase.Stationary
+                }).ToArray());
         }
-        internal static void BeginFrame()
-        {
-            touches.Clear();
-            if (queued.Count > 0) touches.Add(queued.Dequeue());
-        }
-        internal static void EndFrame() { }
-        public static int touchCount { get { return touches.Count; } }
+        internal static void BeginFrame() { touches = queued.Count > 0 ? queued.Dequeue() : new Touch[0]; }
+        public static int touchCount { get { return touches.Length; } }
         public static Touch GetTouch(int index) { return touches[index]; }
-        public static Vector3 mousePosition { get { return touches.Count > 0 ? (Vector3)touches[0].position : Vector3.zero; } }
+        public static Vector3 mousePosition { get { return touches.Length > 0 ? (Vector3)touches[0].position : Vector3.zero; } }
         public static bool GetMouseButtonDown(int button) { return button == 0 && touches.Any(t => t.phase == TouchPhase.Began); }
         public static bool GetMouseButtonUp(int button) { return button == 0 && touches.Any(t => t.phase == TouchPhase.Ended); }
-        public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 && touches.Count > 0; }
+        public static bool GetKey(KeyCode key) { return key == KeyCode.Mouse0 && touches.Length > 0; }
         public static float GetAxis(string axisName) { return 0; }
     }
 
