@@ -34,11 +34,14 @@ public static class PlayerHost
         File.Copy(Path.Combine(AppContext.BaseDirectory, AppConfig.DLLName + ".dll"), Path.Combine(persistent, AppConfig.DLLName + ".dll"), true);
     }
 
-    /// <summary>The boot scene: the main camera and the object with EnterpointSelecter.</summary>
-    public static void Boot()
+    /// <summary>The boot scene: the main camera and the object with EnterpointSelecter, or the development boot with SDKInstance and RefAssemblyEnterpoint.</summary>
+    public static void Boot(bool reflection = false)
     {
         new GameObject("Main Camera").AddComponent<Camera>();
-        new GameObject("Enterpoint").AddComponent<EnterpointSelecter>();
+        var enterpoint = new GameObject("Enterpoint");
+        if (!reflection) { enterpoint.AddComponent<EnterpointSelecter>(); return; }
+        enterpoint.AddComponent<SDKInstance>();
+        enterpoint.AddComponent<RefAssemblyEnterpoint>();
     }
 
     /// <summary>A finger on an object: pointer down, up (after the given seconds) and click on a UI object, or a touch at a world object's screen point.</summary>
@@ -115,7 +118,7 @@ public static class PlayerHost
         var assets = args.Where((a, i) => !a.StartsWith("--") && i != dataIndex + 1).FirstOrDefault() ?? Path.Combine("001_Hotfix", "Bundles");
         var persistent = Path.GetFullPath(dataIndex >= 0 ? args[dataIndex + 1] : Path.Combine("example", "data"));
         Install(assets, persistent);
-        Boot();
+        Boot(args.Contains("--reflection"));
 
         var commands = new BlockingCollection<string>();
         new Thread(() => { string l; while ((l = Console.ReadLine()) != null) commands.Add(l); commands.CompleteAdding(); }) { IsBackground = true }.Start();

@@ -28,10 +28,10 @@ static class Game
         return dir;
     }
 
-    public static void Start(string data)
+    public static void Start(string data, bool reflection = false)
     {
         PlayerHost.Install(Bundles, data);
-        PlayerHost.Boot();
+        PlayerHost.Boot(reflection);
     }
 
     /// <summary>Runs frames of 1/30 s until the condition holds; false after the given game seconds.</summary>

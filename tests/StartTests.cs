@@ -19,16 +19,18 @@ public class StartTests
         finally { Player.Quit(); }
     }
 
+    // The development boot: SDKInstance beside RefAssemblyEnterpoint; an ad's result reaches the game through it.
     [Fact]
-    public void ReflectionLoaderStartsTheSameGame()
+    public void ReflectionLoaderStartsTheSameGameAndPaysAds()
     {
-        var data = Game.NewDataFolder();
-        PlayerHost.Install(Game.Bundles, data);
-        new GameObject("Main Camera").AddComponent<Camera>();
-        new GameObject("Enterpoint").AddComponent<RefAssemblyEnterpoint>();
+        Game.Start(Game.NewDataFolder(), reflection: true);
         try
         {
             Assert.True(Game.RunUntil(() => Game.Text(Money) == "20.0K"), "money shown: " + Game.Text(Money));
+            PlayerHost.Tap("MainCanvas/DownPanel/ShopUIBtn");
+            Game.RunUntil(() => false, 1);
+            PlayerHost.Tap("SecondBottomCanvas/ShopUI/Scroll View/Viewport/Content/CoinContent/CoinItemTemp(Clone)/GetBtn");
+            Assert.True(Game.RunUntil(() => Game.Text(Money) != "20.0K", 5), "no ad reward");
         }
         finally { Player.Quit(); }
     }

@@ -64,4 +64,12 @@ public class RefAssemblyEnterpoint : MonoBehaviour
             assembly.GetType(c).GetMethod(method).Invoke(aObj, new object[] { p1 });
         }
     }
+    public static void CallRefMethod_P2(string c, string method, string p1, string p2)
+    {
+        if (assembly != null)
+        {
+            object aObj = assembly.CreateInstance(c);
+            assembly.GetType(c).GetMethod(method).Invoke(aObj, new object[] { p1, p2 });
+        }
+    }
 }

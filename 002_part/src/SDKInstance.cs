@@ -185,11 +185,15 @@ public class SDKInstance : MonoBehaviour
 
     /// <summary>
     /// status is "succ" or "fail". It is forwarded with the request tag to
-    /// Hotfix.AdSDKCalls.OnAdClose inside ILRuntime.
+    /// Hotfix.AdSDKCalls.OnAdClose through the loader beside this component: ILRuntime, or
+    /// reflection where RefAssemblyEnterpoint started the game.
     /// </summary>
     public void OnAdClose(string status)
     {
-        ILRuntimeEnterpoint.CallILMethod_P2("Hotfix.AdSDKCalls", "OnAdClose", arg_ad, status);
+        if (GetComponent<RefAssemblyEnterpoint>())
+            RefAssemblyEnterpoint.CallRefMethod_P2("Hotfix.AdSDKCalls", "OnAdClose", arg_ad, status);
+        else
+            ILRuntimeEnterpoint.CallILMethod_P2("Hotfix.AdSDKCalls", "OnAdClose", arg_ad, status);
     }
 
 #region 下载听
