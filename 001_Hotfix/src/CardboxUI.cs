@@ -313,11 +313,12 @@ namespace Hotfix
         {
             // Slots are scanned in order. An empty slot ends the deal, and the first card with
             // playState 0 is the next one to fly in.
+            int last = cards.Length - 1;
             for (int i = 0; i < cards.Length; i++)
             {
                 var card = cards[i];
                 //停止下一个
-                if (card.cardId == 0) return;
+                if (card.cardId == 0) { last = i - 1; break; }
 
                 //第一个未播放的卡牌开始播放
                 if (card.playState == 0)
@@ -327,10 +328,10 @@ namespace Hotfix
                 }
             }
 
-            // Every slot holds a started card, so the only work left is to complete the last one
-            // if it is still animating.
-            if (cards[cards.Length - 1].playState == 1)
-                OnFastForwardDOComplete(cards[cards.Length - 1]);
+            // Every dealt card has started, so the only work left is to complete the last one if
+            // it is still animating.
+            if (last >= 0 && cards[last].playState == 1)
+                OnFastForwardDOComplete(cards[last]);
         }
 
         void AutoGiveNextOneCard(int nextIdx)

@@ -298,10 +298,10 @@ namespace Hotfix
                 case EmojiType.Angry:
                     // Unity's integer Random.Range excludes the top, hence the +1 to include the
                     // last text id.
-                    HUDTextManager.PlayText(UserDef.GetTextStringByID((uint)UnityEngine.Random.Range(ds.happyText[0], ds.happyText[1] + 1)), transform, emojiOffset);
+                    HUDTextManager.PlayText(UserDef.GetTextStringByID((uint)UnityEngine.Random.Range(ds.sadText[0], ds.sadText[1] + 1)), transform, emojiOffset);
                     break;
                 default:
-                    HUDTextManager.PlayText(UserDef.GetTextStringByID((uint)UnityEngine.Random.Range(ds.sadText[0], ds.sadText[1] + 1)), transform, emojiOffset);
+                    HUDTextManager.PlayText(UserDef.GetTextStringByID((uint)UnityEngine.Random.Range(ds.happyText[0], ds.happyText[1] + 1)), transform, emojiOffset);
                     break;
             }
         }

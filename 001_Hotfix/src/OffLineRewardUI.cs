@@ -90,9 +90,9 @@ namespace Hotfix
             {
                 duration = needMins;
             }
+            tips2.text = string.Format(UserDef.GetTextByID(12306).text, duration);
             duration = Mathf.CeilToInt(duration / subOfflineTime);
             tips.text = string.Format(UserDef.GetTextByID(12305).text, needMins, addMins);
-            tips2.text = string.Format(UserDef.GetTextByID(12306).text, duration);
             // Reward is units times current output, e.g. 80 × output per unit.
             totalReward = duration * MainCanvas.allOutput_m;
             rewardText.text = UserDef.GetTextByID(12302).text + UserDef.MoneyString(totalReward, MainCanvas.allOutput_mu);

@@ -27,16 +27,15 @@ public class GoldNumTool
 
         while ((value / 1000 / 1000.0f) >= 1)
         {
-            value /= 1000;
-            index += 1;
-
             // Caps at the last enum entry, ZZ, so huge values show a large mantissa instead of an
             // undefined unit.
-            if (index > 29)
+            if (index >= 29)
             {
-                index = 29;
                 break;
             }
+
+            value /= 1000;
+            index += 1;
         }
 
         return (value/1000.0f).ToString("0.00") + ((GoldUnit)index).ToString();

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Application, Debug, PlayerPrefs, Screen, QualitySettings, Input and Resources.
+// Stand-in for the Unity engine: Application, Debug, PlayerPrefs, Screen, QualitySettings, Input, Resources and the iOS device.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +12,8 @@ namespace UnityEngine
     public static class Application
     {
         static string persistent = Path.Combine(Directory.GetCurrentDirectory(), "persistent");
-        public static RuntimePlatform platform { get { return RuntimePlatform.Android; } }
+        /// <summary>The game's target; the host may set another before the game starts.</summary>
+        public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
         /// <summary>Set by the host before the game starts.</summary>
         public static string persistentDataPath { get { return persistent; } set { persistent = value; PlayerPrefs.Reload(); } }
         public static string streamingAssetsPath { get; set; } = Path.Combine(Directory.GetCurrentDirectory(), "StreamingAssets");
@@ -131,5 +132,18 @@ namespace UnityEngine
         // The game ships no Resources folder: every load answers null, as Unity does for a missing asset.
         public static Object Load(string path) { return null; }
         public static T Load<T>(string path) where T : Object { return null; }
+    }
+}
+
+namespace UnityEngine.iOS
+{
+    /// <summary>The device is not here: a store-review request is recorded in the log.</summary>
+    public static class Device
+    {
+        public static bool RequestStoreReview()
+        {
+            Debug.Log("Device.RequestStoreReview");
+            return Application.platform == RuntimePlatform.IPhonePlayer;
+        }
     }
 }
