@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,13 +12,33 @@ using Xunit;
 /// <summary>Starts the game as the example does: packed bundles, the boot scene, frames.</summary>
 static class Game
 {
-    public static string Bundles
+    static string Root
     {
         get
         {
             var dir = AppContext.BaseDirectory;
             while (!Directory.Exists(Path.Combine(dir, "001_Hotfix", "Bundles"))) dir = Path.GetDirectoryName(dir);
-            return Path.Combine(dir, "001_Hotfix", "Bundles");
+            return dir;
+        }
+    }
+    public static string Bundles { get { return Path.Combine(Root, "001_Hotfix", "Bundles"); } }
+
+    static string world;
+    /// <summary>The shipped Bundles plus the tests' map (tests/World), as one assets folder.</summary>
+    public static string World
+    {
+        get
+        {
+            if (world != null) return world;
+            world = NewDataFolder();
+            foreach (var dir in new[] { Bundles, Path.Combine(Root, "tests", "World") })
+                foreach (var file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+                {
+                    var to = Path.Combine(world, Path.GetRelativePath(dir, file));
+                    Directory.CreateDirectory(Path.GetDirectoryName(to));
+                    File.Copy(file, to, true);
+                }
+            return world;
         }
     }
 
@@ -34,6 +55,31 @@ static class Game
         PlayerHost.Boot(reflection);
     }
 
+    /// <summary>
+    /// A returning player (guide done unless the save says otherwise) on the tests' map: the save
+    /// is UserData.data's JSON, away is how long ago the last run ended. Runs until the map is
+    /// ready; the caller ends with Player.Quit().
+    /// </summary>
+    public static string StartWorld(string save, TimeSpan away = default)
+    {
+        var data = NewDataFolder();
+        if (save != null) File.WriteAllText(Path.Combine(data, "UserData.data"), save);
+        File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"_LeaveTime_\":\"" + (DateTime.Now - away).Ticks + "\"}");
+        PlayerHost.Install(World, data);
+        PlayerHost.Boot();
+        Assert.True(RunUntil(() => Hot("MapManager") != null && (bool)Static("MapManager", "mapReady")), "the map did not load");
+        return data;
+    }
+
+    /// <summary>A save: money in a unit, the buildings' "id:level" list (seats and efficiency 1), guide done.</summary>
+    public static string Save(double money, string unit = "K", string buildings = "1:1 2:1 3:1", string extra = "")
+    {
+        var infos = buildings.Split(' ').Select(b => b.Split(':')).Select(b => $"{{\"id\":{b[0]},\"level\":{b[1]},\"seatNum\":1,\"efficiency\":1}}");
+        return $"{{\"Guid\":\"test\",\"Money\":{money},\"CurrUnit\":{Array.IndexOf(Units, unit)},\"buildingInfos\":[{string.Join(",", infos)}]," +
+               "\"guideSegs\":[true,true,true,true,true,true,true,true,true,true]" + extra + "}";
+    }
+    static readonly string[] Units = { "G", "K", "M", "B", "T" };
+
     /// <summary>Runs frames of 1/30 s until the condition holds; false after the given game seconds.</summary>
     public static bool RunUntil(Func<bool> done, float seconds = 20)
     {
@@ -44,10 +90,35 @@ static class Game
         }
         return false;
     }
+    public static void Run(float seconds) { RunUntil(() => false, seconds); }
 
     public static string Text(string path)
     {
         var go = GameObject.Find(path);
         return go ? go.GetComponent<Text>().text : null;
     }
+
+    /// <summary>A type of the hotfix assembly the running game loaded (not the one the tests reference).</summary>
+    public static Type Hot(string name)
+    {
+        var hot = AppDomain.CurrentDomain.GetAssemblies().LastOrDefault(a => a.GetName().Name == "hotfix" && a.Location == "");
+        return hot?.GetType("Hotfix." + name);
+    }
+    const BindingFlags Any = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance;
+    /// <summary>A field or property of the running game: a static one of a hotfix type, or one of an object.</summary>
+    public static dynamic Static(string type, string member) { return Member(Hot(type), null, member); }
+    public static dynamic Field(object obj, string member) { return Member(obj.GetType(), obj, member); }
+    static object Member(Type t, object obj, string name)
+    {
+        for (; t != null; t = t.BaseType)
+        {
+            var f = t.GetField(name, Any);
+            if (f != null) return f.GetValue(obj);
+            var p = t.GetProperty(name, Any);
+            if (p != null) return p.GetValue(obj);
+        }
+        throw new MissingMemberException(name);
+    }
+    /// <summary>The running game's player data (UserDataHelper.User).</summary>
+    public static dynamic User { get { return Static("UserDataHelper", "User"); } }
 }
