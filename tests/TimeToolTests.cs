@@ -12,11 +12,12 @@ public class TimeToolTests
         Application.persistentDataPath = Game.NewDataFolder();
         TimeTool.Init(null);
         Assert.Equal(TimeTool.GetStartTime(), TimeTool.GetLeaveTime());
+        var before = TimeTool.GetServerDateTimeNow();
         TimeTool.SaveLeaveTime();
         var saved = TimeTool.GetServerDateTimeNow();
 
         Application.persistentDataPath = Application.persistentDataPath;
         TimeTool.Init(null);
-        Assert.InRange(TimeTool.GetLeaveTime(), saved.AddSeconds(-1), saved);
+        Assert.InRange(TimeTool.GetLeaveTime(), before, saved);
     }
 }
