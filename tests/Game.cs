@@ -65,9 +65,11 @@ static class Game
         var data = NewDataFolder();
         if (save != null) File.WriteAllText(Path.Combine(data, "UserData.data"), save);
         File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"_LeaveTime_\":\"" + (DateTime.Now - away).Ticks + "\"}");
+        var last = Hot("MapManager");
         PlayerHost.Install(World, data);
         PlayerHost.Boot();
-        Assert.True(RunUntil(() => Hot("MapManager") != null && (bool)Static("MapManager", "mapReady")), "the map did not load");
+        // Each start loads its own copy of the game: wait for this one's map.
+        Assert.True(RunUntil(() => Hot("MapManager") != last && (bool)Static("MapManager", "mapReady")), "the map did not load");
         return data;
     }
 
