@@ -61,39 +61,31 @@ public class RuleTests
 
     // Buff time in the running game: a first Efficiency grant runs for its seconds and lights the
     // buildings' ad effect; a second grant of the same type extends it (no card: by its seconds)
-    // and keeps the first grant's ad value and effect; once past its end GetBuffTime is 0 and the
-    // next frame removes the buff and its effect.
+    // and keeps the first grant's ad value and effect; once past its end (buff time is server
+    // time) GetBuffTime is 0 and the next frame removes the buff and its effect.
     [Fact]
     public void BuffIsGrantedExtendedAndExpires()
     {
-        StartWorld(Game.Save(50));
+        Game.StartWorld(Game.Save(50));
         try
         {
             dynamic efficiency = Enum.ToObject(Game.Hot("BuffType"), 1);
             var user = Game.User;
-            user.AddBuff(efficiency, 1, 2f);
-            Assert.InRange((double)user.GetBuffTime(efficiency), 0.8, 1);
+            user.AddBuff(efficiency, 100, 2f);
+            Assert.InRange((double)user.GetBuffTime(efficiency), 90, 100);
             Assert.Equal(2, BuffEffects());
-            user.AddBuff(efficiency, 1, 5f);
-            Assert.InRange((double)user.GetBuffTime(efficiency), 1.8, 2);
+            user.AddBuff(efficiency, 100, 5f);
+            Assert.InRange((double)user.GetBuffTime(efficiency), 190, 200);
             Assert.Equal(2.0, (double)user.GetBuffAd(efficiency));
             Assert.Equal(2, BuffEffects());
 
-            System.Threading.Thread.Sleep(2100);
+            user.buffs[0].etime -= 200;
             Assert.Equal(0.0, (double)user.GetBuffTime(efficiency));
             Game.Run(0.1f);
             Assert.Equal(0, (int)user.buffs.Count);
             Assert.Equal(0, BuffEffects());
         }
         finally { Player.Quit(); }
-    }
-
-    // Game.StartWorld's wait can see the last test's game (its map ready) before this one loads.
-    static void StartWorld(string save)
-    {
-        var last = Game.Hot("MapManager");
-        Game.StartWorld(save);
-        Assert.True(Game.RunUntil(() => Game.Hot("MapManager") != last && (bool)Game.Static("MapManager", "mapReady")), "the map did not load");
     }
     static int BuffEffects() { return UnityEngine.Object.FindObjectsOfType<Transform>().Count(t => t.name.StartsWith("e_L6_BuffAd")); }
 }

@@ -19,10 +19,7 @@ public class SettingsTests
     [Fact]
     public void SoundAndGmSwitchesLastAcrossARestartAndTheConsoleAddsMoney()
     {
-        var last = Game.Hot("MapManager");
         var data = Game.StartWorld(Game.Save(50));
-        // Game.StartWorld's wait can see the last test's game (its map ready) before this one loads.
-        Assert.True(Game.RunUntil(() => Game.Hot("MapManager") != last && (bool)Game.Static("MapManager", "mapReady")), "the map did not load");
         try
         {
             Assert.True(Music.isPlaying);
