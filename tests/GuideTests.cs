@@ -19,14 +19,6 @@ public class GuideTests
         Assert.True(Game.RunUntil(() => Game.Text(Dialog) == text, 2), $"step {id}: {Game.Text(Dialog)}");
         return at;
     }
-    /// <summary>Game.StartWorld, then on until this start's own game has its map: StartWorld alone can
-    /// take the last test's loaded game (still ready) for this one.</summary>
-    static void StartWorld(string save, TimeSpan away = default)
-    {
-        var last = Game.Hot("MapManager");
-        Game.StartWorld(save, away);
-        Assert.True(Game.RunUntil(() => Game.Hot("MapManager") != last && (bool)Game.Static("MapManager", "mapReady")), "the map did not load");
-    }
     static List<string> Exceptions()
     {
         var list = new List<string>();
@@ -42,7 +34,7 @@ public class GuideTests
     public void OfflineRewardThenTheGuideGoesOn()
     {
         var exceptions = Exceptions();
-        StartWorld(Game.Save(50, "G", extra: ",\"guideSegs\":[true,false,false,false,false,false,false,false,false,false]"), TimeSpan.FromHours(1));
+        Game.StartWorld(Game.Save(50, "G", extra: ",\"guideSegs\":[true,false,false,false,false,false,false,false,false,false]"), TimeSpan.FromHours(1));
         try
         {
             var mapReady = Time.time;
@@ -74,7 +66,7 @@ public class GuideTests
     public void NewPlayersGuideInOrder()
     {
         var exceptions = Exceptions();
-        StartWorld(null);
+        Game.StartWorld(null);
         try
         {
             WaitStep(1, "欢迎来到度假村！", 2);
