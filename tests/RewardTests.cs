@@ -13,15 +13,6 @@ public class RewardTests
     readonly List<string> logs = new List<string>();
     void Log(string message, string stack, LogType type) { logs.Add(type + ": " + message); }
 
-    // Game.Hot finds the last test's game until this one's hotfix.dll is loaded, so StartWorld can
-    // return on that game's map; this waits for the new game's own map.
-    static void StartWorld(string save)
-    {
-        var last = Game.Hot("MapManager");
-        Game.StartWorld(save);
-        Assert.True(Game.RunUntil(() => Game.Hot("MapManager") != last && (bool)Game.Static("MapManager", "mapReady")), "the map did not load");
-    }
-
     static Transform[] Rows()
     {
         var content = GameObject.Find(TaskRows).transform;
@@ -35,7 +26,7 @@ public class RewardTests
     [Fact]
     public void FinishedTaskIsClaimedOnceAndTheNextShows()
     {
-        StartWorld(Game.Save(50, "K", "1:1 2:1 3:10"));
+        Game.StartWorld(Game.Save(50, "K", "1:1 2:1 3:10"));
         Application.logMessageReceived += Log;
         try
         {
@@ -79,7 +70,7 @@ public class RewardTests
     [Fact]
     public void SignDrawAndTurntableGiveTheirPrizeOnce()
     {
-        StartWorld(Game.Save(50, "K", "1:1 2:1 3:1", ",\"turntableCount\":1,\"turntableEndTime\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 1800)));
+        Game.StartWorld(Game.Save(50, "K", "1:1 2:1 3:1", ",\"turntableCount\":1,\"turntableEndTime\":" + (DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 1800)));
         Application.logMessageReceived += Log;
         try
         {
