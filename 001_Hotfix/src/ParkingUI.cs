@@ -93,10 +93,10 @@ namespace Hotfix
                 {
                     BuildingManager.PlayAddLvEffect(conf.id);
                     info.level++;
-                    UpdateStatus();
                     // Tells the parking building to add seats after the level has already been
                     // raised.
                     BuildingManager.SendMessage(1u, BuildingMsgType.AddParkingSeat, 0);
+                    UpdateStatus();
                     TaskManager.Instance.CheckTask(2u);
                 }
             }
