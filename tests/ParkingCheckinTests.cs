@@ -20,7 +20,7 @@ public class ParkingCheckinTests
     [Fact]
     public void ParkingSeatsAndEfficiencyLevelUp()
     {
-        Start(Game.Save(200, "G"));
+        Game.StartWorld(Game.Save(200, "G"));
         exceptions.Clear();
         Application.logMessageReceived += Log;
         try
@@ -60,7 +60,7 @@ public class ParkingCheckinTests
     [Fact]
     public void ReceptionDeskAddedAndLevelledUp()
     {
-        Start(Game.Save(600, "G"));
+        Game.StartWorld(Game.Save(600, "G"));
         exceptions.Clear();
         Application.logMessageReceived += Log;
         try
@@ -103,7 +103,7 @@ public class ParkingCheckinTests
     public void StatisticsFollowBuildingsParkingAndReception()
     {
         // Fishing (3) with 4 seats can take 12 a minute; parking efficiency 3 takes 8; reception 6.
-        Start(Game.Save(200, "G", "1:1 2:1 3:1 4:1")
+        Game.StartWorld(Game.Save(200, "G", "1:1 2:1 3:1 4:1")
             .Replace("\"id\":1,\"level\":1,\"seatNum\":1,\"efficiency\":1", "\"id\":1,\"level\":1,\"seatNum\":1,\"efficiency\":3")
             .Replace("\"id\":3,\"level\":1,\"seatNum\":1", "\"id\":3,\"level\":1,\"seatNum\":4"));
         try
@@ -128,23 +128,10 @@ public class ParkingCheckinTests
         finally { Player.Quit(); }
     }
 
-    // The tests' map after Game.StartWorld: a world started after another test's may still read the
-    // earlier game's MapManager.mapReady, so wait for the new map's objects as well.
-    static void Start(string save)
-    {
-        Game.StartWorld(save);
-        Assert.True(Game.RunUntil(() => GameObject.Find(Buildings + "1_Parking") != null && (bool)Game.Static("MapManager", "mapReady")), "the map did not load");
-    }
-
-    // Taps until the panel is up: litter on the tests' map can lie on the reception and take the tap first.
     static void Open(string tap, string panel)
     {
-        for (int i = 0; i < 3 && GameObject.Find(panel) == null; i++)
-        {
-            PlayerHost.Tap(tap);
-            Game.RunUntil(() => GameObject.Find(panel) != null, 1);
-        }
-        Assert.True(GameObject.Find(panel) != null, panel + " not opened");
+        PlayerHost.Tap(tap);
+        Assert.True(Game.RunUntil(() => GameObject.Find(panel) != null, 1), panel + " not opened");
     }
 
     // Closes a task notice if one comes up and waits for the main screen.
