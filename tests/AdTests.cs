@@ -32,7 +32,7 @@ public class AdTests
     public void HudFollowsTheSpeedUpBuff()
     {
         Application.logMessageReceived += Log;
-        StartWorld(Game.Save(50, "K", "1:1 2:1 3:1", ",\"Diamond\":50"));
+        Game.StartWorld(Game.Save(50, "K", "1:1 2:1 3:1", ",\"Diamond\":50"));
         try
         {
             Assert.Equal(("50.0K", "50", "6/分"), (Game.Text(Money), Game.Text(Diamond), Game.Text(Income)));
@@ -55,7 +55,7 @@ public class AdTests
             Assert.Null(GameObject.Find("MostTopCanvas/SpeedUpUI"));
             Assert.Empty(errors);
         }
-        finally { Application.logMessageReceived -= Log; Quit(); }
+        finally { Application.logMessageReceived -= Log; Player.Quit(); }
     }
 
     // Ad pop-ups pay their rewards: a build the player cannot pay (500 for the barbecue, 400 held)
@@ -68,7 +68,7 @@ public class AdTests
     public void AdPopUpsPayTheirRewards()
     {
         Application.logMessageReceived += Log;
-        StartWorld(Game.Save(400, "G"));
+        Game.StartWorld(Game.Save(400, "G"));
         try
         {
             PlayerHost.Tap("MainCanvas/UpPanel/CreateBuildingUIBtn");
@@ -131,21 +131,7 @@ public class AdTests
                                  "ad=TouzhirenUI status=succ", "ad=FreeCarUI status=succ" }, closed);
             Assert.Empty(errors);
         }
-        finally { Application.logMessageReceived -= Log; Quit(); }
-    }
-
-    // Game.StartWorld reads MapManager.mapReady from the last hotfix assembly loaded, which is the
-    // previous test's until this start loads its own: wait for this start's map too, and at the
-    // end clear the flag this game leaves, so that a later test's StartWorld does not return early.
-    static void StartWorld(string save)
-    {
-        Game.StartWorld(save);
-        Assert.True(Game.RunUntil(() => GameObject.Find("MapBuildingRoot") != null && (bool)Game.Static("MapManager", "mapReady")), "the map did not load");
-    }
-    static void Quit()
-    {
-        Player.Quit();
-        Game.Hot("MapManager").GetField("mapReady").SetValue(null, false);
+        finally { Application.logMessageReceived -= Log; Player.Quit(); }
     }
 
     // A money pop-up ("+amount" beside the money, shown for 1 s) with this text comes (after the
