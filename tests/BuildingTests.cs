@@ -15,18 +15,10 @@ public class BuildingTests
     /// <summary>The running game's money in its current unit.</summary>
     static double Cash { get { return (double)Game.User.Money; } }
 
-    /// <summary>
-    /// Taps the fishing pond until BuildingUI opens: litter may lie on its spot (the tests' map
-    /// has litter points where buildings 3-7 stand), and a tap then picks the litter up first.
-    /// </summary>
     static void OpenPond()
     {
-        for (int i = 0; i < 2 && !Active("SecondTopCanvas/BuildingUI"); i++)
-        {
-            PlayerHost.Tap(Buildings + "3_Resort");
-            Game.RunUntil(() => Active("SecondTopCanvas/BuildingUI"), 2);
-        }
-        Assert.True(Active("SecondTopCanvas/BuildingUI"), "BuildingUI not opened");
+        PlayerHost.Tap(Buildings + "3_Resort");
+        Assert.True(Game.RunUntil(() => Active("SecondTopCanvas/BuildingUI"), 2), "BuildingUI not opened");
     }
 
     // Map: MapUI's upgrade pays 20K for map 2 and loads Map2 from the map2 bundle in place of
