@@ -305,7 +305,7 @@ namespace Hotfix
                 // Pays base output times a random whole number in [money0, money1] over 60, i.e.
                 // that many seconds of one minute's output; the integer Range overload makes the
                 // upper bound exclusive, hence the +1.
-                money *= Random.Range(config_mam.money[0], config_mam.money[1] + 1) / 60f;
+                money *= Random.Range((int)config_mam.money[0], (int)config_mam.money[1] + 1) / 60f;
 
                 UserDataHelper.User.AddMoney(money, unit);
 
