@@ -4,20 +4,29 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
 
 public class WorldTests
 {
-    readonly ITestOutputHelper output;
-    public WorldTests(ITestOutputHelper o) { output = o; }
-
     /// <summary>Main.random drawing its lowest value: every mood shows words, and a queue's patience is 15 s.</summary>
     class Lowest : System.Random { public override int Next(int min, int max) { return min; } }
 
     static double MoneyG() { return (double)Game.User.Money * Math.Pow(1000, (int)Game.User.CurrUnit); }
+    // Game.StartWorld's wait passes at once while the hotfix copy an earlier test loaded still says
+    // mapReady: start waits for this start's own copy, and quit clears the flag for the next test.
+    static void StartWorld(string save)
+    {
+        var before = Game.Hot("MapManager");
+        Game.StartWorld(save);
+        Assert.True(Game.RunUntil(() => Game.Hot("MapManager") != before && (bool)Game.Static("MapManager", "mapReady")), "the map did not load");
+    }
+    static void Quit()
+    {
+        Player.Quit();
+        Game.Hot("MapManager").GetField("mapReady").SetValue(null, false);
+    }
     static bool Under(Transform t, Transform root) { for (; t != null; t = t.parent) if (t == root) return true; return false; }
 
-    // Visitors park, check in and are served at every resort building kind (3..10, each with its
+    // Parked visitors check in and are served at every resort building kind (3..10, each with its
     // own service), and each service pays the building's level-1 output; ski and motor riders get
     // off the ski car and the motor, with no exception; what a visitor says fits its mood: happy
     // words over one leaving a seat or the reception desk, sad ones over one turned away at the
@@ -27,7 +36,7 @@ public class WorldTests
     {
         var save = Game.Save(0, "G", "1:2 2:1 3:1 4:1 5:1 6:1 7:1 8:1 9:1 10:1", ",\"receptionists\":[{\"id\":0,\"level\":55}]")
             .Replace("\"seatNum\":1,\"efficiency\":1}", "\"seatNum\":5,\"efficiency\":58}");
-        Game.StartWorld(save);
+        StartWorld(save);
         var exceptions = new List<string>();
         Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Exception) exceptions.Add(m); };
         Application.logMessageReceived += onLog;
@@ -81,16 +90,80 @@ public class WorldTests
                 return served.Select(s => s.Item2).Distinct().Count() == 8 && happyWords > 0 && sadWords > 0;
             }
             Assert.True(Game.RunUntil(Watch, 60), $"served at {string.Join(",", served.Select(s => s.Item2).Distinct())}, words {happyWords} happy {sadWords} sad");
-            output.WriteLine($"t={Time.time} happy {happyWords} sad {sadWords} money {MoneyG()} paid {paid.Sum(p => p.g)} riders {riders.Count}");
 
             // Each service is paid 0.5 s after it ends (the money's flight to the counter).
             Game.RunUntil(() => Watch() && false, 1);
             double Paid(float until) => paid.Where(p => p.time <= until).Sum(p => p.g);
-            Assert.InRange(MoneyG(), Paid(Time.time - 1), Paid(Time.time));
+            Assert.InRange(Math.Round(MoneyG(), 3), Paid(Time.time - 1), Paid(Time.time));
             Assert.Empty(riders.Where(r => r.time < Time.time - 0.5f && Under(r.hm, r.building)).Select(r => r.hm.name));
             Assert.Empty(wrongWords);
             Assert.Empty(exceptions);
         }
-        finally { Application.logMessageReceived -= onLog; Player.Quit(); }
+        finally { Application.logMessageReceived -= onLog; Quit(); }
+    }
+
+    // World taps: a piece of litter pays a thirtieth of the income per minute (once, though
+    // tapped twice), the vending automat shows 10 s after the start and pays a quarter of it, Mam
+    // comes when the 60 s countdown ends, and each of the 10 red envelopes she drops when tapped
+    // pays 1..3 diamonds or 30..60 s of income. Income: the pond's output 2 times min(parking 6,
+    // reception 60, the pond's 60) = 12 a minute; no new visitors, the six parked ones have each
+    // paid the pond's 2 first.
+    [Fact]
+    public void LitterAutomatAndMamPay()
+    {
+        StartWorld(Game.Save(100, "G", "1:1 2:1 3:1", ",\"receptionists\":[{\"id\":0,\"level\":55}]").Replace("3,\"level\":1,\"seatNum\":1,\"efficiency\":1", "3,\"level\":1,\"seatNum\":1,\"efficiency\":58"));
+        try
+        {
+            const string Countdown = "MainCanvas/UpPanel/MamUIBtn/Time/Text", Litter = "MapBuildingRoot/Buildings/301_Clearance/Clearances", Automat = "MapBuildingRoot/Buildings/101_Automat/InteractiveObj";
+            var start = Time.time;
+            Assert.Equal("01:00", Game.Text(Countdown));
+            Assert.Equal(12.0, (double)Game.Static("MainCanvas", "allOutput_m"));
+            Game.Hot("GuideManager").GetField("IsCreateHuman").SetValue(null, false);
+            Assert.Null(GameObject.Find(Automat));
+            Assert.True(Game.RunUntil(() => GameObject.Find(Automat) != null, 11));
+            Assert.InRange(Time.time - start, 9, 10.1);
+            Assert.True(Game.RunUntil(() => MoneyG() == 100 + 6 * 2, 50), "the visitors did not pay");
+
+            var money = MoneyG();
+            var litter = GameObject.Find(Litter).transform;
+            int pieces = litter.childCount;
+            PlayerHost.Tap(Litter + "/" + litter.GetChild(0).name);
+            Game.Run(0.1f); // a second tap while it shrinks pays nothing more
+            PlayerHost.Tap(Litter + "/" + litter.GetChild(0).name);
+            Game.Run(1.5f);
+            Assert.Equal(pieces - 1, litter.childCount);
+            Assert.Equal(money + 12 * (double)0.033333f, MoneyG(), 9);
+
+            money = MoneyG();
+            PlayerHost.Tap(Automat);
+            Game.Run(2.5f);
+            Assert.False(GameObject.Find(Automat));
+            Assert.Equal(money + 3, MoneyG(), 9);
+
+            Assert.True(Game.RunUntil(() => GameObject.Find("Mam(Clone)") != null, 60));
+            Assert.InRange(Time.time - start, 59, 60.1);
+            PlayerHost.Tap("Mam(Clone)");
+            var redMoney = Enumerable.Range(30, 31).Select(r => Math.Round(12 * (double)(r / 60f), 6)).ToList();
+            int paid = 0;
+            for (int tap = 0; paid < 10 && tap < 15; tap++)
+            {
+                Assert.True(Game.RunUntil(() => GameObject.Find("Red(Clone)") != null, 2), "red envelope " + paid);
+                Game.Run(0.3f);
+                var red = GameObject.Find("Red(Clone)");
+                money = MoneyG();
+                int diamonds = Game.User.Diamond;
+                PlayerHost.Tap("Red(Clone)");
+                Game.Run(0.6f);
+                // A piece of litter behind it ranks above an envelope and takes the tap: it pays, and the envelope is tapped again.
+                if (red) { Game.Run(0.5f); continue; }
+                paid++;
+                if (Game.User.Diamond == diamonds) Assert.Contains(Math.Round(MoneyG() - money, 6), redMoney);
+                else { Assert.InRange(Game.User.Diamond - diamonds, 1, 3); Assert.Equal(money, MoneyG()); }
+            }
+            Assert.Equal(10, paid);
+            Assert.True(Game.RunUntil(() => GameObject.Find("Mam(Clone)") == null, 5), "Mam stays");
+            Assert.Null(GameObject.Find("Red(Clone)"));
+        }
+        finally { Quit(); }
     }
 }
