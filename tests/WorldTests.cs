@@ -11,19 +11,6 @@ public class WorldTests
     class Lowest : System.Random { public override int Next(int min, int max) { return min; } }
 
     static double MoneyG() { return (double)Game.User.Money * Math.Pow(1000, (int)Game.User.CurrUnit); }
-    // Game.StartWorld's wait passes at once while the hotfix copy an earlier test loaded still says
-    // mapReady: start waits for this start's own copy, and quit clears the flag for the next test.
-    static void StartWorld(string save)
-    {
-        var before = Game.Hot("MapManager");
-        Game.StartWorld(save);
-        Assert.True(Game.RunUntil(() => Game.Hot("MapManager") != before && (bool)Game.Static("MapManager", "mapReady")), "the map did not load");
-    }
-    static void Quit()
-    {
-        Player.Quit();
-        Game.Hot("MapManager").GetField("mapReady").SetValue(null, false);
-    }
     static bool Under(Transform t, Transform root) { for (; t != null; t = t.parent) if (t == root) return true; return false; }
 
     // Parked visitors check in and are served at every resort building kind (3..10, each with its
@@ -36,7 +23,7 @@ public class WorldTests
     {
         var save = Game.Save(0, "G", "1:2 2:1 3:1 4:1 5:1 6:1 7:1 8:1 9:1 10:1", ",\"receptionists\":[{\"id\":0,\"level\":55}]")
             .Replace("\"seatNum\":1,\"efficiency\":1}", "\"seatNum\":5,\"efficiency\":58}");
-        StartWorld(save);
+        Game.StartWorld(save);
         var exceptions = new List<string>();
         Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Exception) exceptions.Add(m); };
         Application.logMessageReceived += onLog;
@@ -99,7 +86,7 @@ public class WorldTests
             Assert.Empty(wrongWords);
             Assert.Empty(exceptions);
         }
-        finally { Application.logMessageReceived -= onLog; Quit(); }
+        finally { Application.logMessageReceived -= onLog; Player.Quit(); }
     }
 
     // World taps: a piece of litter pays a thirtieth of the income per minute (once, though
@@ -111,7 +98,7 @@ public class WorldTests
     [Fact]
     public void LitterAutomatAndMamPay()
     {
-        StartWorld(Game.Save(100, "G", "1:1 2:1 3:1", ",\"receptionists\":[{\"id\":0,\"level\":55}]").Replace("3,\"level\":1,\"seatNum\":1,\"efficiency\":1", "3,\"level\":1,\"seatNum\":1,\"efficiency\":58"));
+        Game.StartWorld(Game.Save(100, "G", "1:1 2:1 3:1", ",\"receptionists\":[{\"id\":0,\"level\":55}]").Replace("3,\"level\":1,\"seatNum\":1,\"efficiency\":1", "3,\"level\":1,\"seatNum\":1,\"efficiency\":58"));
         try
         {
             const string Countdown = "MainCanvas/UpPanel/MamUIBtn/Time/Text", Litter = "MapBuildingRoot/Buildings/301_Clearance/Clearances", Automat = "MapBuildingRoot/Buildings/101_Automat/InteractiveObj";
@@ -164,6 +151,6 @@ public class WorldTests
             Assert.True(Game.RunUntil(() => GameObject.Find("Mam(Clone)") == null, 5), "Mam stays");
             Assert.Null(GameObject.Find("Red(Clone)"));
         }
-        finally { Quit(); }
+        finally { Player.Quit(); }
     }
 }
