@@ -58,7 +58,7 @@ static class Game
     /// <summary>
     /// A returning player (guide done unless the save says otherwise) on the tests' map: the save
     /// is UserData.data's JSON, away is how long ago the last run ended. Runs until the map is
-    /// ready; the caller ends with Player.Quit().
+    /// ready and its buildings have started; the caller ends with Player.Quit().
     /// </summary>
     public static string StartWorld(string save, TimeSpan away = default)
     {
@@ -70,6 +70,7 @@ static class Game
         PlayerHost.Boot();
         // Each start loads its own copy of the game: wait for this one's map.
         Assert.True(RunUntil(() => Hot("MapManager") != last && (bool)Static("MapManager", "mapReady")), "the map did not load");
+        Player.Frame(1f / 30); // the buildings' Start
         return data;
     }
 
