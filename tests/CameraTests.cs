@@ -7,7 +7,9 @@ public class CameraTests
 
     // A drag moves the camera by the dragged ground distance (times the zoom's drag scale, 1.5
     // at size 10) and never past the map's range; a pinch zooms within 5..15; a tap still opens
-    // a building.
+    // a building. ShopUI is not a half-screen panel: MainCanvas stays and the camera stays put;
+    // BuildingUI is one: it hides MainCanvas and frames its building at size 10, and closing it
+    // brings MainCanvas back.
     [Fact]
     public void DragPinchAndTap()
     {
@@ -40,8 +42,25 @@ public class CameraTests
 
             PlayerHost.Drag(Buildings + "11_Resort", Buildings + "1_Parking");
             Game.Run(1);
+            var before = cam.position;
+            PlayerHost.Tap("MainCanvas/DownPanel/ShopUIBtn");
+            Assert.True(Game.RunUntil(() => GameObject.Find("SecondBottomCanvas/ShopUI") != null, 2), "ShopUI not opened");
+            Game.Run(1);
+            Assert.Equal((before, 5f), (cam.position, camera.orthographicSize));
+            Assert.NotNull(GameObject.Find("MainCanvas"));
+            PlayerHost.Tap("SecondBottomCanvas/ShopUI/CloseBtn");
+            Game.Run(0.5f);
+
             PlayerHost.Tap(Buildings + "3_Resort");
             Assert.True(Game.RunUntil(() => GameObject.Find("SecondTopCanvas/BuildingUI") != null, 2), "BuildingUI not opened");
+            Game.Run(1);
+            Assert.Null(GameObject.Find("MainCanvas"));
+            lookAt = (Vector3)Game.Hot("CameraController").GetMethod("GetCurrLookAtPosition").Invoke(null, null);
+            Assert.Equal(0, Vector3.Distance(GameObject.Find(Buildings + "3_Resort").transform.position, lookAt), 2);
+            Assert.Equal(10, camera.orthographicSize);
+            PlayerHost.Tap("SecondTopCanvas/BuildingUI/HalfScreenCloseBtn");
+            Game.Run(0.5f);
+            Assert.NotNull(GameObject.Find("MainCanvas"));
         }
         finally { Player.Quit(); }
     }

@@ -29,7 +29,9 @@ public class GuideTests
     // Offline reward: an hour away gives 60 minutes, ceil(60/6) = 10 times the output (6 G for
     // buildings 1-3 at level 1), doubled by the ad; a tap on GetBtn after that pays no
     // second time. The panel is open at map load, and the guide still goes on: step 101 comes 10 s
-    // (its segDelay) after the map, once the panel is closed.
+    // (its segDelay) after the map, once the panel is closed. The panel is not a half-screen one,
+    // so MainCanvas stays shown under it: with the guide done, a reward taken with GetBtn is
+    // followed by the speed-up ad at 30 s, which doubles the income and starts its countdown.
     [Fact]
     public void OfflineRewardThenTheGuideGoesOn()
     {
@@ -42,6 +44,7 @@ public class GuideTests
             Assert.Equal("最多离线120分钟，卡牌加成0分钟", Game.Text(Offline + "/Tips1"));
             Assert.Equal("获得：60", Game.Text(Offline + "/RewardBg/Reward"));
             Assert.False(Shown());
+            Assert.NotNull(GameObject.Find("MainCanvas"));
 
             PlayerHost.Tap(Offline + "/AdsBtn");
             Assert.True(Game.RunUntil(() => Game.Static("OffLineRewardUI", "isGeted"), 3), "no ad reward");
@@ -51,6 +54,25 @@ public class GuideTests
             Assert.Null(GameObject.Find(Offline));
 
             Assert.Equal(10, WaitStep(101, "看广告可以获得加速和游客", 10) - mapReady, 0.1);
+            Assert.Empty(exceptions);
+        }
+        finally { Player.Quit(); }
+
+        Game.StartWorld(Game.Save(50, "G"), TimeSpan.FromHours(1));
+        try
+        {
+            const string CountDown = "MainCanvas/RightMidPanel/BuffIcons/SpeedUpCountDown/SpeedUpCountDownText";
+            Assert.NotNull(GameObject.Find("MainCanvas"));
+            PlayerHost.Tap(Offline + "/GetBtn");
+            Game.Run(1);
+            Assert.Null(Game.Text(CountDown));
+            const string SpeedUpBtn = "MainCanvas/RightMidPanel/AdsBtns/RectSpeedUpUIBtn/SpeedUpUIBtn";
+            Assert.True(Game.RunUntil(() => GameObject.Find(SpeedUpBtn) != null, 30), "no speed-up button");
+            PlayerHost.Tap(SpeedUpBtn);
+            Game.Run(0.5f);
+            PlayerHost.Tap("MostTopCanvas/SpeedUpUI/AdsBtn");
+            Assert.True(Game.RunUntil(() => Game.Text(CountDown) == "00:04:59", 3), "no buff countdown: " + Game.Text(CountDown));
+            Assert.Equal("12/分", Game.Text("MainTopCanvas/income/Text"));
             Assert.Empty(exceptions);
         }
         finally { Player.Quit(); }

@@ -178,14 +178,12 @@ namespace Hotfix
             string newUrl = "";
             // Splits at the first '/': "Canvas/Panel/Btn" looks up the root "Canvas", then its
             // child path "Panel/Btn", which Transform.Find resolves even when inactive. A path
-            // without '/' gives null, and so does an inactive root (a panel shown at start hides
-            // MainCanvas); GuideUI.CopyButton looks the target up again when it is needed.
+            // without '/' gives null, and the root itself must be active.
             if (goUrl.IndexOf('/') != -1)
             {
                 string startUrl = goUrl.Substring(0, goUrl.IndexOf('/'));
                 newUrl = goUrl.Substring(goUrl.IndexOf('/') + 1);
-                GameObject root = GameObject.Find(startUrl);
-                return root ? root.transform.Find(newUrl) : null;
+                return GameObject.Find(startUrl).transform.Find(newUrl);
             }
             return null;
         }

@@ -186,15 +186,17 @@ namespace UnityEngine
     /// <summary>
     /// A placeholder prefab or scene: one object a line, its path from the root ("." for the root
     /// itself), then optionally its local position x y z, then component type names (a
-    /// stand-in's, or the game's own that the prefab carries), layer=NAME and scale=X,Y,Z.
+    /// stand-in's, or the game's own that the prefab carries), layer=NAME and scale=X,Y,Z. A line
+    /// "-NAME" says that no object of the prefab has a child NAME but those the other lines make.
     /// </summary>
     internal static class Prefab
     {
         internal static GameObject Build(string rootName, string text, bool asset)
         {
-            var root = new GameObject(rootName, false) { placeholder = true, isAsset = asset };
+            var root = new GameObject(rootName, false) { placeholder = true, isAsset = asset, absent = new HashSet<string>() };
             root.transform.BecomeRect();
-            foreach (var line in text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")))
+            var lines = text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0 && !l.StartsWith("#")).ToList();
+            foreach (var line in lines.Where(l => !l.StartsWith("-")))
             {
                 // Fields are split by tabs where the line has one (paths may hold spaces), else by spaces.
                 var parts = line.Split(line.Contains('\t') ? '\t' : ' ', StringSplitOptions.RemoveEmptyEntries);
@@ -219,6 +221,7 @@ namespace UnityEngine
                     t.gameObject.AddComponent(type);
                 }
             }
+            root.absent.UnionWith(lines.Where(l => l.StartsWith("-")).Select(l => l.Substring(1)));
             return root;
         }
         static float Parse(string s) { return float.Parse(s, System.Globalization.CultureInfo.InvariantCulture); }

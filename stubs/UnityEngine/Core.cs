@@ -98,6 +98,8 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
         internal bool placeholder, isAsset;
+        // On a placeholder: the child names its Find does not make (its prefab's "-NAME" lines).
+        internal HashSet<string> absent;
         internal Scene sceneValue;
         internal static readonly List<GameObject> roots = new List<GameObject>();
 
@@ -281,6 +283,7 @@ namespace UnityEngine
         {
             var go = new GameObject(name, parent == null);
             go.placeholder = placeholder;
+            go.absent = absent;
             go.layer = layer;
             go.activeSelfValue = activeSelfValue;
             map[this] = go;

@@ -100,7 +100,8 @@ namespace UnityEngine
                 var next = t.children.FirstOrDefault(c => c.name == part);
                 if (next == null)
                 {
-                    var go = new GameObject(part, false) { placeholder = true };
+                    if (t.gameObject.absent?.Contains(part) == true) return null;
+                    var go = new GameObject(part, false) { placeholder = true, absent = t.gameObject.absent };
                     go.transform.BecomeRect();
                     go.transform.SetParent(t, false);
                     next = go.transform;
