@@ -15,12 +15,11 @@ public class AdTests
     const string AdsBtns = "MainCanvas/RightMidPanel/AdsBtns/";
     const string SpeedUpCountDown = "MainCanvas/RightMidPanel/BuffIcons/SpeedUpCountDown/SpeedUpCountDownText";
 
-    // The game's log: the ads closed (source, status) and the exceptions.
-    readonly List<string> closed = new List<string>(), errors = new List<string>();
+    // The game's log: the ads closed (source, status).
+    readonly List<string> closed = new List<string>();
     void Log(string message, string stack, LogType type)
     {
         if (message.StartsWith("!!! Hotfix.AdSDKCalls.OnAdClose()")) closed.Add(message.Substring(message.IndexOf("ad=")));
-        if (type == LogType.Exception) errors.Add(message);
     }
 
     // HUD: the save's money and diamonds are shown; the speed-up pop-up's button comes at 30 s
@@ -32,6 +31,7 @@ public class AdTests
     public void HudFollowsTheSpeedUpBuff()
     {
         Application.logMessageReceived += Log;
+        var errors = Game.Exceptions();
         Game.StartWorld(Game.Save(50, "K", "1:1 2:1 3:1", ",\"Diamond\":50"));
         try
         {
@@ -68,6 +68,7 @@ public class AdTests
     public void AdPopUpsPayTheirRewards()
     {
         Application.logMessageReceived += Log;
+        var errors = Game.Exceptions();
         Game.StartWorld(Game.Save(400, "G"));
         try
         {

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -27,9 +26,7 @@ public class BuildingTests
     public void MapUpgrade()
     {
         Game.StartWorld(Game.Save(50));
-        var errors = new List<string>();
-        Application.LogCallback log = (c, s, t) => { if (t == LogType.Exception) errors.Add(c); };
-        Application.logMessageReceived += log;
+        var errors = Game.Exceptions();
         try
         {
             Game.Run(1);
@@ -58,7 +55,7 @@ public class BuildingTests
             Assert.True(Active(GetMoneyUI), "no offer of money");
             Assert.Empty(errors);
         }
-        finally { Application.logMessageReceived -= log; Player.Quit(); }
+        finally { Player.Quit(); }
     }
 
     // Create a building: the barbecue stall (500 G) is paid for and rises on the map; the tea

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,9 +23,6 @@ public class CardShopTests
         return t;
     }
     static string Text(Transform t, string path) { return t.Find(path).GetComponent<Text>().text; }
-    static readonly List<string> Exceptions = new List<string>();
-    static CardShopTests() { Application.logMessageReceived += (m, s, type) => { if (type == LogType.Exception) Exceptions.Add(m); }; }
-
     // Card boxes: the seven-day sign's day 6 deals five cards of 2 each (only card 2 can be
     // drawn: 2/2 levels up, 2/4, 4/4 levels up, 2/8, 4/8) and the player gets them; day 7 is a
     // box of one card (38, needs 1) that an OK tap during its animation finishes and a second OK
@@ -39,7 +35,7 @@ public class CardShopTests
         try
         {
             Game.Run(1);
-            Exceptions.Clear();
+            var exceptions = Game.Exceptions();
             PlayerHost.Tap("MainCanvas/UpPanel/SevenSignUIBtn");
             Game.Run(1);
             PlayerHost.Tap(Sign + "(6)");
@@ -72,7 +68,7 @@ public class CardShopTests
             Assert.Equal("1/1", Text(card, "Slider/Progress"));
             PlayerHost.Tap(Box + "/bg/OK");
             Assert.True(Game.RunUntil(() => GameObject.Find(Box) == null, 1), "the one-card box did not close");
-            Assert.Empty(Exceptions);
+            Assert.Empty(exceptions);
         }
         finally { Player.Quit(); }
     }
@@ -122,7 +118,7 @@ public class CardShopTests
         try
         {
             Game.Run(1);
-            Exceptions.Clear();
+            var exceptions = Game.Exceptions();
             PlayerHost.Tap("MainCanvas/DownPanel/ShopUIBtn");
             Game.Run(1);
             var ads = Shop + "DiamondContent/DiamondItemTemp(Clone)/";
@@ -156,7 +152,7 @@ public class CardShopTests
             Game.Run(0.5f);
             Assert.Null(GameObject.Find(Box));
             Assert.Equal("30", Game.Text(Diamond));
-            Assert.Empty(Exceptions);
+            Assert.Empty(exceptions);
         }
         finally { Player.Quit(); }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,6 +23,11 @@ static class Game
         }
     }
     public static string Bundles { get { return Path.Combine(Root, "001_Hotfix", "Bundles"); } }
+
+    static readonly List<string> exceptions = new List<string>();
+    static Game() { Application.logMessageReceived += (m, s, t) => { if (t == LogType.Exception) exceptions.Add(m); }; }
+    /// <summary>The exceptions the game logs from this call on (one list, emptied by each call).</summary>
+    public static List<string> Exceptions() { exceptions.Clear(); return exceptions; }
 
     static string world;
     /// <summary>The shipped Bundles plus the tests' map (tests/World), as one assets folder.</summary>

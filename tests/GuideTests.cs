@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -19,12 +18,6 @@ public class GuideTests
         Assert.True(Game.RunUntil(() => Game.Text(Dialog) == text, 2), $"step {id}: {Game.Text(Dialog)}");
         return at;
     }
-    static List<string> Exceptions()
-    {
-        var list = new List<string>();
-        Application.logMessageReceived += (m, s, t) => { if (t == LogType.Exception) list.Add(m); };
-        return list;
-    }
 
     // Offline reward: an hour away gives 60 minutes, ceil(60/6) = 10 times the output (6 G for
     // buildings 1-3 at level 1), doubled by the ad; a tap on GetBtn after that pays no
@@ -35,7 +28,7 @@ public class GuideTests
     [Fact]
     public void OfflineRewardThenTheGuideGoesOn()
     {
-        var exceptions = Exceptions();
+        var exceptions = Game.Exceptions();
         Game.StartWorld(Game.Save(50, "G", extra: ",\"guideSegs\":[true,false,false,false,false,false,false,false,false,false]"), TimeSpan.FromHours(1));
         try
         {
@@ -87,7 +80,7 @@ public class GuideTests
     [Fact]
     public void NewPlayersGuideInOrder()
     {
-        var exceptions = Exceptions();
+        var exceptions = Game.Exceptions();
         Game.StartWorld(null);
         try
         {

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
@@ -11,9 +10,6 @@ public class ParkingCheckinTests
     const string Desks = Checkin + "/Scroll View/Viewport/Content";
     const string Rows = "SecondTopCanvas/StatisticsUI/Scroll View/Viewport/Content";
 
-    static readonly List<string> exceptions = new List<string>();
-    static void Log(string message, string stack, LogType type) { if (type == LogType.Exception) exceptions.Add(message); }
-
     // ParkingUI: a seat level-up (100, table lvlupNeed 100|1500) adds 6 seats (lvlupOutput 6|6),
     // shows them free and builds the next bike and car slot in the world; an efficiency level-up
     // (50) raises 6 to 7 visitors a minute; the next of each (150, 60) is refused with 50 left.
@@ -21,8 +17,7 @@ public class ParkingCheckinTests
     public void ParkingSeatsAndEfficiencyLevelUp()
     {
         Game.StartWorld(Game.Save(200, "G"));
-        exceptions.Clear();
-        Application.logMessageReceived += Log;
+        var exceptions = Game.Exceptions();
         try
         {
             Open(Buildings + "1_Parking", Parking);
@@ -51,7 +46,7 @@ public class ParkingCheckinTests
             Assert.Equal("50", Game.Text(Money));
             Assert.Empty(exceptions);
         }
-        finally { Application.logMessageReceived -= Log; Player.Quit(); }
+        finally { Player.Quit(); }
     }
 
     // CheckinUI: a new desk (500, positionNeed 500|5K) opens desk 2 with its NPC in the world and
@@ -61,8 +56,7 @@ public class ParkingCheckinTests
     public void ReceptionDeskAddedAndLevelledUp()
     {
         Game.StartWorld(Game.Save(600, "G"));
-        exceptions.Clear();
-        Application.logMessageReceived += Log;
+        var exceptions = Game.Exceptions();
         try
         {
             Open(Buildings + "2_Checkin", Checkin);
@@ -91,7 +85,7 @@ public class ParkingCheckinTests
             Assert.Equal("50", Game.Text(Money));
             Assert.Empty(exceptions);
         }
-        finally { Application.logMessageReceived -= Log; Player.Quit(); }
+        finally { Player.Quit(); }
     }
 
     // StatisticsUI: a row per resort building with its output a visitor, its real income

@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -39,9 +38,7 @@ public class SettingsTests
         finally { Player.Quit(); }
 
         // The next start on the same data (StartWorld would write new PlayerPrefs).
-        var exceptions = new List<string>();
-        Application.LogCallback log = (message, stack, type) => { if (type == LogType.Exception) exceptions.Add(message); };
-        Application.logMessageReceived += log;
+        var exceptions = Game.Exceptions();
         PlayerHost.Install(Game.World, data);
         PlayerHost.Boot();
         try
@@ -60,6 +57,6 @@ public class SettingsTests
             PlayerHost.Tap(Console + "Add");
             Assert.True(Game.RunUntil(() => Game.Text(Money) == "50.2K", 2), "money: " + Game.Text(Money));
         }
-        finally { Application.logMessageReceived -= log; Player.Quit(); }
+        finally { Player.Quit(); }
     }
 }

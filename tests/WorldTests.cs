@@ -24,9 +24,7 @@ public class WorldTests
         var save = Game.Save(0, "G", "1:2 2:1 3:1 4:1 5:1 6:1 7:1 8:1 9:1 10:1", ",\"receptionists\":[{\"id\":0,\"level\":55}]")
             .Replace("\"seatNum\":1,\"efficiency\":1}", "\"seatNum\":5,\"efficiency\":58}");
         Game.StartWorld(save);
-        var exceptions = new List<string>();
-        Application.LogCallback onLog = (m, st, t) => { if (t == LogType.Exception) exceptions.Add(m); };
-        Application.logMessageReceived += onLog;
+        var exceptions = Game.Exceptions();
         try
         {
             Game.Hot("Main").GetField("random").SetValue(null, new Lowest());
@@ -86,7 +84,7 @@ public class WorldTests
             Assert.Empty(wrongWords);
             Assert.Empty(exceptions);
         }
-        finally { Application.logMessageReceived -= onLog; Player.Quit(); }
+        finally { Player.Quit(); }
     }
 
     // World taps: a piece of litter pays a thirtieth of the income per minute (once, though
