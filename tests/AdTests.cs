@@ -135,6 +135,30 @@ public class AdTests
         finally { Application.logMessageReceived -= Log; Player.Quit(); }
     }
 
+    // The player closes a rewarded ad before its reward is verified (the SDK reports only the
+    // close, and its video stops): the game is told "fail", so the AddBuff ad neither pays nor doubles the income.
+    [Fact]
+    public void AdClosedBeforeItsRewardPaysNothing()
+    {
+        Application.logMessageReceived += Log;
+        var errors = Game.Exceptions();
+        Game.StartWorld(Game.Save(400, "G"));
+        try
+        {
+            PlayerHost.Tap("MainCanvas/DownPanel/AddBuffUIBtn");
+            Game.Run(0.5f);
+            PlayerHost.Tap("SecondBottomCanvas/AddBuffUI/AdsBtn");
+            var ad = (ByteDance.Union.RewardVideoAd)Game.Field(SDKInstance.Instance, "rewardAd");
+            ad.Dispose();
+            ((ByteDance.Union.IRewardAdInteractionListener)Game.Field(ad, "listener")).OnAdClose();
+            Game.Run(2);
+            Assert.Equal(new[] { "ad=AddBuffUI status=fail" }, closed);
+            Assert.Equal("6/分", Game.Text(Income));
+            Assert.Empty(errors);
+        }
+        finally { Application.logMessageReceived -= Log; Player.Quit(); }
+    }
+
     // A money pop-up ("+amount" beside the money, shown for 1 s) with this text comes (after the
     // last one with it is gone).
     static bool Pays(string text) { return Game.RunUntil(() => !Popped(text), 1.5f) && Game.RunUntil(() => Popped(text), 3); }

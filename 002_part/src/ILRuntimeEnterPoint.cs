@@ -52,6 +52,8 @@ public class ILRuntimeEnterpoint : MonoBehaviour
             if (!string.IsNullOrEmpty(www.error))
             {
                 Debug.LogError(www.error);
+                www.Dispose();
+                yield break;
             }
             var bytes = www.downloadHandler.data;
 
@@ -66,6 +68,7 @@ public class ILRuntimeEnterpoint : MonoBehaviour
         catch
         {
             Debug.LogError("加载热更DLL失败，请确保已经通过VS打开Assets/HotfixProject/HotfixProject.sln编译过热更DLL");
+            yield break;
         }
 
         InitializeILRuntime();

@@ -34,7 +34,8 @@ public static class LocalConfig
         }
         set {
             password = value;
-            PlayerPrefs.SetString("_Password_", value);
+            // Kept in memory only: PlayerPrefs is plain text, so a stored copy is removed.
+            PlayerPrefs.DeleteKey("_Password_");
         }
     }
         

@@ -413,6 +413,7 @@ public class SDKInstance : MonoBehaviour
 
     private class RewardAdInteractionListener : IRewardAdInteractionListener
     {
+        bool verified;
 
         public void OnAdShow()
         {
@@ -431,8 +432,8 @@ public class SDKInstance : MonoBehaviour
             // Cleared so a used ad is not shown again. Nothing reloads here, so the next ShowAd
             // starts a load and reports "fail".
             Instance.rewardAd = null;
-			// Sent on any close, whether or not OnVideoComplete or OnRewardVerify came first.
-			Instance.OnAdClose("succ");
+			// "succ" only once OnRewardVerify has verified the reward, so an ad closed early pays nothing.
+			Instance.OnAdClose(verified ? "succ" : "fail");
 		}
 
         //视频广告播放完成回调
@@ -451,6 +452,7 @@ public class SDKInstance : MonoBehaviour
         public void OnRewardVerify(bool rewardVerify, int rewardAmount, string rewardName)
         {
 			Debug.Log("verify:" + rewardVerify + " amount:" + rewardAmount + " name:" + rewardName);
+			verified = rewardVerify;
         }
     }
 #endregion

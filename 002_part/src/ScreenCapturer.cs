@@ -72,6 +72,10 @@ public class ScreenCapturer : MonoBehaviour
         // finished buffer.
         yield return new WaitForEndOfFrame();
         //设置T2D大小
+        if (t2dPhoto != null)
+        {
+            Destroy(t2dPhoto);
+        }
         t2dPhoto = new Texture2D(Screen.width, Screen.height);
 
         //读取屏幕图像到T2D中

@@ -39,6 +39,7 @@ public class SpriteAnimCreater : MonoBehaviour
         {
             var tex = TextureToTexture2D(source.texture);
             SaveTexture2DToFile(tex, frameIdx.ToString().PadLeft(3, '0'));
+            Destroy(tex);
         }
     }
 

@@ -26,5 +26,6 @@ public class Tester : MonoBehaviour
             Debug.Log(www.downloadHandler.text ?? "");
             tester.text = www.downloadHandler.text;
         }
+        www.Dispose();
     }
 }

@@ -23,9 +23,8 @@ public class UnlitTextureScrollXY : MonoBehaviour
         // .material makes a per-renderer copy, so other objects using the material are unaffected.
         mat = GetComponent<MeshRenderer>().material;
 
-        // These property names differ from the _ScrollX and _ScrollY set below.
-        mat.SetFloat("ScrollSpeedX", 0.0f);
-        mat.SetFloat("ScrollSpeedY", 0.0f);
+        mat.SetFloat("_ScrollX", 0.0f);
+        mat.SetFloat("_ScrollY", 0.0f);
 
         next = Time.time + interval;
     }

@@ -68,6 +68,7 @@ namespace UnityEngine
         public static void SetString(string key, string value) { Set(key, value); }
         public static int GetInt(string key, int defaultValue = 0) { return Values.TryGetValue(key, out var v) && int.TryParse(v, out var i) ? i : defaultValue; }
         public static string GetString(string key, string defaultValue = "") { return Values.TryGetValue(key, out var v) ? v : defaultValue; }
+        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
     }
 
     public static class Screen
