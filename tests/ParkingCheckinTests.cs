@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -118,6 +119,23 @@ public class ParkingCheckinTests
             Assert.Equal(new[] { "12", "6/6", "8.0/分", "7.0/分" }, Top());
             Assert.Equal("钓鱼场 Lv1 2 14/分 12.0/分 4 min", Row(0));
             Assert.Equal("烧烤摊 Lv1 10 30/分 3.0/分 1 max", Row(1));
+        }
+        finally { Player.Quit(); }
+    }
+
+    // A driver who drove in along its seat's enter path (tests/World: one enter and one back
+    // point for the first bike and car slots) walks back along the seat's back path; the six
+    // vehicles parked at the start took no enter path.
+    [Fact]
+    public void DriverWalksBackAlongTheBackPath()
+    {
+        Game.StartWorld(Game.Save(0, "G", "1:1 2:1 3:1", ",\"receptionists\":[{\"id\":0,\"level\":55}]").Replace("\"efficiency\":1}", "\"efficiency\":58}"));
+        try
+        {
+            var humans = (System.Collections.Generic.IEnumerable<object>)Game.Static("CharctorManager", "humans");
+            var parked = new System.Collections.Generic.HashSet<object>(humans);
+            var backs = new[] { "Bike", "Car" }.Select(k => GameObject.Find(Buildings + "1_Parking/" + k + "Points/Back0/0").transform.position).ToArray();
+            Assert.True(Game.RunUntil(() => humans.Any(hm => !parked.Contains(hm) && backs.Any(b => Vector3.Distance(Game.Field(Game.Field(hm, "agent"), "destination"), b) < 0.01f)), 120), "no driver took the back path");
         }
         finally { Player.Quit(); }
     }

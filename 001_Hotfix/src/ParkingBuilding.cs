@@ -572,14 +572,14 @@ namespace Hotfix
         /// <summary>
         /// The driver walks back to the main back point, then along the seat's back path, then to
         /// the vehicle's dropoff point. The waypoint index is stored on the vehicle, not on the
-        /// human, and it is not reset here.
+        /// human, and is reset here, since the enter path left it at that path's length.
         /// </summary>
         private void ByVehicle_Backing(Human hm)
         {
             if (hm.pointState == 0)
             {
                 hm.pointState = 1;
-                hm.pathPointIdx = 0;
+                hm.vehicle.pathPointIdx = 0;
                 hm.SetAgentDestination(mainBackPoint);
             }
             else if (hm.pointState == 1)
