@@ -167,9 +167,8 @@ namespace Hotfix
                         transform.Find(cfg.path).gameObject.SetActive(true);
                     }
                 }
-                // Here ID 100 maps to srcEquipe index 0, while AutoBackEquipe uses
-                // floor(ID/100)-1, e.g. 100 gives 0 there too, but 105 gives 5 here and 0 there.
-                int srcIdx = equipId - 100;
+                // As in AutoBackEquipe, IDs 100..199 map to srcEquipe index 0, 200..299 to 1.
+                int srcIdx = Mathf.FloorToInt(equipId / 100) - 1;
                 // The value "n" means no source object to hide.
                 if (srcIdx >= 0 && configPrefab.srcEquipe[srcIdx] != "n")
                 {
