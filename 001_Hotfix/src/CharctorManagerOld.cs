@@ -29,6 +29,10 @@ namespace Hotfix
         {
             playingHumans.Clear();
             idleHumans.Clear();
+            parkingBikes.Clear();
+            idleBikes.Clear();
+            parkingCars.Clear();
+            idleCars.Clear();
 
             mapBuildingRoot = BuildingManager.mapBuildingRoot;
             HumanSpawnPoint = BuildingManager.HumanSpawnPoint;  
@@ -49,9 +53,8 @@ namespace Hotfix
                 nextSpawnTime = Time.time + spawnEfficiency;
 
 
-                // Uses the forced path, so each spawn loads a new instance and the idle pool is
-                // not drawn from.
-                AutoBindVehicle(SpawnHumanEx("Boyblue")).StartJourney();
+                // Draws freed people and vehicles from the idle pools before loading new ones.
+                AutoBindVehicle(SpawnHuman("Boyblue")).StartJourney();
             }
         }
 
@@ -183,11 +186,11 @@ namespace Hotfix
             Vehicle veh = null;
             if (ch == CharcterType.Bike)
             {
-                veh = GenVehicleBikeEx();
+                veh = GenVehicleBike();
             }
             else if (ch == CharcterType.Car)
             {
-                veh = GenVehicleCarEx();
+                veh = GenVehicleCar();
             }
 
             hm.BindVehicle(veh);
