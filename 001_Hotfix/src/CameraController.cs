@@ -414,8 +414,8 @@ namespace Hotfix
         public static void MoveCamera(Vector3 pos, float duration = 1f, TweenCallback OnMoveEnd = null)
         {
             // Input is blocked until the tween completes, then the callback runs.
-            Main.ShieldOperationMask(true);
             mainCam.transform.DOComplete(true);
+            Main.ShieldOperationMask(true);
             mainCam.transform.DOMove(pos + deviation, duration).OnComplete(() =>
             {
                 Main.ShieldOperationMask(false);
@@ -426,8 +426,8 @@ namespace Hotfix
         public static void MoveCameraDefaultOrthographicSize(Vector3 pos, float duration, TweenCallback OnMoveEnd = null)
         {
             mainCam.orthographicSize = defaultOrthographicSize;
-            Main.ShieldOperationMask(true);
             mainCam.transform.DOComplete(true);
+            Main.ShieldOperationMask(true);
             mainCam.transform.DOMove(pos + deviation, duration).OnComplete(() =>
             {
                 Main.ShieldOperationMask(false);
@@ -445,8 +445,8 @@ namespace Hotfix
             float duration = 0.5f;
             if (Physics.Raycast(new Ray(mainCam.transform.position, mainCam.transform.forward), out RaycastHit hit, farClipPlane, hitGroundLayer)) duration = Vector3.Distance(pos, hit.point) * moveCameraDefaultduration;
             mainCam.orthographicSize = defaultOrthographicSize;
-            Main.ShieldOperationMask(true);
             mainCam.transform.DOComplete(true);
+            Main.ShieldOperationMask(true);
             mainCam.transform.DOMove(pos + deviation, duration).OnComplete(() =>
             {
                 Main.ShieldOperationMask(false);

@@ -324,6 +324,7 @@ namespace Hotfix
             foreach (Human other in seat.queuedHumans)
             {
                 other.pointState = 0;
+                other.queueState = 0;
                 other.queueIndex -= 1;
             }
 

@@ -186,13 +186,14 @@ namespace Hotfix
                         break;
                 }
 
-                // This runs every fixed step, so an arrived envelope can start its shrink tween
-                // more than once before its callback removes it.
+                // This runs every fixed step; clearing disappearTime starts an arrived
+                // envelope's shrink tween only once before its callback removes it.
                 for (int i = 0; i < leftReds.Count; i++)
                 {
                     InteractiveRed red = leftReds[i];
                     if (red.IsArrived)
                     {
+                        red.disappearTime = 0;
                         red.transform.DOScale(0, 0.2f).OnComplete(() =>
                         {
                             Debug.Log("销毁：" + red.gameObject.name);
