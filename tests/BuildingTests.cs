@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -201,5 +203,77 @@ public class BuildingTests
             Application.logMessageReceived -= log;
             Player.Quit();
         }
+    }
+
+    // Seats bought in one held press, faster than the camera shows each: the pond's four more
+    // (50 G, 500 G, 5K, 50K) all open, each once.
+    [Fact]
+    public void HeldSeatPurchasesOpenEverySeatOnce()
+    {
+        Game.StartWorld(Game.Save(60));
+        try
+        {
+            Game.Run(1);
+            OpenPond();
+            PlayerHost.Tap(UI + "AddItem/LvUp", 0.75f);
+            Game.Run(3);
+            Assert.Equal(5u, (uint)Game.User.GetBuildingInfo(3u).seatNum);
+            var pond = ((IEnumerable)Game.Static("BuildingManager", "commonBuildings")).Cast<Component>().First(b => b.name == "3_Resort");
+            var seats = ((IEnumerable)Game.Field(pond, "enabledSeats")).Cast<object>().ToList();
+            Assert.Equal(5, seats.Count);
+            Assert.Equal(5, seats.Distinct().Count());
+        }
+        finally { Player.Quit(); }
+    }
+
+    // BuildingUI's milestones (levels 1, 25, 50, 100): the pond at level 30 shows two unlocked,
+    // the stall paged to after it (level 1) one. Each opening of the panel leaves one slide tween.
+    [Fact]
+    public void InfoLocksFollowTheBuildingAndReopeningKeepsOneSlide()
+    {
+        Game.StartWorld(Game.Save(1, "K", "1:1 2:1 3:30 4:1"));
+        const string Info = UI + "TopItem/LvValue/infoImg/infoBtn";
+        bool[] Locks() { return GameObject.Find(UI + "Info/bg/ScrollInfo/Viewport/Content").transform.Cast<Transform>().Select(r => r.Find("Lock").gameObject.activeSelf).ToArray(); }
+        try
+        {
+            Game.Run(1);
+            OpenPond();
+            PlayerHost.Tap(Info);
+            Assert.Equal(new[] { false, false, true, true }, Locks());
+            PlayerHost.Tap(UI + "Info/HideInfoBtn");
+            PlayerHost.Tap(UI + "NextBtn");
+            PlayerHost.Tap(Info);
+            Assert.Equal(new[] { false, true, true, true }, Locks());
+
+            for (int i = 0; i < 2; i++)
+            {
+                PlayerHost.Tap(UI + "HalfScreenCloseBtn");
+                Game.Run(1);
+                OpenPond();
+            }
+            var byTarget = typeof(DG.Tweening.DOTween).GetMethod("ByTarget", BindingFlags.NonPublic | BindingFlags.Static);
+            Assert.Single((System.Array)byTarget.Invoke(null, new object[] { GameObject.Find("SecondTopCanvas/BuildingUI").transform }));
+        }
+        finally { Player.Quit(); }
+    }
+
+    // A player with only the parking lot and the reception builds the fishing pond (free): the
+    // statistics panel then lists it.
+    [Fact]
+    public void StatisticsListABuildingBuiltLater()
+    {
+        Game.StartWorld(Game.Save(1, "K", "1:1 2:1"));
+        try
+        {
+            Game.Run(1);
+            PlayerHost.Tap("MainCanvas/UpPanel/CreateBuildingUIBtn");
+            Game.Run(1);
+            PlayerHost.Tap("SecondTopCanvas/CreateBuildingUI/Scroll View/Viewport/Content/ItemTemp(Clone)2/Build");
+            Assert.True(Game.RunUntil(() => Active(Buildings + "3_Resort/Buildinged"), 10), "the pond did not rise");
+            PlayerHost.Tap("MainCanvas/UpPanel/StatisticsUIBtn");
+            Game.Run(1);
+            Assert.Equal("钓鱼场", Game.Text("SecondTopCanvas/StatisticsUI/Scroll View/Viewport/Content/ItemTemp(Clone)/Title"));
+        }
+        finally { Player.Quit(); }
     }
 }

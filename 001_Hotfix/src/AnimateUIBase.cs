@@ -72,7 +72,9 @@ namespace Hotfix
         {
             startAniPanel.localPosition = new Vector3(0, Main.UIPanelRange, 0);
 
-            // Kept alive and paused so ClosePanel can play the same slide backwards.
+            // Kept alive and paused so ClosePanel can play the same slide backwards; the last
+            // opening's slide is killed first, so only this one plays.
+            startAniPanel.DOKill();
             startAniPanel.DOLocalMove(Vector3.zero, showPanelAnimTime).SetEase(Ease.OutBack).SetAutoKill(false).Pause();
 
             startAniPanel.GetComponent<CanvasGroup>().alpha = 0;

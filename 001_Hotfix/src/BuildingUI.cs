@@ -13,6 +13,7 @@ namespace Hotfix
             public SpriteSwapButton Btn;
             public GameObject LvMax;
             public Text name, desc, cost, lv;
+            public Color descColor;
         }
 
         private Image Icon;
@@ -131,6 +132,7 @@ namespace Hotfix
                     cost = ssbt.transform.Find("Price").GetComponent<Text>(),
                     lv = i == 2 ? sfather.Find("Image/LvBG/Level").GetComponent<Text>() : null
                 };
+                upItems[i].descColor = upItems[i].desc.color;
 
                 //添加长按按钮脚本的点击监听
                 int idx = i;
@@ -201,8 +203,9 @@ namespace Hotfix
                     infoList.Add(addObj);
                 }
                 // Reached milestones lose their lock; the first unreached one becomes the "next
-                // level" shown in the title. The Lock object is never re-enabled here, so this
-                // assumes levels never drop.
+                // level" shown in the title. A pooled row may come from another building, so its
+                // lock is shown again first.
+                addObj.Find("Lock").gameObject.SetActive(true);
                 if(BuildingInfo.level >= config.lvlSplit[i])
                 {
                     addObj.Find("Lock").gameObject.SetActive(false);
@@ -260,9 +263,9 @@ namespace Hotfix
                     // Kills a running pulse first so a rapid second buy restarts from the current
                     // scale instead of stacking tweens.
                     sfather.desc.rectTransform.DOKill();
-                    // The colour is read after DOKill; if a previous pulse was cut short it may
-                    // already be the highlight colour, and that becomes the colour restored.
-                    var srcColor = sfather.desc.color;
+                    // The colour restored is the one read at setup, as a pulse cut short leaves the
+                    // highlight colour on the text.
+                    var srcColor = sfather.descColor;
                     sfather.desc.color = config_colors.Tabs[2].color;
                     sfather.desc.rectTransform.DOScale(1.2f, 0.1f).OnComplete(() =>
                     {

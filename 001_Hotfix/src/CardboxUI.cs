@@ -21,7 +21,7 @@ namespace Hotfix
             public Text Buff0;
             public GameObject Arrow;
             public Text Buff1;
-            public float src_Buff1_x;
+            public float src_Buff1_x, src_Buff1_w;
 
             public Slider slider;
             public Text Progress;
@@ -122,14 +122,17 @@ namespace Hotfix
 
             cards = new Card[CardTypeCount];
             cards[0] = NewCard(cardRoot.Find("Item (0)"), 0);
-            // The original x position of Buff1 is saved before UpdateBuffs can move it.
+            // The original x position and width of Buff1 are saved before UpdateBuffs can change
+            // them.
             cards[0].src_Buff1_x = cards[0].Buff1.rectTransform.anchoredPosition.x;
+            cards[0].src_Buff1_w = cards[0].Buff1.rectTransform.sizeDelta.x;
             for (int i = 1; i < cards.Length; i++)
             {
                 // The other slots are clones of item 0, made before any card has been filled in,
                 // so every clone starts from the same layout.
                 cards[i] = NewCard(Instantiate(cards[0].main, cards[0].main.parent), i);
                 cards[i].src_Buff1_x = cards[i].Buff1.rectTransform.anchoredPosition.x;
+                cards[i].src_Buff1_w = cards[i].Buff1.rectTransform.sizeDelta.x;
             }
 
             transform.Find("bg/OK/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13519);
@@ -376,6 +379,7 @@ namespace Hotfix
                 card.Buff0.text = string.Format("{0}{1}{2}", unit, UserData.GetCurrCardBuff(config, lv), per);
                 card.Buff1.text = string.Format("{0}{1}{2}", unit, nextBuff, per);
                 (card.Buff1.rectTransform).anchoredPosition = new Vector2(card.src_Buff1_x, card.Buff1.rectTransform.anchoredPosition.y);
+                card.Buff1.rectTransform.sizeDelta = new Vector2(card.src_Buff1_w, card.Buff1.rectTransform.sizeDelta.y);
                 card.Buff1.alignment = TextAnchor.MiddleLeft;
             }
         }
@@ -391,7 +395,9 @@ namespace Hotfix
                 // tweens and jump straight to the final bar values.
                 card.fastForward = true;
                 // DOComplete(true) also fires the tweens' OnComplete callbacks, so the level-up
-                // and next-card chains still run, just instantly.
+                // and next-card chains still run, just instantly. The untargeted counter is
+                // completed too, so it stops writing the Progress text.
+                card.to?.Kill(true);
                 card.main.DOComplete(true);
                 card.slider.DOComplete(true);
                 card.Level.DOComplete(true);
@@ -712,6 +718,8 @@ namespace Hotfix
                 cards[i].Level.DOKill(false);
                 cards[i].Buff0.DOKill(false);
                 cards[i].Buff1.DOKill(false);
+                cards[i].to?.Kill();
+                cards[i].to2?.Kill();
                 cards[i].playState = 0;
                 cards[i].fastForward = false;
             }

@@ -210,9 +210,10 @@ namespace Hotfix
                     int idx = i;
                     // With the effect, each desk opens only once the camera callback runs, so
                     // enabledSeats grows late and a second call before then can queue the same
-                    // desk twice.
+                    // desk twice; the callback skips a desk already open.
                     Main.GetUI<CheckinUI>("CheckinUI").LookAtTargetAndBackWithHalfScreenUI(allSeats[idx].NPC.transform.position, () =>
                     {
+                        if (enabledSeats.Contains(allSeats[idx])) return;
                         allSeats[idx].NPC.gameObject.SetActive(true);
                         enabledSeats.Add(allSeats[idx]);
 

@@ -186,7 +186,8 @@ namespace Hotfix
             for (int i = enabledSeats.Count; i < seatCount; i++)
             {
                 // With the effect, the seat is added inside the camera callback, so enabledSeats
-                // grows later and a second call before then may queue the same index again.
+                // grows later and a second call before then may queue the same index again; the
+                // callback skips a seat already added.
                 if (effect && playAddSeatEffect)
                 {
                     // Copied so each callback keeps its own index instead of the shared loop
@@ -194,6 +195,7 @@ namespace Hotfix
                     int idx = i;
                     Main.GetUI<CheckinUI>("CheckinUI").LookAtTargetAndBackWithHalfScreenUI(allSeats[idx].NPC.transform.position, () =>
                     {
+                        if (enabledSeats.Contains(allSeats[idx])) return;
                         allSeats[idx].model.gameObject.SetActive(true);
                         enabledSeats.Add(allSeats[idx]);
                         PlayAddSeatEffect(allSeats[idx].NPC.position);

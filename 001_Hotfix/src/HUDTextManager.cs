@@ -82,10 +82,10 @@ namespace Hotfix
             // height 0.6 + 2 * 0.3 = 1.2.
             line = Mathf.CeilToInt(conf_text.Length / (float)textLineCount);
             count = conf_text.Length;
-            // An empty string gives 0 lines and a height of 0.3.
+            // An empty string gives 0 lines and a height of 0.3, and takes the one-line branch.
             height = textLineH0 + (line - 1) * textLineH1;
             text_sb.Clear();
-            if (line == 1)
+            if (line <= 1)
             {
                 text_sb.Append(conf_text);
             }

@@ -359,7 +359,7 @@ namespace Hotfix
                 }
                 else
                 {
-                    ui.gameObject.SetActive(true);
+                    ui.gameObject.SetActive(false);
                 }
             }
         }

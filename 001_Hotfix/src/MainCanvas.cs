@@ -449,8 +449,8 @@ namespace Hotfix
 
         /// <summary>
         /// Refreshes the total income text. It pulses the text (scale 1.2 and back, tinted then
-        /// white) only when the unit or the value is higher than the last value shown. It never
-        /// pulses on the first call, while the stored unit is still None.
+        /// white) only when the unit, or the value in the same unit, is higher than the last shown.
+        /// It never pulses on the first call, while the stored unit is still None.
         /// </summary>
         public void UpdateAllOutput()
         {
@@ -464,7 +464,7 @@ namespace Hotfix
 
                 if (allOutput_mu != MoneyUnitType.None)
                 {
-                    if (outputU > allOutput_mu || outputM > allOutput_m)
+                    if (outputU > allOutput_mu || outputU == allOutput_mu && outputM > allOutput_m)
                     {
 
                         text_allOutput.rectTransform.DOKill();

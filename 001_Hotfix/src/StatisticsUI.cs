@@ -99,8 +99,9 @@ namespace Hotfix
 
 		private void UpdateScrollItems()
 		{
-			// Does nothing before _Start has built at least one row.
-			if (this.scrollItems == null || this.scrollItems.Count == 0)
+			// Does nothing before _Start has run; with no row yet, CheckAddItems still adds the
+			// buildings built since.
+			if (this.scrollItems == null)
 			{
 				return;
 			}

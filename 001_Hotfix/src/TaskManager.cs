@@ -73,13 +73,12 @@ namespace Hotfix
                 }
             }
 
-            // List.Sort is not stable, so the order built by the loop above can be rearranged
-            // here.
+            // List.Sort is not stable, so finished tasks are put first here too, each group by id.
             taskShowList.Sort((a, b) =>
             {
-                if (UserDataHelper.User.GetTask(a.id).successStatus && !UserDataHelper.User.GetTask(b.id).successStatus)
+                if (UserDataHelper.User.GetTask(a.id).successStatus != UserDataHelper.User.GetTask(b.id).successStatus)
                 {
-                    return 0;
+                    return UserDataHelper.User.GetTask(a.id).successStatus ? -1 : 1;
                 }
 
                 // Ids are uint, so the subtraction wraps when a.id is less than b.id before the

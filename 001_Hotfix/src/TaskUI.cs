@@ -166,15 +166,15 @@ namespace Hotfix
             return true;
         }
         /// <summary>
-        /// Returns true if any pooled row, used or freed, already has this type and region, so that
-        /// pair gets no second row.
+        /// Returns true if any used row already has this type and region, so that pair gets no
+        /// second row; a freed row does not count.
         /// </summary>
         public bool CheckTaskType(config_task config)
         {
             bool state = false;
             for (int i = 0; i < scrollItems.Count; i++)
             {
-                if (scrollItems[i].config.taskType == config.taskType && scrollItems[i].config.region == config.region)
+                if (scrollItems[i].used && scrollItems[i].config.taskType == config.taskType && scrollItems[i].config.region == config.region)
                 {
                     state = true;
                     break;
@@ -279,8 +279,8 @@ namespace Hotfix
         }
 
         /// <summary>
-        /// One pooled row. When used is false the row is hidden, and its config only keeps it
-        /// counted in CheckTaskType.
+        /// One pooled row. When used is false the row is hidden, and its config is left until the
+        /// row is reused.
         /// </summary>
         class ScrollItem
         {
