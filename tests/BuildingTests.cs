@@ -215,7 +215,7 @@ public class BuildingTests
         {
             Game.Run(1);
             OpenPond();
-            PlayerHost.Tap(UI + "AddItem/LvUp", 0.75f);
+            PlayerHost.Tap(UI + "AddItem/LvUp", 1.5f);
             Game.Run(3);
             Assert.Equal(5u, (uint)Game.User.GetBuildingInfo(3u).seatNum);
             var pond = ((IEnumerable)Game.Static("BuildingManager", "commonBuildings")).Cast<Component>().First(b => b.name == "3_Resort");

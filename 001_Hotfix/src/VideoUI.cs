@@ -29,6 +29,8 @@ namespace Hotfix
             // Static Show goes through this instance; before Start it does nothing and never
             // invokes the callback.
             inst = this;
+            videoPlayer = GetComponentInChildren<VideoPlayer>();
+            time = GetComponentInChildren<Text>();
             gameObject.SetActive(false);
         }
         void FixedUpdate()
