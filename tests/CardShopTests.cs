@@ -110,11 +110,12 @@ public class CardShopTests
 
     // The shop: the diamond item pays 20 after three ads (1/3, 2/3) and then cools down 600 s,
     // refusing taps; the card box costs 50 diamonds and deals five cards of 1 (only card 6 can
-    // be drawn: 1/2, 2/2 levels up, 1/4, 2/4, 3/4); with 30 left the box is refused.
+    // be drawn: 1/2, 2/2 levels up, 1/4, 2/4, 3/4); with 30 left the box is refused. The save is
+    // from before the box table's last entry.
     [Fact]
     public void ShopPaysDiamondsForAdsAndSellsCardBoxes()
     {
-        Game.StartWorld(Game.Save(50, "K", "1:1 2:1 3:1", ",\"Diamond\":60" + Cards(6)));
+        Game.StartWorld(Game.Save(50, "K", "1:1 2:1 3:1", ",\"Diamond\":60,\"shopData\":[0,0,0],\"shopCountDownData\":[0,0,0]" + Cards(6)));
         try
         {
             Game.Run(1);

@@ -31,21 +31,20 @@ static class Game
 
     static string world;
     /// <summary>The shipped Bundles plus the tests' map (tests/World), as one assets folder.</summary>
-    public static string World
+    public static string World { get { return world ??= Copy(Bundles, Path.Combine(Root, "tests", "World")); } }
+
+    /// <summary>The files of the given folders, as one new folder.</summary>
+    public static string Copy(params string[] dirs)
     {
-        get
-        {
-            if (world != null) return world;
-            world = NewDataFolder();
-            foreach (var dir in new[] { Bundles, Path.Combine(Root, "tests", "World") })
-                foreach (var file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
-                {
-                    var to = Path.Combine(world, Path.GetRelativePath(dir, file));
-                    Directory.CreateDirectory(Path.GetDirectoryName(to));
-                    File.Copy(file, to, true);
-                }
-            return world;
-        }
+        var copy = NewDataFolder();
+        foreach (var dir in dirs)
+            foreach (var file in Directory.GetFiles(dir, "*", SearchOption.AllDirectories))
+            {
+                var to = Path.Combine(copy, Path.GetRelativePath(dir, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(to));
+                File.Copy(file, to, true);
+            }
+        return copy;
     }
 
     public static string NewDataFolder()
@@ -66,13 +65,13 @@ static class Game
     /// is UserData.data's JSON, away is how long ago the last run ended. Runs until the map is
     /// ready and its buildings have started; the caller ends with Player.Quit().
     /// </summary>
-    public static string StartWorld(string save, TimeSpan away = default)
+    public static string StartWorld(string save, TimeSpan away = default, string assets = null)
     {
         var data = NewDataFolder();
         if (save != null) File.WriteAllText(Path.Combine(data, "UserData.data"), save);
         File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"_LeaveTime_\":\"" + (DateTime.Now - away).Ticks + "\"}");
         var last = Hot("MapManager");
-        PlayerHost.Install(World, data);
+        PlayerHost.Install(assets ?? World, data);
         PlayerHost.Boot();
         // Each start loads its own copy of the game: wait for this one's map.
         Assert.True(RunUntil(() => Hot("MapManager") != last && (bool)Static("MapManager", "mapReady")), "the map did not load");

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -66,6 +67,32 @@ public class GuideTests
             PlayerHost.Tap("MostTopCanvas/SpeedUpUI/AdsBtn");
             Assert.True(Game.RunUntil(() => Game.Text(CountDown) == "00:04:59", 3), "no buff countdown: " + Game.Text(CountDown));
             Assert.Equal("12/分", Game.Text("MainTopCanvas/income/Text"));
+            Assert.Empty(exceptions);
+        }
+        finally { Player.Quit(); }
+    }
+
+    // A table whose guide buttons are under a root that is not there: the table still loads, and
+    // step 3 shows its line with no copied button or arrow; a tap on the panel ends segment 0.
+    [Fact]
+    public void StepWhoseButtonIsNotThereStillShows()
+    {
+        var exceptions = Game.Exceptions();
+        var assets = Game.Copy(Game.World);
+        var table = Path.Combine(assets, "Tables", "config_guide.txt");
+        File.WriteAllText(table, File.ReadAllText(table).Replace("MainCanvas/UpPanel/", "NoCanvas/"));
+        Game.StartWorld(null, assets: assets);
+        try
+        {
+            WaitStep(1, "欢迎来到度假村！", 2);
+            PlayerHost.Tap(Guide + "/FullPanelClick");
+            WaitStep(3, "点这里建造新的设施", 6);
+            Assert.Equal(0, GameObject.Find(Guide + "/BtnContent").transform.childCount);
+            Assert.Null(GameObject.Find(Guide + "/Arrow"));
+            PlayerHost.Tap(Guide + "/FullPanelClick");
+            Game.Run(0.5f);
+            Assert.False(Shown());
+            Assert.True(Game.User.guideSegs[0]);
             Assert.Empty(exceptions);
         }
         finally { Player.Quit(); }

@@ -19,6 +19,25 @@ public class RuleTests
         Assert.Equal("100000.00ZZ", GoldNumTool.NumUnit(1e95));
     }
 
+    // TimerManager: a key set twice before the next fixed step keeps one timer, the later.
+    [Fact]
+    public void TimerSetTwiceBeforeAStepRunsOnce()
+    {
+        var exceptions = Game.Exceptions();
+        var manager = TimerManager.Initialize();
+        var fired = "";
+        try
+        {
+            Player.Frame(1f / 30);
+            manager.Timer("t", 0.1f, null, k => fired += "a");
+            manager.Timer("t", 0.1f, null, k => fired += "b");
+            Game.Run(0.5f);
+            Assert.Equal("b", fired);
+            Assert.Empty(exceptions);
+        }
+        finally { Player.Quit(); }
+    }
+
     [Serializable]
     public class Record : UJson
     {

@@ -15,6 +15,8 @@ public class StartTests
             Assert.True(Game.RunUntil(() => Game.Text(Money) == "20.0K"), "money shown: " + Game.Text(Money));
             Assert.NotNull(GameObject.Find("MainCanvas/DownPanel/ShopUIBtn"));
             Assert.Equal("0", Game.Text("MainTopCanvas/diamond/Text"));
+            // No map bundle is shipped: the map load gives up, so the map can be loaded again.
+            Assert.Equal(0, (int)Game.Static("MapManager", "currMapId"));
         }
         finally { Player.Quit(); }
     }

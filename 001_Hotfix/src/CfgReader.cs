@@ -24,12 +24,18 @@ namespace Hotfix
         }
         protected virtual void Read(string filename)
         {
-            System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open);
+            System.IO.FileStream fs = new System.IO.FileStream(filename, System.IO.FileMode.Open, System.IO.FileAccess.Read);
             if (null != fs)
             {
                 System.IO.StreamReader sr = new System.IO.StreamReader(fs);
-                Read(sr);
-                sr.Close();
+                try
+                {
+                    Read(sr);
+                }
+                finally
+                {
+                    sr.Close();
+                }
             }
 
         }

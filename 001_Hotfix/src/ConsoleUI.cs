@@ -60,9 +60,9 @@ namespace Hotfix
             
             transform.Find("TopItem/Add (+)").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
             {
-                // Convert.ToSingle throws FormatException on empty or non-numeric input; nothing
-                // catches it here.
-                OnAddCurrency(Convert.ToSingle(transform.Find("TopItem/InputField").GetComponent<UnityEngine.UI.InputField>().text));
+                // Empty or non-numeric input adds nothing.
+                if (float.TryParse(transform.Find("TopItem/InputField").GetComponent<UnityEngine.UI.InputField>().text, out float value))
+                    OnAddCurrency(value);
             });
             
             
@@ -157,11 +157,10 @@ namespace Hotfix
             else
             {
                 // Each MoneyUnitType step is a factor of 1000, e.g. value 5 with unit 2 gives 5 *
-                // 1,000,000. The int result overflows from unit 4 upward (1000^4 exceeds
-                // int.MaxValue), and value is truncated to int before multiplying.
-                int multiple = (int)Math.Pow(1000, (int)moneyUnitTp);
+                // 1,000,000. A product above int.MaxValue gives int.MaxValue.
+                double multiple = Math.Pow(1000, (int)moneyUnitTp);
             
-                UserDataHelper.User.ChangeDiamond((int)value * multiple);
+                UserDataHelper.User.ChangeDiamond((int)Math.Min(value * multiple, int.MaxValue));
             }
         }
 

@@ -178,12 +178,13 @@ namespace Hotfix
             string newUrl = "";
             // Splits at the first '/': "Canvas/Panel/Btn" looks up the root "Canvas", then its
             // child path "Panel/Btn", which Transform.Find resolves even when inactive. A path
-            // without '/' gives null, and the root itself must be active.
+            // without '/' gives null, and so does a root that is inactive or not there.
             if (goUrl.IndexOf('/') != -1)
             {
                 string startUrl = goUrl.Substring(0, goUrl.IndexOf('/'));
                 newUrl = goUrl.Substring(goUrl.IndexOf('/') + 1);
-                return GameObject.Find(startUrl).transform.Find(newUrl);
+                GameObject root = GameObject.Find(startUrl);
+                return root ? root.transform.Find(newUrl) : null;
             }
             return null;
         }
@@ -197,7 +198,7 @@ namespace Hotfix
         }
         public GuideInfo GetGuideInfo(int id, Transform transform)
         {
-            return new GuideInfo(TABLES.config_guide.Tabs[0], transform);
+            return new GuideInfo(Array.Find(TABLES.config_guide.Tabs, t => t.id == id), transform);
         }
 
         public static void AddGuideInfoDict(GuideInfo guideInfo)

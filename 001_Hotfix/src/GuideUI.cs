@@ -317,6 +317,7 @@ namespace Hotfix
 			InstanceMonoBase<TimerManager>.Instance.UnTimer("ClickNext_" + currGuideId.ToString());
 			InstanceMonoBase<TimerManager>.Instance.UnTimer("ShowBuildingArrow");
 			dialogText.DOKill();
+			allScreen.GetComponentInChildren<Text>().DOKill();
 			dialogText.text = "";
 			ClickCount++;
 			var guideInfo = GuideManager.GetGuideInfo(currGuideId);
@@ -398,6 +399,8 @@ namespace Hotfix
 			if (target == null)
 			{
 				Debug.Log("ShowArrow : target == null");
+				HideArrow();
+				return;
 			}
 			Vector3 srcPos = RectTransformUtility.CalculateRelativeRectTransformBounds(FindTransformByUIBase(target), target).center;
 			if (guideInfo.showMask == 6)
@@ -452,8 +455,8 @@ namespace Hotfix
 			buildingArrow.DOKill();
 			var guideInfo = GuideManager.GetGuideInfo(currGuideId);
 			buildingArrow.localPosition = new Vector3(guideInfo.trans.position.x, guideInfo.trans.position.y, guideInfo.trans.position.z);
-			// The building marker bobs up and down on its anchored y for as long as it is shown.
-			buildingArrow.DOAnchorPosY(20, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+			// The building marker bobs up and down, 20 above its anchored y, for as long as it is shown.
+			buildingArrow.DOAnchorPosY(buildingArrow.anchoredPosition.y + 20, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
 		}
 		public void HideCloseArrow()
 		{

@@ -137,8 +137,9 @@ namespace Hotfix
                 }
 
                 op.allowSceneActivation = true;
-                // Unload(false) frees the bundle but keeps loaded assets, which the activating
-                // scene still needs.
+                yield return op;
+                // Unload(false) frees the bundle once the scene is active, keeping its loaded
+                // assets.
                 request.assetBundle.Unload(false);
 
                 // Recorded so the next load with unloadlast unloads this scene.

@@ -53,7 +53,8 @@ namespace Hotfix
                 if (!request.assetBundle)
                 {
                     Debug.LogError("找不到场景AB文件！ file=" + sld.scene);
-                    LoadCompleted();
+                    currMapId = 0;
+                    mainMono.HideProgressBox();
                     yield break;
                 }
                 AsyncOperation op = SceneManager.LoadSceneAsync(sld.scene, LoadSceneMode.Additive);
@@ -69,12 +70,11 @@ namespace Hotfix
                 mainMono.UpdateProgressBox(1f);
                 yield return null;
                 op.allowSceneActivation = true;
+                yield return op;
 
                 // Unload(false) drops only the bundle data; loaded scene objects stay.
                 request.assetBundle.Unload(false);
                 lastSceneData = sld;
-                // The scene may not be active yet, so LoadCompleted can miss MapBuildingRoot and
-                // fall back to its retry.
                 LoadCompleted();
             }
             else

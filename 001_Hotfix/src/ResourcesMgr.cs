@@ -57,9 +57,9 @@ namespace Hotfix
                 T ret = UnityEngine.Object.Instantiate(prefab) as T;
                 if (unloadab)
                 {
-                    // Unload(false) keeps the instance and any cached prefab alive but leaves the
-                    // bundle registered.
+                    // Unload(false) keeps the instance and any cached prefab alive.
                     assetBundle.Unload(false);
+                    loadedAssetBundles.Remove(type);
                     Debug.Log("卸载AssetBundle：" + type);
                 }
                 return ret;
@@ -172,6 +172,7 @@ namespace Hotfix
                 if (unloadab)
                 {
                     assetBundle.Unload(false);
+                    loadedAssetBundles.Remove(type);
                     Debug.Log("卸载AssetBundle：" + type);
                 }
                 return ret;
@@ -220,6 +221,7 @@ namespace Hotfix
                 if (unloadab)
                 {
                     assetBundle.Unload(false);
+                    loadedAssetBundles.Remove(type);
                     Debug.Log("卸载AssetBundle：" + type);
                 }
             }
@@ -250,14 +252,12 @@ namespace Hotfix
                 return null;
             }
         }
-        /// <summary>
-        /// Leaves the bundle registered, so later UI lookups still find this bundle object.
-        /// </summary>
         public static void UnLoadPrefabUI()
         {
             if (loadedAssetBundles.TryGetValue(ui_type, out var assetBundle))
             {
                 assetBundle.Unload(false);
+                loadedAssetBundles.Remove(ui_type);
                 Debug.Log("卸载AssetBundle：" + ui_type);
             }
         }

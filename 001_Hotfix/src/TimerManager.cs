@@ -32,9 +32,9 @@ namespace Hotfix
             for (int i = 0; i < newAddTimers.Count; i++)
             {
                 // Timers created during a pass are merged in only at the start of the next step,
-                // so the dictionary is not changed while it is being enumerated. Dictionary.Add
-                // throws if the same key was queued twice within one step.
-                timers.Add(newAddTimers[i].timerKey, newAddTimers[i]);
+                // so the dictionary is not changed while it is being enumerated. A key queued
+                // twice within one step keeps the later timer.
+                timers[newAddTimers[i].timerKey] = newAddTimers[i];
             }
             newAddTimers.Clear();
             
@@ -62,7 +62,8 @@ namespace Hotfix
         public void Timer(string timerKey, float second, Timer.EventHandler eventHandler, Timer.EventHandlerTimeOver eventHandlerTimeOver)
         {
             // An existing key only has its time reset, and the new handlers are dropped. A key
-            // that is still queued is not seen by HasTimer, so it gets queued a second time.
+            // that is still queued is not seen by HasTimer, so it gets queued a second time and
+            // replaces the first at the merge.
             if (HasTimer(timerKey))
             {
                 ResetTimer(timerKey,second);

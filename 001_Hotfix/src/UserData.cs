@@ -57,10 +57,9 @@ namespace Hotfix
 
         public float GetAd()
         {
-            // While ad_Buff_Time is set, the multiplier is the ad effect times the Activity card
-            // bonus. This checks only that the value is above zero, not that it is still in the
-            // future.
-            return ad_Buff_Time > 0 ? (float)TABLES.config_ad.Tabs[3].effect * (float)UserDataHelper.User.GetCardBuffByRedion(CardType.Activity) : 1;
+            // While ad_Buff_Time lies in the future, the multiplier is the ad effect times the
+            // Activity card bonus.
+            return ad_Buff_Time > TimeTool.GetServerTimeSpanSecondsNow() ? (float)TABLES.config_ad.Tabs[3].effect * (float)UserDataHelper.User.GetCardBuffByRedion(CardType.Activity) : 1;
         }
 
         /// <summary>
@@ -1357,18 +1356,18 @@ namespace Hotfix
         public double[] shopCountDownData;
 
         /// <summary>
-        /// Arrays are sized to the box table only when missing or empty. A saved array of a
-        /// different length is kept as it is.
+        /// Arrays missing or shorter than the box table are grown to its length, keeping the
+        /// saved entries.
         /// </summary>
         public void InitShopData()
         {
-            if (shopData == null||shopData.Length == 0)
+            if (shopData == null||shopData.Length < TABLES.config_box.Tabs.Length)
             {
-                shopData = new int[TABLES.config_box.Tabs.Length];
+                Array.Resize(ref shopData, TABLES.config_box.Tabs.Length);
             }
-            if (shopCountDownData == null|| shopCountDownData.Length == 0)
+            if (shopCountDownData == null|| shopCountDownData.Length < TABLES.config_box.Tabs.Length)
             {
-                shopCountDownData = new double[TABLES.config_box.Tabs.Length];
+                Array.Resize(ref shopCountDownData, TABLES.config_box.Tabs.Length);
             }
         }
 

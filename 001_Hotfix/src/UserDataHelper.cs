@@ -56,8 +56,9 @@ namespace Hotfix
             isSaving = true;
             var bytes = System.Text.Encoding.UTF8.GetBytes(JsonHelper.ToJson(User));
 
-            // FileMode.Create truncates the file. The stream is closed in endWrite.
-            var fileStream = new FileStream(PathName, FileMode.Create, FileAccess.Write);
+            // Written to a temporary file first, which endWrite moves over the save once it is
+            // closed, so the save is never left truncated.
+            var fileStream = new FileStream(PathName + ".tmp", FileMode.Create, FileAccess.Write);
             fileStream.BeginWrite(bytes, 0, bytes.Length, endWrite, fileStream);
         }
 
@@ -67,6 +68,10 @@ namespace Hotfix
             {
                 stream.EndWrite(asr);
             }
+            if (File.Exists(PathName))
+                File.Replace(PathName + ".tmp", PathName, null);
+            else
+                File.Move(PathName + ".tmp", PathName);
 
             isSaving = false;
         }
@@ -120,8 +125,9 @@ namespace Hotfix
                 return;
             
             User.CheckBuffs();
-            // Saves only when marked dirty, and at most once per 3 seconds of the passed time.
-            if (time > nextSaveTime && DirtyFlag)
+            // Saves only when marked dirty and no write is pending, and at most once per 3 seconds
+            // of the passed time.
+            if (time > nextSaveTime && DirtyFlag && !isSaving)
             {
                 AutoSave();
                 nextSaveTime = time + saveIntervalTime;
