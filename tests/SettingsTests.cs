@@ -14,7 +14,7 @@ public class SettingsTests
     // Settings and the GM console: the sound switch stops the music and is still off after a
     // restart; four taps on GM do nothing, the fifth turns GM on ("C:True") and ConsoleUIBtn shows
     // at the next start; the console's Add gives 100 G (the default dropdowns: Money, G), and
-    // Add (+) with an empty amount only logs a FormatException, the console still working after it.
+    // Add (+) with an empty amount adds nothing, the console still working after it.
     [Fact]
     public void SoundAndGmSwitchesLastAcrossARestartAndTheConsoleAddsMoney()
     {
@@ -53,7 +53,7 @@ public class SettingsTests
             Assert.Empty(exceptions);
 
             PlayerHost.Tap(Console + "Add (+)");
-            Assert.StartsWith("FormatException", Assert.Single(exceptions));
+            Assert.Empty(exceptions);
             PlayerHost.Tap(Console + "Add");
             Assert.True(Game.RunUntil(() => Game.Text(Money) == "50.2K", 2), "money: " + Game.Text(Money));
         }
