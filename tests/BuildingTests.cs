@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -18,6 +19,26 @@ public class BuildingTests
     {
         PlayerHost.Tap(Buildings + "3_Resort");
         Assert.True(Game.RunUntil(() => Active("SecondTopCanvas/BuildingUI"), 2), "BuildingUI not opened");
+    }
+
+    // Without the map2 bundle the upgrade's load gives up after its transition, so the map can
+    // be loaded again.
+    [Fact]
+    public void MapUpgradeWithoutItsBundleGivesUp()
+    {
+        var assets = Game.Copy(Game.World);
+        Directory.Delete(Path.Combine(assets, "map2"), true);
+        Game.StartWorld(Game.Save(50), assets: assets);
+        try
+        {
+            Game.Run(1);
+            PlayerHost.Tap("MainCanvas/UpPanel/MapUIBtn");
+            Game.Run(1);
+            PlayerHost.Tap("SecondTopCanvas/MapUI/Scroll View/Viewport/Content/ItemTemp(Clone)1/Build");
+            Game.Run(3);
+            Assert.Equal(0, (int)Game.Static("MapManager", "currMapId"));
+        }
+        finally { Player.Quit(); }
     }
 
     // Map: MapUI's upgrade pays 20K for map 2 and loads Map2 from the map2 bundle in place of

@@ -101,6 +101,8 @@ namespace Hotfix
                 if (!request.assetBundle)
                 {
                     Debug.LogError("找不到场景AB文件！ file=maps");
+                    MapManager.currMapId = 0;
+                    _loadCompleted = null;
                     LoadCompleted(false);
                     yield break;
                 }
@@ -153,8 +155,8 @@ namespace Hotfix
         }
 
         /// <summary>
-        /// Also runs on failure, so the callback fires and the transition plays even when nothing
-        /// loaded.
+        /// Also runs on failure, so the transition plays even when nothing loaded; a missing
+        /// bundle drops the callback first.
         /// </summary>
         void LoadCompleted(bool succ = true)
         {
