@@ -101,6 +101,8 @@ namespace Hotfix
                 if (!request.assetBundle)
                 {
                     Debug.LogError("找不到场景AB文件！ file=maps");
+                    MapManager.currMapId = 0;
+                    _loadCompleted = null;
                     LoadCompleted(false);
                     yield break;
                 }
@@ -137,8 +139,9 @@ namespace Hotfix
                 }
 
                 op.allowSceneActivation = true;
-                // Unload(false) frees the bundle but keeps loaded assets, which the activating
-                // scene still needs.
+                yield return op;
+                // Unload(false) frees the bundle once the scene is active, keeping its loaded
+                // assets.
                 request.assetBundle.Unload(false);
 
                 // Recorded so the next load with unloadlast unloads this scene.
@@ -152,8 +155,8 @@ namespace Hotfix
         }
 
         /// <summary>
-        /// Also runs on failure, so the callback fires and the transition plays even when nothing
-        /// loaded.
+        /// Also runs on failure, so the transition plays even when nothing loaded; a missing
+        /// bundle drops the callback first.
         /// </summary>
         void LoadCompleted(bool succ = true)
         {
