@@ -204,8 +204,10 @@ namespace Hotfix
                 }
                 // Reached milestones lose their lock; the first unreached one becomes the "next
                 // level" shown in the title. A pooled row may come from another building, so its
-                // lock is shown again first.
+                // lock, line and the row itself are shown again first.
+                addObj.gameObject.SetActive(true);
                 addObj.Find("Lock").gameObject.SetActive(true);
+                addObj.Find("Line").gameObject.SetActive(true);
                 if(BuildingInfo.level >= config.lvlSplit[i])
                 {
                     addObj.Find("Lock").gameObject.SetActive(false);
@@ -222,6 +224,11 @@ namespace Hotfix
                 {
                     addObj.Find("Line").gameObject.SetActive(false);
                 }
+            }
+            // Rows left over from a building with more milestones are hidden.
+            for (int i = config.lvlSplit.Length; i < infoList.Count; i++)
+            {
+                infoList[i].gameObject.SetActive(false);
             }
             Info.Find("bg/Name").GetComponent<Text>().text = (nextLv < 0 ? "" : nextLv.ToString() + UserDef.GetTextByID(13418).text);
             Info.gameObject.SetActive(true);

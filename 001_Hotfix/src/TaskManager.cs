@@ -205,8 +205,10 @@ namespace Hotfix
                     break;
                 }
                 case (uint)TaskType.BuildingOutPut:
+                case (uint)TaskType.BuildingStaffLevel:
                 {
-                    // For reception, one receptionist at or above demandLevel is enough, and
+                    // A staff level task is checked as an efficiency task. For reception, one
+                    // receptionist at or above demandLevel is enough, and
                     // success is set here without going through the auto-done notice below.
                     if (e.region == (int)RegionType.Checkin)
                     {
