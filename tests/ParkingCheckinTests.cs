@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -132,8 +133,8 @@ public class ParkingCheckinTests
         Game.StartWorld(Game.Save(0, "G", "1:1 2:1 3:1", ",\"receptionists\":[{\"id\":0,\"level\":55}]").Replace("\"efficiency\":1}", "\"efficiency\":58}"));
         try
         {
-            var humans = (System.Collections.Generic.IEnumerable<object>)Game.Static("CharctorManager", "humans");
-            var parked = new System.Collections.Generic.HashSet<object>(humans);
+            var humans = (IEnumerable<object>)Game.Static("CharctorManager", "humans");
+            var parked = new HashSet<object>(humans);
             var backs = new[] { "Bike", "Car" }.Select(k => GameObject.Find(Buildings + "1_Parking/" + k + "Points/Back0/0").transform.position).ToArray();
             Assert.True(Game.RunUntil(() => humans.Any(hm => !parked.Contains(hm) && backs.Any(b => Vector3.Distance(Game.Field(Game.Field(hm, "agent"), "destination"), b) < 0.01f)), 120), "no driver took the back path");
         }

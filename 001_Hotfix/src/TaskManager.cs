@@ -76,9 +76,10 @@ namespace Hotfix
             // List.Sort is not stable, so finished tasks are put first here too, each group by id.
             taskShowList.Sort((a, b) =>
             {
-                if (UserDataHelper.User.GetTask(a.id).successStatus != UserDataHelper.User.GetTask(b.id).successStatus)
+                bool aDone = UserDataHelper.User.GetTask(a.id).successStatus;
+                if (aDone != UserDataHelper.User.GetTask(b.id).successStatus)
                 {
-                    return UserDataHelper.User.GetTask(a.id).successStatus ? -1 : 1;
+                    return aDone ? -1 : 1;
                 }
 
                 // Ids are uint, so the subtraction wraps when a.id is less than b.id before the
