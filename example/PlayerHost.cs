@@ -44,8 +44,8 @@ public static class PlayerHost
         enterpoint.AddComponent<RefAssemblyEnterpoint>();
     }
 
-    /// <summary>A finger on an object: pointer down, up (after the given seconds) and click on a UI object, or a touch at a world object's screen point.</summary>
-    public static void Tap(string path, float seconds = 0)
+    /// <summary>A finger on an object: pointer down, up (after the given seconds of run's frames, Player.Run's real-time ones by default) and click on a UI object, or a touch at a world object's screen point.</summary>
+    public static void Tap(string path, float seconds = 0, Action<float> run = null)
     {
         var go = GameObject.Find(path);
         if (go == null) { Console.WriteLine("tap: no active object " + path); return; }
@@ -53,7 +53,7 @@ public static class PlayerHost
         {
             var data = new PointerEventData(EventSystem.current) { pointerPress = go };
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
-            if (seconds > 0) Player.Run(seconds);
+            if (seconds > 0) (run ?? Player.Run)(seconds);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
             ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
         }

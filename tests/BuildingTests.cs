@@ -181,12 +181,13 @@ public class BuildingTests
             Game.Run(1);
             OpenPond();
             var before = Cash;
-            Game.Hold(LvUp, 0.3f);
+            // Held in Game.Run's game frames, not the real clock, so a loaded machine makes no hold shorter.
+            PlayerHost.Tap(LvUp, 0.3f, Game.Run);
             Game.Run(1);
             Assert.Equal("Lv2", Game.Text(UI + "TopItem/LvValue/LvCurr"));
             Assert.Equal(before - 10, Cash, 6);
 
-            Game.Hold(LvUp, 2);
+            PlayerHost.Tap(LvUp, 2, Game.Run);
             Assert.Equal("Lv6", Game.Text(UI + "TopItem/LvValue/LvCurr"));
             Assert.Equal(before - 10 - 53.528, Cash, 3);
             Assert.Equal("18", Game.Text(LvUp + "/Price"));
@@ -236,7 +237,7 @@ public class BuildingTests
         {
             Game.Run(1);
             OpenPond();
-            Game.Hold(UI + "AddItem/LvUp", 1.5f);
+            PlayerHost.Tap(UI + "AddItem/LvUp", 1.5f, Game.Run);
             Game.Run(3);
             Assert.Equal(5u, (uint)Game.User.GetBuildingInfo(3u).seatNum);
             var pond = ((IEnumerable)Game.Static("BuildingManager", "commonBuildings")).Cast<Component>().First(b => b.name == "3_Resort");

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -100,17 +99,6 @@ static class Game
         return false;
     }
     public static void Run(float seconds) { RunUntil(() => false, seconds); }
-
-    /// <summary>A UI press held for the given seconds of game frames, not of the real clock, so a loaded machine makes it no shorter; then released and clicked.</summary>
-    public static void Hold(string path, float seconds)
-    {
-        var go = GameObject.Find(path);
-        var data = new PointerEventData(EventSystem.current) { pointerPress = go };
-        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerDownHandler);
-        Run(seconds);
-        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerUpHandler);
-        ExecuteEvents.ExecuteHierarchy(go, data, ExecuteEvents.pointerClickHandler);
-    }
 
     public static string Text(string path)
     {
