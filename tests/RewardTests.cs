@@ -114,7 +114,8 @@ public class RewardTests
                 : () => GameObject.Find("MostTopCanvas/CardboxUI") != null;
             Assert.True(Game.RunUntil(given, 6), "prize " + idx + " " + sprite + " " + prize + " not given");
             var angle = GameObject.Find(Wheel + "TurntableBody/RotateGo").transform.localEulerAngles.z;
-            Assert.InRange(((angle - 45 * idx) % 360 + 540) % 360 - 180, -22.5f, 22.5f);
+            // within the prize's 45° section; the random offset can land on its edge, give or take float rounding
+            Assert.InRange(((angle - 45 * idx) % 360 + 540) % 360 - 180, -22.51f, 22.51f);
             Assert.StartsWith("重置：03:59:5", Game.Text(Wheel + "CountDownText"));
             PlayerHost.Tap(Wheel + "AdsBtn");
             Game.Run(4);
