@@ -115,7 +115,7 @@ public static class PlayerHost
     public static int Main(string[] args)
     {
         var dataIndex = Array.IndexOf(args, "--data");
-        var assets = args.Where((a, i) => !a.StartsWith("--") && (dataIndex < 0 || i != dataIndex + 1)).FirstOrDefault() ?? Path.Combine("001_Hotfix", "Bundles");
+        var assets = args.Where((a, i) => !a.StartsWith("--") && (dataIndex < 0 || i != dataIndex + 1)).FirstOrDefault() ?? Path.Combine("Hotfix", "Bundles");
         var persistent = Path.GetFullPath(dataIndex >= 0 ? args[dataIndex + 1] : Path.Combine("example", "data"));
         Install(assets, persistent);
         Boot(args.Contains("--reflection"));

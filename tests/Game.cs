@@ -18,11 +18,11 @@ static class Game
         get
         {
             var dir = AppContext.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(dir, "001_Hotfix", "Bundles"))) dir = Path.GetDirectoryName(dir);
+            while (!Directory.Exists(Path.Combine(dir, "Hotfix", "Bundles"))) dir = Path.GetDirectoryName(dir);
             return dir;
         }
     }
-    public static string Bundles { get { return Path.Combine(Root, "001_Hotfix", "Bundles"); } }
+    public static string Bundles { get { return Path.Combine(Root, "Hotfix", "Bundles"); } }
 
     static readonly List<string> exceptions = new List<string>();
     static Game() { Application.logMessageReceived += (m, s, t) => { if (t == LogType.Exception) exceptions.Add(m); }; }
