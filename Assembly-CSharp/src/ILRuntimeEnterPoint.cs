@@ -130,27 +130,27 @@ public class ILRuntimeEnterpoint : MonoBehaviour
         return null;
     }
 
-    public static void CallILMethod_P1(string c, string method, string p1)
+    public static void CallILMethod_P1(string type, string method, string p1)
     {
         if (appdomain != null)
         {
-            appdomain.Invoke(c, method, null, p1);
+            appdomain.Invoke(type, method, null, p1);
         }
     }
 
-    public static void CallILMethod_P2(string c, string method, string p1, string p2)
+    public static void CallILMethod_P2(string type, string method, string p1, string p2)
     {
         if (appdomain != null)
         {
-            appdomain.Invoke(c, method, null, p1, p2);
+            appdomain.Invoke(type, method, null, p1, p2);
         }
     }
 
-    public static void CallILMethod_P3(string c, string method, string p1, string p2, string p3)
+    public static void CallILMethod_P3(string type, string method, string p1, string p2, string p3)
     {
         if (appdomain != null)
         {
-            appdomain.Invoke(c, method, null, p1, p2, p3);
+            appdomain.Invoke(type, method, null, p1, p2, p3);
         }
     }
 }

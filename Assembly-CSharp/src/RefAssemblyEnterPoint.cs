@@ -31,24 +31,24 @@ public class RefAssemblyEnterpoint : MonoBehaviour
         {
             assembly = Assembly.Load(www.downloadHandler.data);
             //通过反射创建类和方法调用
-            object aObj = assembly.CreateInstance("Hotfix.UnityEnterPoint");
+            object instance = assembly.CreateInstance("Hotfix.UnityEnterPoint");
             MethodInfo mi = assembly.GetType("Hotfix.UnityEnterPoint").GetMethod("Run");
-            mi.Invoke(aObj, new object[] { gameObject });
+            mi.Invoke(instance, new object[] { gameObject });
         }
 
     }
 
     IEnumerator LoadHotFixAssemblyEx()
     {
-        Assembly assembly1 = Assembly.Load(File.ReadAllBytes(Application.streamingAssetsPath + "/hotfix.dll"));
-        object aObj1 = assembly1.CreateInstance("Hotfix.UnityEnterPoint");
-        MethodInfo mi1 = assembly1.GetType("Hotfix.UnityEnterPoint").GetMethod("Run");
+        Assembly hotfixAssembly = Assembly.Load(File.ReadAllBytes(Application.streamingAssetsPath + "/hotfix.dll"));
+        object instance = hotfixAssembly.CreateInstance("Hotfix.UnityEnterPoint");
+        MethodInfo mi = hotfixAssembly.GetType("Hotfix.UnityEnterPoint").GetMethod("Run");
 
 
         try
         {
-            object rev = mi1.Invoke(aObj1, new object[] { gameObject });
-            Debug.Log(string.Format("LoadHotFixAssembly: {0}", rev));
+            object result = mi.Invoke(instance, new object[] { gameObject });
+            Debug.Log(string.Format("LoadHotFixAssembly: {0}", result));
         }
         catch (Exception ex)
         {
@@ -56,20 +56,20 @@ public class RefAssemblyEnterpoint : MonoBehaviour
         }
         yield return null;
     }
-    public static void CallRefMethod_P1(string c, string method, string p1)
+    public static void CallRefMethod_P1(string type, string method, string p1)
     {
         if (assembly != null)
         {
-            object aObj = assembly.CreateInstance(c);
-            assembly.GetType(c).GetMethod(method).Invoke(aObj, new object[] { p1 });
+            object instance = assembly.CreateInstance(type);
+            assembly.GetType(type).GetMethod(method).Invoke(instance, new object[] { p1 });
         }
     }
-    public static void CallRefMethod_P2(string c, string method, string p1, string p2)
+    public static void CallRefMethod_P2(string type, string method, string p1, string p2)
     {
         if (assembly != null)
         {
-            object aObj = assembly.CreateInstance(c);
-            assembly.GetType(c).GetMethod(method).Invoke(aObj, new object[] { p1, p2 });
+            object instance = assembly.CreateInstance(type);
+            assembly.GetType(type).GetMethod(method).Invoke(instance, new object[] { p1, p2 });
         }
     }
 }
