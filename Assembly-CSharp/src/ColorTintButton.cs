@@ -22,7 +22,7 @@ public class ColorTintButton : EffectButton
     public bool interactableColor {
         set
         {
-            var cb = new ColorBlock
+            colors = new ColorBlock
             {
                 normalColor = value ? srcColor : disabledColor,
                 highlightedColor = colors.highlightedColor,
@@ -32,7 +32,6 @@ public class ColorTintButton : EffectButton
                 colorMultiplier = colors.colorMultiplier,
                 fadeDuration = colors.fadeDuration
             };
-            colors = cb;
         }
     }
 

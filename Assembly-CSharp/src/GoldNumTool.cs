@@ -29,7 +29,7 @@ public class GoldNumTool
         {
             // Caps at the last enum entry, ZZ, so huge values show a large mantissa instead of an
             // undefined unit.
-            if (index >= 29)
+            if (index >= (int)GoldUnit.ZZ)
             {
                 break;
             }
