@@ -21,25 +21,25 @@ public class ScreenCapturer : MonoBehaviour
     /// <summary>
     /// Finds the console button by scene path and does nothing if it is not found.
     /// </summary>
-    void ShowConsoleC(bool v)
+    void ShowConsoleBtn(bool active)
     {
         GameObject console = GameObject.Find("MainCanvas/UpPanel/ConsoleUIBtn");
         if (console)
         {
-            console.SetActive(v);
+            console.SetActive(active);
         }
     }
     void onTakingPickture()
     {
         main.SetActive(false);
-        ShowConsoleC(false);
+        ShowConsoleBtn(false);
         IsTakingPickture = true;
     }
 
     void endTakingPickture()
     {
         main.SetActive(true);
-        ShowConsoleC(true);
+        ShowConsoleBtn(true);
         IsTakingPickture = false;
     }
 
@@ -84,7 +84,7 @@ public class ScreenCapturer : MonoBehaviour
         //应用像素修改
         t2dPhoto.Apply();
         //获得字节数组
-      byte[] b2photo = t2dPhoto.EncodeToJPG(100);
+      byte[] photoBytes = t2dPhoto.EncodeToJPG(100);
 
         // One folder per resolution, named from swh.text such as "1080x1920".
         string path = Path.Combine(CapturerImagePath, swh.text);
@@ -95,11 +95,11 @@ public class ScreenCapturer : MonoBehaviour
 
         // Names have one-second precision, so two captures within the same second overwrite each
         // other.
-        string png = path + "/" + System.DateTime.Now.ToString("yyyyMMdd HH-mm-ss") + ".jpg";
+        string filePath = path + "/" + System.DateTime.Now.ToString("yyyyMMdd HH-mm-ss") + ".jpg";
         
-        Debug.Log(png);
+        Debug.Log(filePath);
         //写文件在指定目录
-        File.WriteAllBytes(png, b2photo);
+        File.WriteAllBytes(filePath, photoBytes);
         endTakingPickture();
     }
 }

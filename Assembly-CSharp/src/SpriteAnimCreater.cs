@@ -84,17 +84,17 @@ public class SpriteAnimCreater : MonoBehaviour
     /// </summary>
     private void SaveTexture2DToFile(Texture2D tex2d, string fileName)
     {
-        string projectPath = System.Environment.CurrentDirectory + "\\" + video;
-        if (!Directory.Exists(projectPath))
+        string folder = System.Environment.CurrentDirectory + "\\" + video;
+        if (!Directory.Exists(folder))
         {
-            Directory.CreateDirectory(projectPath);
+            Directory.CreateDirectory(folder);
         }
         // JPG is used because PNG of a 1024 frame takes about 4 MB; quality runs 1 to 100.
-        byte[] pngData = tex2d.EncodeToJPG(quality); //PNG格式 colorCount * 4 一张1024需要4M的大小，所以转化为JPG进行储存
+        byte[] jpgData = tex2d.EncodeToJPG(quality); //PNG格式 colorCount * 4 一张1024需要4M的大小，所以转化为JPG进行储存
 
-        FileStream fs = File.Open(projectPath + "/" + fileName + ".jpg", FileMode.Create);
+        FileStream fs = File.Open(folder + "/" + fileName + ".jpg", FileMode.Create);
         BinaryWriter writer = new BinaryWriter(fs);
-        writer.Write(pngData);
+        writer.Write(jpgData);
         writer.Close();
     }
 }

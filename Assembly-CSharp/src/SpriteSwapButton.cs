@@ -13,7 +13,7 @@ public class SpriteSwapButton : EffectButton
     /// <summary>
     /// Holds the normal sprite, captured on the first interactableColor set.
     /// </summary>
-    private Sprite normalColor;
+    private Sprite normalSprite;
     private SpriteState normalState;
     private SpriteState disabledState;
 
@@ -27,9 +27,9 @@ public class SpriteSwapButton : EffectButton
         {
             // Captures once. Later changes to spriteState are not picked up, but if image.sprite
             // is null the capture repeats on every set.
-            if (!normalColor)
+            if (!normalSprite)
             {
-                normalColor = image.sprite;
+                normalSprite = image.sprite;
                 normalState = new SpriteState
                 {
                     pressedSprite = spriteState.pressedSprite,
@@ -46,7 +46,7 @@ public class SpriteSwapButton : EffectButton
             if (value)
             {
                 if (icon != null) { icon.sprite = normalIcon; }
-                image.sprite = normalColor;
+                image.sprite = normalSprite;
                 spriteState = normalState;
             }
             else
