@@ -29,12 +29,12 @@ public class CarAnimation : MonoBehaviour {
         // Prepends the start position and turns the relative offsets into world points once;
         // calling Start again would offset twice.
         if (Move&&movePoints.Length>0) {
-            Vector3[] pointss =new Vector3[movePoints.Length + 1];
-            pointss[0] = transform.position;
+            Vector3[] worldPoints =new Vector3[movePoints.Length + 1];
+            worldPoints[0] = transform.position;
             for (int i = 0; i < movePoints.Length; i++) {
-                pointss [i+1] = movePoints [i] + transform.position;
+                worldPoints [i+1] = movePoints [i] + transform.position;
             }
-            movePoints = pointss;
+            movePoints = worldPoints;
             // Total path length, summed but not read anywhere shown.
             for(int i=1;i<movePoints.Length;i++){
                 distance += Vector3.Distance(movePoints[i-1],movePoints[i]);

@@ -11,8 +11,8 @@ public class CloudAnim : MonoBehaviour
     public Ease ease = Ease.Linear;
 
     void Start () {
-        var s = transform.localScale.x;
+        var baseScale = transform.localScale.x;
         // Uses only the X component, so a non-uniform starting scale becomes uniform.
-        transform.DOScale (s + scale, time).SetEase(ease).SetLoops(-1, LoopType.Yoyo);
+        transform.DOScale (baseScale + scale, time).SetEase(ease).SetLoops(-1, LoopType.Yoyo);
     }
 }

@@ -17,22 +17,22 @@ public class ConfigReader
     public ConfigReader(string _filename)
     {
         filename = _filename;
-        TextAsset ta = Resources.Load("configs/" + filename) as TextAsset;
+        TextAsset textAsset = Resources.Load("configs/" + filename) as TextAsset;
 
-        if(ta != null)
+        if(textAsset != null)
         {
             // Splitting on both CR and LF with empty entries removed handles either line ending
             // and skips blank lines.
-            string[] lines = ta.text.Split(new char[2] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] lines = textAsset.text.Split(new char[2] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
             for (int i = 0; i < lines.Length; i++)
             {
                 // A line with no '=' or more than one '=' is rejected and logged, so values cannot
                 // contain '='; "a==b" still parses as a/b because empty parts are dropped.
-                var strs = lines[i].Split(new char[1] { '=' }, StringSplitOptions.RemoveEmptyEntries);
-                if (strs == null || strs.Length != 2)
+                var parts = lines[i].Split(new char[1] { '=' }, StringSplitOptions.RemoveEmptyEntries);
+                if (parts == null || parts.Length != 2)
                     Debug.LogError(string.Format("读取配置文件 {0} line={1} 出错", filename, i));
                 else
-                    SetValue(strs[0], strs[1]);
+                    SetValue(parts[0], parts[1]);
             }
         }
     }

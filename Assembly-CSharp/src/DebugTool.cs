@@ -42,8 +42,8 @@ public class DebugTool : MonoBehaviour
         time += Time.deltaTime;
         if (time >= 1)
         {
-            float v = frame / time;
-            FPS = "FPS：" + v.ToString("F1");
+            float fps = frame / time;
+            FPS = "FPS：" + fps.ToString("F1");
             frame = 0;
             time = 0;
         }

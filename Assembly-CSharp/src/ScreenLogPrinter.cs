@@ -37,22 +37,22 @@ public class ScreenLogPrinter : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        string[] strs = null;
+        string[] queued = null;
         // Swaps queued lines out under the lock so worker threads never touch logitems, which only
         // the main thread uses.
         lock (objectSync)
         {
-            strs = logs.ToArray();
+            queued = logs.ToArray();
             logs.Clear();
         }
-        if (strs != null)
+        if (queued != null)
         {
-            for (var i = 0; i < strs.Length; i++)
+            for (var i = 0; i < queued.Length; i++)
             {
                 LogItem item=new LogItem();
                 // Expiry starts when the main thread picks a line up, not when Log was called.
                 item.endtime = Time.time + lasttime;
-                item.txt = strs[i];
+                item.txt = queued[i];
                 logitems.Add(item);
             }
         }
@@ -74,14 +74,14 @@ public class ScreenLogPrinter : MonoBehaviour
         // Expired items are gathered first and removed afterwards so the list is not changed while
         // indexed.
         List<LogItem> willRemove = new List<LogItem>();
-        StringBuilder line = new StringBuilder();
+        StringBuilder text = new StringBuilder();
 
         for (var i = 0; i < logitems.Count; i++)
         {
             LogItem item = logitems[i];
             if (item.endtime > Time.time)
             {
-                line.AppendLine(item.txt);
+                text.AppendLine(item.txt);
             }
             else
             {
@@ -92,7 +92,7 @@ public class ScreenLogPrinter : MonoBehaviour
         {
             logitems.Remove(willRemove[i]);
         }
-        return line.ToString();
+        return text.ToString();
     }
 
     private void OnGUI()

@@ -59,8 +59,8 @@ public class SpriteAnimPlayer : MonoBehaviour
         // playing.
         if (replay)
         {
-            var cis = animator.GetCurrentAnimatorClipInfo(0);
-            animator.Play(cis[0].clip.name, -1, 0);
+            var clipInfos = animator.GetCurrentAnimatorClipInfo(0);
+            animator.Play(clipInfos[0].clip.name, -1, 0);
         }
     }
     public void Pause()
