@@ -65,22 +65,22 @@ namespace Hotfix
             for (int i = 0; i < allSeats.Length; i++)
             {
                 Transform trans = seatgroup.GetChild(i);
-                CommonSeat desk = new CommonSeat()
+                CommonSeat seat = new CommonSeat()
                 {
                     idx = i,
                     model = trans.gameObject,
                     targetPoints = new Vector3[2],
                     NPC = trans.Find("NPC")
                 };
-                desk.targetPoints[0] = trans.Find("TargetPoint").position;
+                seat.targetPoints[0] = trans.Find("TargetPoint").position;
                 Transform targetTrans = trans.Find("TargetPoint (1)");
-                desk.targetPoints[1] = targetTrans.position;
+                seat.targetPoints[1] = targetTrans.position;
                 // Yaw in degrees from the point's forward vector, e.g. forward (1,0,0) gives 90,
                 // so only the horizontal heading is kept.
                 float angle = Mathf.Atan2(targetTrans.forward.x, targetTrans.forward.z) * Mathf.Rad2Deg;
-                desk.correctDirt = Quaternion.AngleAxis(angle, Vector3.up);
-                desk.model.SetActive(false);
-                allSeats[i] = desk;
+                seat.correctDirt = Quaternion.AngleAxis(angle, Vector3.up);
+                seat.model.SetActive(false);
+                allSeats[i] = seat;
             }
 
             Transform queueGroup = buildinged.Find("QueuePoints");
@@ -455,7 +455,7 @@ namespace Hotfix
                     hm.isAgentEnabled = false;
                     hm.AniState = CharcterAnimType.Spin;
                     // Clothes change after 0.6 seconds of the spin animation.
-                    hm.changeClotheEndTime = Time.time + 0.6f;
+                    hm.changeClotheEndTime = Time.time + Charcter.changeClotheLastTime;
                     EffectManager.PlaySpinSmoke(hm.position);
                 }
             }
@@ -532,24 +532,24 @@ namespace Hotfix
 
         protected void AddMoneyWithEffect(Human hm)
         {
-            UserDataHelper.User.GetCommonBuildingOutputAd(BuildID, out var output, out var mut);
-            UserDataHelper.User.AddMoney(output, mut);
-            InstanceMonoBase<DynamicUICanvas>.Instance.GenHeadAME(output, mut, hm.transform, new Vector3(0, 1.5f, 0));
+            UserDataHelper.User.GetCommonBuildingOutputAd(BuildID, out var output, out var unit);
+            UserDataHelper.User.AddMoney(output, unit);
+            InstanceMonoBase<DynamicUICanvas>.Instance.GenHeadAME(output, unit, hm.transform, new Vector3(0, 1.5f, 0));
             EffectManager.PlayAtPositon("HUDMoney", hm.position + hm.emojiOffset);
         }
 
         void ForwardQueues()
         {
-            foreach (var cm in comingHumans)
+            foreach (var coming in comingHumans)
             {
-                cm.pointState = 0;
+                coming.pointState = 0;
                 // Coming customers at index 0 wrap around to the last position, so they are sent
                 // to a new destination.
-                cm.queueIndex--;
-                if (cm.queueIndex < 0)
+                coming.queueIndex--;
+                if (coming.queueIndex < 0)
                 {
                     // Wraps to the last coming slot, e.g. 3 queued and 2 coming gives index 4.
-                    cm.queueIndex = queuedHumans.Count + comingHumans.Count - 1;
+                    coming.queueIndex = queuedHumans.Count + comingHumans.Count - 1;
                 }
             }
             foreach (var hm in queuedHumans)
