@@ -20,7 +20,7 @@ namespace Hotfix
         private static string GUID { get { return (guid++).ToString(); } } //全局自增标识
         public static HashSet<Human> humans = new HashSet<Human>();
 
-        private static float spawnEfficiency;
+        private static float spawnInterval;
         private static float nextSpawnTime;
 
         public static Vector3 HumanSpawnPoint;
@@ -52,8 +52,8 @@ namespace Hotfix
             {
                 // The interval is 60 divided by the efficiency, so an efficiency of 20 gives one
                 // spawn every 3 seconds.
-                spawnEfficiency = 60 / UserDataHelper.User.GetParkingBuildingEfficiencyAd();//更新生成效率
-                nextSpawnTime = Time.time + spawnEfficiency;
+                spawnInterval = 60 / UserDataHelper.User.GetParkingBuildingEfficiencyAd();//更新生成间隔
+                nextSpawnTime = Time.time + spawnInterval;
 
                 // When this reports overflow, about half of spawns walk without a vehicle;
                 // otherwise every visitor gets one.
@@ -80,8 +80,8 @@ namespace Hotfix
         {
             // Range with int bounds excludes the upper bound, so any table row can be picked and
             // the table must not be empty.
-            int rd = UnityEngine.Random.Range(0, config_prefab.Tabs.Length);
-            config_prefab cfgPrefab = config_prefab.Tabs[rd];
+            int row = UnityEngine.Random.Range(0, config_prefab.Tabs.Length);
+            config_prefab cfgPrefab = config_prefab.Tabs[row];
 
             string prefabName = cfgPrefab.prefab;
 

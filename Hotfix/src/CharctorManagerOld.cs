@@ -18,7 +18,7 @@ namespace Hotfix
 
         public static Transform mapBuildingRoot;//生成人物角色的根
 
-        private static float spawnEfficiency;
+        private static float spawnInterval;
 
         private static float nextSpawnTime;
 
@@ -49,8 +49,8 @@ namespace Hotfix
             if (Time.time > nextSpawnTime)
             {
                 // The interval is fixed at 0.3 seconds, about three spawns per second.
-                spawnEfficiency = 0.3f;//效率
-                nextSpawnTime = Time.time + spawnEfficiency;
+                spawnInterval = 0.3f;//间隔
+                nextSpawnTime = Time.time + spawnInterval;
 
 
                 // Draws freed people and vehicles from the idle pools before loading new ones.
@@ -171,24 +171,24 @@ namespace Hotfix
         /// </summary>
         static Charcter AutoBindVehicle(Human hm)
         {
-            CharcterType ch = CharcterType.Human;
+            CharcterType vehicleType = CharcterType.Human;
             if (BuildingManager.parkingBuilding.bikeLeftSeatCount > 0 && BuildingManager.parkingBuilding.carLeftSeatCount > 0)
-                ch = (CharcterType)Random.Range(0, 2);
+                vehicleType = (CharcterType)Random.Range(0, 2);
             else
             {
                 if (BuildingManager.parkingBuilding.bikeLeftSeatCount > 0)
-                    ch = CharcterType.Bike;
+                    vehicleType = CharcterType.Bike;
                 else if (BuildingManager.parkingBuilding.carLeftSeatCount > 0)
-                    ch = CharcterType.Car;
+                    vehicleType = CharcterType.Car;
                 else return hm;
             }
             
             Vehicle veh = null;
-            if (ch == CharcterType.Bike)
+            if (vehicleType == CharcterType.Bike)
             {
                 veh = GenVehicleBike();
             }
-            else if (ch == CharcterType.Car)
+            else if (vehicleType == CharcterType.Car)
             {
                 veh = GenVehicleCar();
             }
