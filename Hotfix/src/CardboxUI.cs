@@ -91,7 +91,7 @@ namespace Hotfix
         const float sliderTime = 1.5f;
         const float offsetTime = 0.1f;
 
-        const float sacleFromTime = 0.3f;
+        const float cardStartScale = 0.3f;
 
         protected void Start()
         {
@@ -365,7 +365,7 @@ namespace Hotfix
             // 300 and stands alone, with no arrow and no current value.
             if (nextBuff < 0)                                                 //若下一级不存在
             {
-                (card.Buff1.rectTransform).anchoredPosition = new Vector2(0, card.Buff1.rectTransform.anchoredPosition.y);
+                card.Buff1.rectTransform.anchoredPosition = new Vector2(0, card.Buff1.rectTransform.anchoredPosition.y);
                 card.Buff1.rectTransform.sizeDelta = new Vector2(300, card.Buff1.rectTransform.sizeDelta.y);
                 card.Buff1.alignment = TextAnchor.MiddleCenter;
                 card.Buff1.text = string.Format("{0}{1}{2} (Max)", unit, UserData.GetCurrCardBuff(config, lv), per);
@@ -378,7 +378,7 @@ namespace Hotfix
                 card.Arrow.gameObject.SetActive(true);
                 card.Buff0.text = string.Format("{0}{1}{2}", unit, UserData.GetCurrCardBuff(config, lv), per);
                 card.Buff1.text = string.Format("{0}{1}{2}", unit, nextBuff, per);
-                (card.Buff1.rectTransform).anchoredPosition = new Vector2(card.src_Buff1_x, card.Buff1.rectTransform.anchoredPosition.y);
+                card.Buff1.rectTransform.anchoredPosition = new Vector2(card.src_Buff1_x, card.Buff1.rectTransform.anchoredPosition.y);
                 card.Buff1.rectTransform.sizeDelta = new Vector2(card.src_Buff1_w, card.Buff1.rectTransform.sizeDelta.y);
                 card.Buff1.alignment = TextAnchor.MiddleLeft;
             }
@@ -444,7 +444,7 @@ namespace Hotfix
                         // The bar restarts from empty for the next level and fills to moreCount /
                         // next_count. Example: 2 / 10 gives 0.2.
                         card.slider.value = 0;
-                        card.slider.DOValue((float)moreCount / (float)card.next_count, sliderTime).SetEase(Ease.Linear).OnComplete(() =>
+                        card.slider.DOValue((float)moreCount / card.next_count, sliderTime).SetEase(Ease.Linear).OnComplete(() =>
                         {
                             AutoGiveNextOneCard(card.idx + 1);
                         });
@@ -500,12 +500,12 @@ namespace Hotfix
             // 2/next_count. A negative value means this card does not level up.
             int moreCount = card.has_count + giveCount - card.curr_count;
             card.Progress.text = string.Format("{0}/{1}", card.has_count, card.curr_count);
-            card.slider.value = (float)card.has_count / (float)card.curr_count;
+            card.slider.value = (float)card.has_count / card.curr_count;
 
             // Each card starts below centre at scale 0.3. The move takes 0.5 s and the scale takes
             // 0.6 s, so the scale OnComplete fires after the card has arrived.
             card.main.anchoredPosition = new Vector2(0, -450);
-            card.main.localScale = new Vector3(sacleFromTime, sacleFromTime, sacleFromTime);
+            card.main.localScale = new Vector3(cardStartScale, cardStartScale, cardStartScale);
 
             // The target positions are chosen by slot index: three cards in the top row, two
             // below.
@@ -544,7 +544,7 @@ namespace Hotfix
                     if (card.fastForward)
                     {
                         card.Progress.text = string.Format("{0}/{1}", (card.has_count + giveCount), card.curr_count);
-                        card.slider.value = (float)(card.has_count + giveCount) / (float)card.curr_count;
+                        card.slider.value = (float)(card.has_count + giveCount) / card.curr_count;
                     }
                     else
                     {
@@ -556,7 +556,7 @@ namespace Hotfix
                             card.Progress.text = string.Format("{0}/{1}", x, card.curr_count);
                         }, card.has_count + giveCount, sliderTime).SetDelay(offsetTime).SetEase(Ease.Linear);
 
-                        card.slider.DOValue((float)(card.has_count + giveCount) / (float)card.curr_count, sliderTime).SetDelay(offsetTime).SetEase(Ease.Linear).OnComplete(() =>
+                        card.slider.DOValue((float)(card.has_count + giveCount) / card.curr_count, sliderTime).SetDelay(offsetTime).SetEase(Ease.Linear).OnComplete(() =>
                         {
                             // A card that does not level up is only marked done and the next one
                             // dealt once its bar stops. Under fast-forward, this path leaves that
@@ -681,10 +681,10 @@ namespace Hotfix
         }
 
         /// <returns>如果没有卡，返回false</returns>
-        bool _Show(int gt, int gc, bool effect, int s = 0, bool golden = false)
+        bool _Show(int cardType, int countPerCard, bool effect, int special = 0, bool golden = false)
         {
             effectPlay = effect ? 1 : 0;
-            giveSpecial = s;
+            giveSpecial = special;
             isGolden = golden;
 
             // When no card can be given, the panel is never opened and the method returns false.
@@ -705,8 +705,8 @@ namespace Hotfix
             dragonBone_golden.gameObject.SetActive(false);
             bg.SetActive(false);
 
-            giveCount = gc;
-            giveType = gt;
+            giveCount = countPerCard;
+            giveType = cardType;
             imgNotice.gameObject.SetActive(false);
             for (int i = 0; i < cards.Length; i++)
             {
@@ -738,11 +738,11 @@ namespace Hotfix
             return true;
         }
 
-        public static bool AutoShow(int count, bool e, bool golden = false, int cardType = CardTypeCount)
+        public static bool AutoShow(int count, bool effect, bool golden = false, int cardType = CardTypeCount)
         {
             // The total count is split evenly across the slots with integer division. Example: 12
             // over 5 gives 2 per card, and the remainder is dropped.
-            return inst._Show(cardType, count / cardType, e, 0, golden);
+            return inst._Show(cardType, count / cardType, effect, 0, golden);
         }
 
         public static bool AutoShowSpecial(int count, bool special, bool golden = false, int cardType = CardTypeCount)
