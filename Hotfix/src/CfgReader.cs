@@ -41,21 +41,21 @@ namespace Hotfix
         }
         protected void Read(System.IO.TextReader sr)
         {
-            string sTemp;
-            while ((sTemp = sr.ReadLine()) != null)
+            string line;
+            while ((line = sr.ReadLine()) != null)
             {
                 // Only lines whose first character is "#" count as comments. Blank and
                 // whitespace-only lines are skipped.
-                if(sTemp.StartsWith(FLAG_COMMENT) || string.Empty == sTemp.Trim() || string.IsNullOrEmpty(sTemp))
+                if(line.StartsWith(FLAG_COMMENT) || string.Empty == line.Trim() || string.IsNullOrEmpty(line))
                     continue;
                 // Splits on every '=' and drops empty parts. Any line that does not give
                 // exactly two parts is ignored.
-                string[] arrString = sTemp.Split(FLAG_FIELD, StringSplitOptions.RemoveEmptyEntries);
-                if (null != arrString && arrString.Length == 2)
+                string[] parts = line.Split(FLAG_FIELD, StringSplitOptions.RemoveEmptyEntries);
+                if (null != parts && parts.Length == 2)
                 {
                     // Keys and values are not trimmed, so "a = b" stores the key "a ". A
                     // duplicate key throws.
-                    m_dictField.Add(arrString[0], arrString[1]);
+                    m_dictField.Add(parts[0], parts[1]);
                 }
 
                 continue;
