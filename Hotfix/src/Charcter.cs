@@ -258,10 +258,10 @@ namespace Hotfix
 
             if (percten > 50) return;
 
-            var ds = targetBuilding.config;
+            var config = targetBuilding.config;
 
             // Without a text id range, only an icon emoji is possible.
-            if (ds.happyText.Length <= 1)
+            if (config.happyText.Length <= 1)
             {
                 switch (etype)
                 {
@@ -298,10 +298,10 @@ namespace Hotfix
                 case EmojiType.Angry:
                     // Unity's integer Random.Range excludes the top, hence the +1 to include the
                     // last text id.
-                    HUDTextManager.PlayText(UserDef.GetTextStringByID((uint)UnityEngine.Random.Range(ds.sadText[0], ds.sadText[1] + 1)), transform, emojiOffset);
+                    HUDTextManager.PlayText(UserDef.GetTextStringByID((uint)UnityEngine.Random.Range(config.sadText[0], config.sadText[1] + 1)), transform, emojiOffset);
                     break;
                 default:
-                    HUDTextManager.PlayText(UserDef.GetTextStringByID((uint)UnityEngine.Random.Range(ds.happyText[0], ds.happyText[1] + 1)), transform, emojiOffset);
+                    HUDTextManager.PlayText(UserDef.GetTextStringByID((uint)UnityEngine.Random.Range(config.happyText[0], config.happyText[1] + 1)), transform, emojiOffset);
                     break;
             }
         }
