@@ -85,46 +85,46 @@ namespace Hotfix
         void Spawn()
         {
 
-            var c = Instantiate(clearanceGObjs[UnityEngine.Random.Range(0, clearanceGObjs.Length)]);
-            var iClearance = c.AddComponent<InteractiveClearance>();
-            c.transform.SetParent(clearanceParent);
-            c.SetActive(true);
+            var clearanceObj = Instantiate(clearanceGObjs[UnityEngine.Random.Range(0, clearanceGObjs.Length)]);
+            var iClearance = clearanceObj.AddComponent<InteractiveClearance>();
+            clearanceObj.transform.SetParent(clearanceParent);
+            clearanceObj.SetActive(true);
 
             // scaleRange is 1 to 1, so size keeps the template's x scale; it pops in from 20
             // percent height.
-            float scale = UnityEngine.Random.Range(scaleRange.x, scaleRange.y) * c.transform.localScale.x;
-            c.transform.localScale = new Vector3(scale, scale * 0.2f, scale);
-            c.transform.DOScaleY(scale, 0.5F).SetEase(Ease.OutElastic);
-            c.transform.localRotation = Quaternion.Euler(0, UnityEngine.Random.Range(rotateRange.x, rotateRange.y), 0);
+            float scale = UnityEngine.Random.Range(scaleRange.x, scaleRange.y) * clearanceObj.transform.localScale.x;
+            clearanceObj.transform.localScale = new Vector3(scale, scale * 0.2f, scale);
+            clearanceObj.transform.DOScaleY(scale, 0.5F).SetEase(Ease.OutElastic);
+            clearanceObj.transform.localRotation = Quaternion.Euler(0, UnityEngine.Random.Range(rotateRange.x, rotateRange.y), 0);
 
             int posIndex = leftIds[UnityEngine.Random.Range(0, leftIds.Count)];
 
             // Taking the point out of leftIds stops two items sharing a spot; OnClick returns it.
             leftIds.Remove(posIndex);
 
-            c.transform.position = (spawnPoints[posIndex]);
+            clearanceObj.transform.position = spawnPoints[posIndex];
 
             iClearance.Id = posIndex;
 
             clearances.Add(iClearance);
         }
         //点击垃圾后的回调
-        public void OnClick(InteractiveClearance _iClearance)
+        public void OnClick(InteractiveClearance clearance)
         {
-            leftIds.Add(_iClearance.Id);
+            leftIds.Add(clearance.Id);
 
-            clearances.Remove(_iClearance);
+            clearances.Remove(clearance);
 
             // Pays about one thirtieth of allOutput_m, for example 300 gives about 10, in the same
             // unit allOutput_mu.
-            var s_value = MainCanvas.allOutput_m * ratioMin;
+            var reward = MainCanvas.allOutput_m * ratioMin;
 
-            UserDataHelper.User.AddMoney(s_value, MainCanvas.allOutput_mu);
+            UserDataHelper.User.AddMoney(reward, MainCanvas.allOutput_mu);
 
-            EffectManager.PlayAtPositon("HUDMoney", _iClearance.transform.position);
+            EffectManager.PlayAtPositon("HUDMoney", clearance.transform.position);
 
             //飘收入货币
-            InstanceMonoBase<DynamicUICanvas>.Instance.GenHeadAME(s_value, MainCanvas.allOutput_mu, _iClearance.transform, new Vector3(0, 0.5f, 0));
+            InstanceMonoBase<DynamicUICanvas>.Instance.GenHeadAME(reward, MainCanvas.allOutput_mu, clearance.transform, new Vector3(0, 0.5f, 0));
         }
     }
 }
