@@ -179,9 +179,9 @@ namespace Hotfix
                 }
             }
 
-            foreach (Human wh in leavingHumans)
+            foreach (Human leaver in leavingHumans)
             {
-                GotoNextPoint_Leaving(wh);
+                GotoNextPoint_Leaving(leaver);
             }
             // Leavers that reached the exit are removed after the loop so the list is not changed
             // mid-iteration.
