@@ -538,9 +538,9 @@ namespace Hotfix
             min = Math.Min(min, bi.seatNum * GetCommonBuildingEfficiencyAd(bi.id));
             GetCommonBuildingOutputAd(bi, out m, out mu);
             m *= min;
-            while (m >= 1000)
+            while (m >= UserDef.BaseRadix)
             {
-                m /= 1000;
+                m /= UserDef.BaseRadix;
                 mu += 1;
             }
         }
@@ -1157,33 +1157,33 @@ namespace Hotfix
         /// </summary>
         public bool RealAddMoney(double m, MoneyUnitType mu)
         {
-            while (m >= 1000)
+            while (m >= UserDef.BaseRadix)
             {
-                m /= 1000;
+                m /= UserDef.BaseRadix;
                 mu += 1;
             }
 
             // Unit gap between the added amount and the balance. The sign picks which side gets
             // scaled by powers of 1000.
-            int debug = mu - CurrUnit;
+            int unitGap = mu - CurrUnit;
 
             // An amount more than two units below the balance is dropped and the balance is left
             // unchanged. At a factor of a million or more it would not show in the balance anyway.
-            if (debug < -2)
+            if (unitGap < -2)
             {
 
             }
-            else if (debug < 0)
+            else if (unitGap < 0)
             {
                 // Smaller unit: scale the amount down to the balance unit. Example: 500 added one
                 // unit below a balance of 2.0 adds 0.5, giving 2.5.
-                Money += m / Math.Pow(1000, -debug);
+                Money += m / Math.Pow(UserDef.BaseRadix, -unitGap);
             }
-            else if (debug == 0)
+            else if (unitGap == 0)
             {
                 Money += m;
             }
-            else if (debug > 2)
+            else if (unitGap > 2)
             {
                 Money = m;
                 CurrUnit = mu;
@@ -1193,14 +1193,14 @@ namespace Hotfix
                 // One or two units above: rescale the amount to the balance unit. The loop below
                 // then renormalizes. Example: 3 at one unit above a balance of 200 adds 3000,
                 // giving 3200, which becomes 3.2 at the next unit.
-                Money += m * Math.Pow(1000, debug);
+                Money += m * Math.Pow(UserDef.BaseRadix, unitGap);
             }
 
             // Keeps the invariant Money < 1000 after every add, so Money is always a value from 0
             // to 999 of CurrUnit.
-            while (Money >= 1000)
+            while (Money >= UserDef.BaseRadix)
             {
-                Money /= 1000;
+                Money /= UserDef.BaseRadix;
                 CurrUnit = (MoneyUnitType)((int)CurrUnit + 1);
             }
             UserDataHelper.DirtyFlag = true;
@@ -1230,9 +1230,9 @@ namespace Hotfix
 
             // Positive when the balance unit is above the cost unit. A cost in a higher unit than
             // the balance can never be paid.
-            int debug = (int)CurrUnit - (int)inUint;
+            int unitGap = CurrUnit - inUint;
 
-            if (debug < 0)
+            if (unitGap < 0)
             {
                 if (isShowAd)
                 {
@@ -1241,7 +1241,7 @@ namespace Hotfix
                 return false;
             }
             // Same unit: the only case where the raw numbers are compared directly.
-            if (debug == 0)
+            if (unitGap == 0)
             {
                 if (v > Money)
                 {
@@ -1253,22 +1253,22 @@ namespace Hotfix
                 }
                 Money -= v;
             }
-            else if (debug > 2)
+            else if (unitGap > 2)
             {
                 return true;
             }
-            else if (debug <= 2)
+            else if (unitGap <= 2)
             {
                 // One or two units below: the cost is scaled to the balance unit before
                 // subtracting. Example: a cost of 500 one unit below a balance of 2.0 leaves 1.5.
-                Money -= v / Math.Pow(1000, debug);
+                Money -= v / Math.Pow(UserDef.BaseRadix, unitGap);
             }
             // Shifts down a unit while the balance is below 1, so the balance keeps its leading
             // digits. The loop stops at unit 0, so a balance at unit 0 can sit between 0 and 1.
             // Example: 0.4 at unit 2 becomes 400 at unit 1.
             while (Money < 1 && (int)CurrUnit > 0)
             {
-                Money *= 1000;
+                Money *= UserDef.BaseRadix;
                 CurrUnit = (MoneyUnitType)((int)CurrUnit - 1);
             }
 
@@ -1288,12 +1288,12 @@ namespace Hotfix
             if (v < 0)
                 return false;
 
-            int debug = (int)CurrUnit - (int)inUint;
+            int unitGap = CurrUnit - inUint;
 
-            if (debug < 0)
+            if (unitGap < 0)
                 return false;
 
-            if (debug == 0 && v > Money)
+            if (unitGap == 0 && v > Money)
                 return false;
 
             return true;
