@@ -59,7 +59,7 @@ namespace Hotfix
         {
             // While ad_Buff_Time lies in the future, the multiplier is the ad effect times the
             // Activity card bonus.
-            return ad_Buff_Time > TimeTool.GetServerTimeSpanSecondsNow() ? (float)TABLES.config_ad.Tabs[3].effect * (float)UserDataHelper.User.GetCardBuffByRedion(CardType.Activity) : 1;
+            return ad_Buff_Time > TimeTool.GetServerTimeSpanSecondsNow() ? TABLES.config_ad.Tabs[3].effect * (float)UserDataHelper.User.GetCardBuffByRedion(CardType.Activity) : 1;
         }
 
         /// <summary>
@@ -463,8 +463,8 @@ namespace Hotfix
                 (int)UserDef.LvUpOutput(GetBuildingInfo(1).level, UserDef.Parking.Config.lvlupOutput) + UserProperty.GetParkingSeatCountAddition();
             // Splits the seats 2:1 between bikes and cars, truncating each part. Example: 10 seats
             // gives 6 bikes and 3 cars, so one seat may be in neither.
-            bike = (int)(2.0f / 3 * reValue);
-            car = (int)(1.0f / 3 * reValue);
+            bike = (int)(UserDef.Parking.bikeRatio * reValue);
+            car = (int)(UserDef.Parking.carRatio * reValue);
             return reValue;
         }
         /// <summary>
@@ -509,8 +509,8 @@ namespace Hotfix
         /// <returns></returns>
         public int GetCommonBuildingSeatcount(uint id)
         {
-            var reValue = GetBuildingInfo(id);
-            return (int)(reValue?.seatNum ?? 0);
+            var bi = GetBuildingInfo(id);
+            return (int)(bi?.seatNum ?? 0);
         }
 
         public void GetCommonBuildingOutputAd(BuildingInfo bi, out Double m, out MoneyUnitType mu)
@@ -1310,13 +1310,13 @@ namespace Hotfix
         /// </summary>
         public bool RealChangeDiamond(int v)
         {
-            var todoMoney = Diamond;
-            todoMoney += v;
-            if (todoMoney < 0)
+            var newDiamond = Diamond;
+            newDiamond += v;
+            if (newDiamond < 0)
             {
                 return false;
             }
-            Diamond = todoMoney;
+            Diamond = newDiamond;
             UserDataHelper.DirtyFlag = true;
 
             Main.SendAllUIMessage(UIMsgType.ChangeDiamond, v);
@@ -1608,15 +1608,15 @@ namespace Hotfix
                 case 3:
                     if (config.region == 2)
                     {
-                        uint iyee = 0;
+                        uint maxLevel = 0;
                         for (int i = 0; i < UserDataHelper.User.receptionists.Count; i++)
                         {
-                            if (UserDataHelper.User.receptionists[i].level > iyee)
+                            if (UserDataHelper.User.receptionists[i].level > maxLevel)
                             {
-                                iyee = UserDataHelper.User.receptionists[i].level;
+                                maxLevel = UserDataHelper.User.receptionists[i].level;
                             }
                         }
-                        nowValue = iyee;
+                        nowValue = maxLevel;
                     }
                     else
                     {
@@ -1657,18 +1657,18 @@ namespace Hotfix
             switch (textID)
             {
                 case TextID.BuildingDes:
-                    string mstring;
+                    string idSuffix;
                     // Builds the id as 101 followed by a two-digit id-1. Example: id 4 becomes
                     // 10103, and id 12 becomes 10111.
                     if (id - 1 >= 10)
                     {
-                        mstring = (id - 1).ToString();
+                        idSuffix = (id - 1).ToString();
                     }
                     else
                     {
-                        mstring = "0" + (id - 1).ToString();
+                        idSuffix = "0" + (id - 1).ToString();
                     }
-                    id = uint.Parse(((int)TextID.BuildingDes).ToString() + mstring);
+                    id = uint.Parse(((int)TextID.BuildingDes).ToString() + idSuffix);
                     break;
                 default:
                     break;
