@@ -421,9 +421,9 @@ namespace Hotfix
 
         public static config_picture GetPictureByID(int id)
         {
-            if (config_picture.dicTabs.TryGetValue((uint)id, out var textConfig))
+            if (config_picture.dicTabs.TryGetValue((uint)id, out var pictureConfig))
             {
-                return textConfig;
+                return pictureConfig;
             }
 
             return null;
@@ -435,9 +435,9 @@ namespace Hotfix
 
         public static string GetLargePictureByID(int id)
         {
-            if (config_picture.dicTabs.TryGetValue((uint)id, out var textConfig))
+            if (config_picture.dicTabs.TryGetValue((uint)id, out var pictureConfig))
             {
-                return textConfig.largePicture;
+                return pictureConfig.largePicture;
             }
 
             // A missing id falls back to the picture name "default".
@@ -446,9 +446,9 @@ namespace Hotfix
 
         public static string GetSmallPictureByID(int id)
         {
-            if (config_picture.dicTabs.TryGetValue((uint)id, out var textConfig))
+            if (config_picture.dicTabs.TryGetValue((uint)id, out var pictureConfig))
             {
-                return textConfig.smallPicture;
+                return pictureConfig.smallPicture;
             }
 
             return "default";
@@ -456,9 +456,9 @@ namespace Hotfix
 
         public static Sprite GetLargeSpriteByID(int id)
         {
-            if (config_picture.dicTabs.TryGetValue((uint)id, out var textConfig))
+            if (config_picture.dicTabs.TryGetValue((uint)id, out var pictureConfig))
             {
-                return SpriteAtlasManager.GetSprite(textConfig.largePicture, "SpriteAtlasIcons");
+                return SpriteAtlasManager.GetSprite(pictureConfig.largePicture, "SpriteAtlasIcons");
             }
 
             return SpriteAtlasManager.GetSprite("default", "SpriteAtlasIcons");

@@ -137,7 +137,7 @@ namespace Hotfix
             int index = (int) bid;
             properties[index].Check();
             UserDef.TwoMoneyMultiply(properties[index].m, properties[index].mu, ref out_m, ref out_mu);
-            index = 0;
+            index = (int) ProType.Map;
             properties[index].Check();
             UserDef.TwoMoneyMultiply(properties[index].m, properties[index].mu, ref out_m, ref out_mu);
 
