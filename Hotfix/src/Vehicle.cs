@@ -40,14 +40,14 @@ namespace Hotfix
             GotoBuilding(BuildingManager.parkingBuilding);
         }
 
-        public void PlayTailgas(bool v)
+        public void PlayTailgas(bool play)
         {
             // Does nothing when no tail-gas system is assigned. Turning it on restarts it from
             // time 0.
             if (tailgas)
             {
-                tailgas.gameObject.SetActive(v);
-                if (v)
+                tailgas.gameObject.SetActive(play);
+                if (play)
                 {
                     tailgas.time = 0;
                     tailgas.Play();

@@ -21,7 +21,7 @@ namespace Hotfix
         static CallBack callBack;
         static VideoUI inst = null;
         private float endtime;
-        private Text time;
+        private Text timeText;
         private VideoPlayer videoPlayer;
         private int state = 0;
         void Start()
@@ -30,14 +30,14 @@ namespace Hotfix
             // invokes the callback.
             inst = this;
             videoPlayer = GetComponentInChildren<VideoPlayer>();
-            time = GetComponentInChildren<Text>();
+            timeText = GetComponentInChildren<Text>();
             gameObject.SetActive(false);
         }
         void FixedUpdate()
         {
             // State 0 means idle, so the countdown and close run only during playback.
             if (state == 0) return;
-            time.text = Mathf.CeilToInt(endtime - Time.time).ToString();
+            timeText.text = Mathf.CeilToInt(endtime - Time.time).ToString();
             if (Time.time > endtime)
             {
                 DoClose();

@@ -31,7 +31,7 @@ namespace Hotfix
         public static void CheckCommnet(int bid, uint clv)
         {
             // Only an exact level match triggers, so skipping past the level never asks.
-            if (buildingLvs.TryGetValue(bid, out uint l) && clv == l)
+            if (buildingLvs.TryGetValue(bid, out uint level) && clv == level)
             {
                 Debug.Log($"开始ios评星 bid={bid} clv={clv}");
                 UnityCalliOS.GoToCommnet();
