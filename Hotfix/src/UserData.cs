@@ -1023,7 +1023,7 @@ namespace Hotfix
 
         public int GetRedionParkingCardTypeCarSeat()
         {
-            bufferId = 0;
+            bufferId = (int)CardIdType.CarSeat;
             bufferLv = cardInfos[bufferId].level;
             return bufferLv < 1 ? 0 : TABLES.config_cards.Tabs[bufferId].lvlSplitBuff[bufferLv - 1];
         }
