@@ -59,7 +59,7 @@ namespace Hotfix
         {
             // While ad_Buff_Time lies in the future, the multiplier is the ad effect times the
             // Activity card bonus.
-            return ad_Buff_Time > TimeTool.GetServerTimeSpanSecondsNow() ? (float)TABLES.config_ad.Tabs[3].effect * (float)UserDataHelper.User.GetCardBuffByRedion(CardType.Activity) : 1;
+            return ad_Buff_Time > TimeTool.GetServerTimeSpanSecondsNow() ? TABLES.config_ad.Tabs[3].effect * (float)UserDataHelper.User.GetCardBuffByRedion(CardType.Activity) : 1;
         }
 
         /// <summary>
@@ -463,8 +463,8 @@ namespace Hotfix
                 (int)UserDef.LvUpOutput(GetBuildingInfo(1).level, UserDef.Parking.Config.lvlupOutput) + UserProperty.GetParkingSeatCountAddition();
             // Splits the seats 2:1 between bikes and cars, truncating each part. Example: 10 seats
             // gives 6 bikes and 3 cars, so one seat may be in neither.
-            bike = (int)(2.0f / 3 * reValue);
-            car = (int)(1.0f / 3 * reValue);
+            bike = (int)(UserDef.Parking.bikeRatio * reValue);
+            car = (int)(UserDef.Parking.carRatio * reValue);
             return reValue;
         }
         /// <summary>
@@ -509,8 +509,8 @@ namespace Hotfix
         /// <returns></returns>
         public int GetCommonBuildingSeatcount(uint id)
         {
-            var reValue = GetBuildingInfo(id);
-            return (int)(reValue?.seatNum ?? 0);
+            var bi = GetBuildingInfo(id);
+            return (int)(bi?.seatNum ?? 0);
         }
 
         public void GetCommonBuildingOutputAd(BuildingInfo bi, out Double m, out MoneyUnitType mu)
@@ -538,9 +538,9 @@ namespace Hotfix
             min = Math.Min(min, bi.seatNum * GetCommonBuildingEfficiencyAd(bi.id));
             GetCommonBuildingOutputAd(bi, out m, out mu);
             m *= min;
-            while (m >= 1000)
+            while (m >= UserDef.BaseRadix)
             {
-                m /= 1000;
+                m /= UserDef.BaseRadix;
                 mu += 1;
             }
         }
@@ -1023,7 +1023,7 @@ namespace Hotfix
 
         public int GetRedionParkingCardTypeCarSeat()
         {
-            bufferId = 0;
+            bufferId = (int)CardIdType.CarSeat;
             bufferLv = cardInfos[bufferId].level;
             return bufferLv < 1 ? 0 : TABLES.config_cards.Tabs[bufferId].lvlSplitBuff[bufferLv - 1];
         }
@@ -1157,33 +1157,33 @@ namespace Hotfix
         /// </summary>
         public bool RealAddMoney(double m, MoneyUnitType mu)
         {
-            while (m >= 1000)
+            while (m >= UserDef.BaseRadix)
             {
-                m /= 1000;
+                m /= UserDef.BaseRadix;
                 mu += 1;
             }
 
             // Unit gap between the added amount and the balance. The sign picks which side gets
             // scaled by powers of 1000.
-            int debug = mu - CurrUnit;
+            int unitGap = mu - CurrUnit;
 
             // An amount more than two units below the balance is dropped and the balance is left
             // unchanged. At a factor of a million or more it would not show in the balance anyway.
-            if (debug < -2)
+            if (unitGap < -2)
             {
 
             }
-            else if (debug < 0)
+            else if (unitGap < 0)
             {
                 // Smaller unit: scale the amount down to the balance unit. Example: 500 added one
                 // unit below a balance of 2.0 adds 0.5, giving 2.5.
-                Money += m / Math.Pow(1000, -debug);
+                Money += m / Math.Pow(UserDef.BaseRadix, -unitGap);
             }
-            else if (debug == 0)
+            else if (unitGap == 0)
             {
                 Money += m;
             }
-            else if (debug > 2)
+            else if (unitGap > 2)
             {
                 Money = m;
                 CurrUnit = mu;
@@ -1193,14 +1193,14 @@ namespace Hotfix
                 // One or two units above: rescale the amount to the balance unit. The loop below
                 // then renormalizes. Example: 3 at one unit above a balance of 200 adds 3000,
                 // giving 3200, which becomes 3.2 at the next unit.
-                Money += m * Math.Pow(1000, debug);
+                Money += m * Math.Pow(UserDef.BaseRadix, unitGap);
             }
 
             // Keeps the invariant Money < 1000 after every add, so Money is always a value from 0
             // to 999 of CurrUnit.
-            while (Money >= 1000)
+            while (Money >= UserDef.BaseRadix)
             {
-                Money /= 1000;
+                Money /= UserDef.BaseRadix;
                 CurrUnit = (MoneyUnitType)((int)CurrUnit + 1);
             }
             UserDataHelper.DirtyFlag = true;
@@ -1230,9 +1230,9 @@ namespace Hotfix
 
             // Positive when the balance unit is above the cost unit. A cost in a higher unit than
             // the balance can never be paid.
-            int debug = (int)CurrUnit - (int)inUint;
+            int unitGap = CurrUnit - inUint;
 
-            if (debug < 0)
+            if (unitGap < 0)
             {
                 if (isShowAd)
                 {
@@ -1241,7 +1241,7 @@ namespace Hotfix
                 return false;
             }
             // Same unit: the only case where the raw numbers are compared directly.
-            if (debug == 0)
+            if (unitGap == 0)
             {
                 if (v > Money)
                 {
@@ -1253,22 +1253,22 @@ namespace Hotfix
                 }
                 Money -= v;
             }
-            else if (debug > 2)
+            else if (unitGap > 2)
             {
                 return true;
             }
-            else if (debug <= 2)
+            else if (unitGap <= 2)
             {
                 // One or two units below: the cost is scaled to the balance unit before
                 // subtracting. Example: a cost of 500 one unit below a balance of 2.0 leaves 1.5.
-                Money -= v / Math.Pow(1000, debug);
+                Money -= v / Math.Pow(UserDef.BaseRadix, unitGap);
             }
             // Shifts down a unit while the balance is below 1, so the balance keeps its leading
             // digits. The loop stops at unit 0, so a balance at unit 0 can sit between 0 and 1.
             // Example: 0.4 at unit 2 becomes 400 at unit 1.
             while (Money < 1 && (int)CurrUnit > 0)
             {
-                Money *= 1000;
+                Money *= UserDef.BaseRadix;
                 CurrUnit = (MoneyUnitType)((int)CurrUnit - 1);
             }
 
@@ -1288,12 +1288,12 @@ namespace Hotfix
             if (v < 0)
                 return false;
 
-            int debug = (int)CurrUnit - (int)inUint;
+            int unitGap = CurrUnit - inUint;
 
-            if (debug < 0)
+            if (unitGap < 0)
                 return false;
 
-            if (debug == 0 && v > Money)
+            if (unitGap == 0 && v > Money)
                 return false;
 
             return true;
@@ -1310,13 +1310,13 @@ namespace Hotfix
         /// </summary>
         public bool RealChangeDiamond(int v)
         {
-            var todoMoney = Diamond;
-            todoMoney += v;
-            if (todoMoney < 0)
+            var newDiamond = Diamond;
+            newDiamond += v;
+            if (newDiamond < 0)
             {
                 return false;
             }
-            Diamond = todoMoney;
+            Diamond = newDiamond;
             UserDataHelper.DirtyFlag = true;
 
             Main.SendAllUIMessage(UIMsgType.ChangeDiamond, v);
@@ -1608,15 +1608,15 @@ namespace Hotfix
                 case 3:
                     if (config.region == 2)
                     {
-                        uint iyee = 0;
+                        uint maxLevel = 0;
                         for (int i = 0; i < UserDataHelper.User.receptionists.Count; i++)
                         {
-                            if (UserDataHelper.User.receptionists[i].level > iyee)
+                            if (UserDataHelper.User.receptionists[i].level > maxLevel)
                             {
-                                iyee = UserDataHelper.User.receptionists[i].level;
+                                maxLevel = UserDataHelper.User.receptionists[i].level;
                             }
                         }
-                        nowValue = iyee;
+                        nowValue = maxLevel;
                     }
                     else
                     {
@@ -1657,18 +1657,18 @@ namespace Hotfix
             switch (textID)
             {
                 case TextID.BuildingDes:
-                    string mstring;
+                    string idSuffix;
                     // Builds the id as 101 followed by a two-digit id-1. Example: id 4 becomes
                     // 10103, and id 12 becomes 10111.
                     if (id - 1 >= 10)
                     {
-                        mstring = (id - 1).ToString();
+                        idSuffix = (id - 1).ToString();
                     }
                     else
                     {
-                        mstring = "0" + (id - 1).ToString();
+                        idSuffix = "0" + (id - 1).ToString();
                     }
-                    id = uint.Parse(((int)TextID.BuildingDes).ToString() + mstring);
+                    id = uint.Parse(((int)TextID.BuildingDes).ToString() + idSuffix);
                     break;
                 default:
                     break;
