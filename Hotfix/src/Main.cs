@@ -54,7 +54,7 @@ namespace Hotfix
 
             // Scales UI sizes against a 1920-pixel reference height. Example: a 960-high screen
             // gives 0.5, so UIItemSpace 15 becomes 7 after truncation to int.
-            UIHeightRatio = (float)Screen.height / (float)1920;
+            UIHeightRatio = (float)Screen.height / 1920;
             // Scaled once here; a second run of Start would shrink the spacing again, since it
             // multiplies the already scaled value.
             UIItemSpace = (int)(UIItemSpace * UIHeightRatio);
@@ -187,11 +187,11 @@ namespace Hotfix
         private static void SpriteAtlasMgrInitialized()
         {
             //load and add in UiManager
-            var tcam = GameObject.Find("Main Camera");
-            if (tcam)
+            var mainCamera = GameObject.Find("Main Camera");
+            if (mainCamera)
             {
-                CameraController.mainCam = tcam.GetComponent<Camera>();
-                tcam.AddComponent<CameraController>();
+                CameraController.mainCam = mainCamera.GetComponent<Camera>();
+                mainCamera.AddComponent<CameraController>();
             }
             #region First UI
             // Each panel is found as a child named exactly after its class, so renaming a class or
@@ -263,12 +263,12 @@ namespace Hotfix
             // The "(Clone)" suffix is removed so the object name matches the name later searched
             // for.
             go.name = go.name.Replace("(Clone)", "");
-            var c = go.GetComponent<Canvas>();
-            c.renderMode = renderMode;
-            c.worldCamera = CameraController.mainCam;
+            var canvas = go.GetComponent<Canvas>();
+            canvas.renderMode = renderMode;
+            canvas.worldCamera = CameraController.mainCam;
             // A negative plane distance affects only ScreenSpaceCamera canvases; overlay canvases
             // ignore it.
-            c.planeDistance = -25;
+            canvas.planeDistance = -25;
             return go;
         }
 
@@ -380,29 +380,29 @@ namespace Hotfix
             }
         }
 
-        public static void SendAllUIMessage(UIMsgType p, int state = 0, bool force = false)
+        public static void SendAllUIMessage(UIMsgType msgType, int state = 0, bool force = false)
         {
             foreach (var item in UIs.Values)
             {
                 // Inactive panels receive the message only when force is true.
                 if (force || item.gameObject.activeSelf)
                 {
-                    item.OnReceiveMessage(p, state);
+                    item.OnReceiveMessage(msgType, state);
                 }
             }
             // The main canvas is reached separately because it is not stored in the panel
             // registry.
-            SendMainCanvasMessage(p, state);
+            SendMainCanvasMessage(msgType, state);
         }
 
-        public static void SendUIMessage(string key, UIMsgType p, int state = 0, bool force = false)
+        public static void SendUIMessage(string key, UIMsgType msgType, int state = 0, bool force = false)
         {
             UIBase ui;
             if (UIs.TryGetValue(key, out ui))
             {
                 if (force || ui.gameObject.activeSelf)
                 {
-                    ui.OnReceiveMessage(p, state);
+                    ui.OnReceiveMessage(msgType, state);
                 }
             }
         }
@@ -428,11 +428,11 @@ namespace Hotfix
             }
         }
 
-        public static void SendMainCanvasMessage(UIMsgType p, int state = 0)
+        public static void SendMainCanvasMessage(UIMsgType msgType, int state = 0)
         {
             if (mainCanvasInst)
             {
-                mainCanvasInst.OnReceiveMessage(p, state);
+                mainCanvasInst.OnReceiveMessage(msgType, state);
             }
         }
 
