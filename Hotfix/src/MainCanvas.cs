@@ -264,16 +264,16 @@ namespace Hotfix
             topAnimBtns[0].localRotation = Quaternion.identity;
 
 
-            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,  15f), rotateSpeed ).SetDelay(startDelay).SetEase(Ease.Linear);
-            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f, -15f), 0.1f        ).SetDelay(startDelay + rotateSpeed).SetEase(Ease.Linear);
+            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,  rotateEuler), rotateSpeed ).SetDelay(startDelay).SetEase(Ease.Linear);
+            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f, -rotateEuler), 0.1f        ).SetDelay(startDelay + rotateSpeed).SetEase(Ease.Linear);
             topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,   0f), rotateSpeed ).SetDelay(startDelay + rotateSpeed + 0.1f).SetEase(Ease.Linear);
 
-            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,  15f), rotateSpeed ).SetDelay(startDelay + rotateSpeed * 2 + 0.1f).SetEase(Ease.Linear);
-            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f, -15f), 0.1f        ).SetDelay(startDelay + rotateSpeed * 3 + 0.1f).SetEase(Ease.Linear);
+            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,  rotateEuler), rotateSpeed ).SetDelay(startDelay + rotateSpeed * 2 + 0.1f).SetEase(Ease.Linear);
+            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f, -rotateEuler), 0.1f        ).SetDelay(startDelay + rotateSpeed * 3 + 0.1f).SetEase(Ease.Linear);
             topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,   0f), rotateSpeed ).SetDelay(startDelay + rotateSpeed * 3 + 0.1f * 2).SetEase(Ease.Linear);
 
-            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,  15f), rotateSpeed ).SetDelay(startDelay + rotateSpeed * 4 + 0.1f * 2).SetEase(Ease.Linear);
-            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f, -15f), 0.1f        ).SetDelay(startDelay + rotateSpeed * 5 + 0.1f * 2).SetEase(Ease.Linear);
+            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,  rotateEuler), rotateSpeed ).SetDelay(startDelay + rotateSpeed * 4 + 0.1f * 2).SetEase(Ease.Linear);
+            topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f, -rotateEuler), 0.1f        ).SetDelay(startDelay + rotateSpeed * 5 + 0.1f * 2).SetEase(Ease.Linear);
             // On completion the flag is cleared and the state is checked again, so the swing
             // repeats only while the sign light is still due.
             topAnimBtns[0].DOLocalRotate(new Vector3(0f, 0f,   0f), rotateSpeed ).SetDelay(startDelay + rotateSpeed * 5 + 0.1f * 3).SetEase(Ease.Linear).OnComplete(() =>
@@ -296,16 +296,16 @@ namespace Hotfix
             isDOAdMoneyUIBtnAnim = true;
             admoney.DOKill();
             admoney.localRotation = Quaternion.identity;
-            admoney.DOLocalRotate(new Vector3(0f, 0f, 15f), rotateSpeed).SetDelay(startDelay).SetEase(Ease.Linear);
-            admoney.DOLocalRotate(new Vector3(0f, 0f, -15f), 0.1f).SetDelay(startDelay + rotateSpeed).SetEase(Ease.Linear);
+            admoney.DOLocalRotate(new Vector3(0f, 0f, rotateEuler), rotateSpeed).SetDelay(startDelay).SetEase(Ease.Linear);
+            admoney.DOLocalRotate(new Vector3(0f, 0f, -rotateEuler), 0.1f).SetDelay(startDelay + rotateSpeed).SetEase(Ease.Linear);
             admoney.DOLocalRotate(new Vector3(0f, 0f, 0f), rotateSpeed).SetDelay(startDelay + rotateSpeed + 0.1f).SetEase(Ease.Linear);
 
-            admoney.DOLocalRotate(new Vector3(0f, 0f, 15f), rotateSpeed).SetDelay(startDelay + rotateSpeed * 2 + 0.1f).SetEase(Ease.Linear);
-            admoney.DOLocalRotate(new Vector3(0f, 0f, -15f), 0.1f).SetDelay(startDelay + rotateSpeed * 3 + 0.1f).SetEase(Ease.Linear);
+            admoney.DOLocalRotate(new Vector3(0f, 0f, rotateEuler), rotateSpeed).SetDelay(startDelay + rotateSpeed * 2 + 0.1f).SetEase(Ease.Linear);
+            admoney.DOLocalRotate(new Vector3(0f, 0f, -rotateEuler), 0.1f).SetDelay(startDelay + rotateSpeed * 3 + 0.1f).SetEase(Ease.Linear);
             admoney.DOLocalRotate(new Vector3(0f, 0f, 0f), rotateSpeed).SetDelay(startDelay + rotateSpeed * 3 + 0.1f * 2).SetEase(Ease.Linear);
 
-            admoney.DOLocalRotate(new Vector3(0f, 0f, 15f), rotateSpeed).SetDelay(startDelay + rotateSpeed * 4 + 0.1f * 2).SetEase(Ease.Linear);
-            admoney.DOLocalRotate(new Vector3(0f, 0f, -15f), 0.1f).SetDelay(startDelay + rotateSpeed * 5 + 0.1f * 2).SetEase(Ease.Linear);
+            admoney.DOLocalRotate(new Vector3(0f, 0f, rotateEuler), rotateSpeed).SetDelay(startDelay + rotateSpeed * 4 + 0.1f * 2).SetEase(Ease.Linear);
+            admoney.DOLocalRotate(new Vector3(0f, 0f, -rotateEuler), 0.1f).SetDelay(startDelay + rotateSpeed * 5 + 0.1f * 2).SetEase(Ease.Linear);
             admoney.DOLocalRotate(new Vector3(0f, 0f, 0f), rotateSpeed).SetDelay(startDelay + rotateSpeed * 5 + 0.1f * 3).SetEase(Ease.Linear).OnComplete(() =>
             {
                 this.isDOAdMoneyUIBtnAnim = false;
@@ -323,7 +323,7 @@ namespace Hotfix
             UInt32 count = (UInt32)(UserDataHelper.User.buildingInfos.Count);
             if (count < config_building.Tabs.Length && config_building.Tabs[count].map <= UserDataHelper.User.MapLv)
             {
-                topAnimBtns[1].gameObject.SetActive(UserDataHelper.User.CheckCreateCommonBuilding(Convert.ToUInt32(count) + 1) == 0);
+                topAnimBtns[1].gameObject.SetActive(UserDataHelper.User.CheckCreateCommonBuilding(count + 1) == 0);
             }
             else
             {
@@ -482,7 +482,7 @@ namespace Hotfix
                 }
 
                 // The text is the money string followed by the localized suffix text 13419.
-                text_allOutput.text = UserDef.MoneyString(outputM, outputU) + UserDef.GetTextStringByID(uint.Parse("13419")); ;
+                text_allOutput.text = UserDef.MoneyString(outputM, outputU) + UserDef.GetTextStringByID(13419U);
 
                 allOutput_m = outputM;
                 allOutput_mu = outputU;
@@ -852,7 +852,7 @@ namespace Hotfix
                     }
                     else
                     {
-                        InstanceMonoBase<TimerManager>.Instance.Timer("AdPop_" + config.id, (float)config.firstTime, null, this.ShowPopBtn);
+                        InstanceMonoBase<TimerManager>.Instance.Timer("AdPop_" + config.id, config.firstTime, null, this.ShowPopBtn);
                     }
                 }
             }
@@ -1003,13 +1003,13 @@ namespace Hotfix
         /// A negative value, or parts not yet built, hides the whole canvas. A value of 0 shows all
         /// parts. A value n of 1 or more shows only part n - 1 (0 up, 1 right-mid, 2 down).
         /// </summary>
-        public void ShowUIPart(int _p = -1)
+        public void ShowUIPart(int part = -1)
         {
-            if (parts == null || _p < 0)
+            if (parts == null || part < 0)
             {
                 this.gameObject.SetActive(false);
             }
-            else if (_p == 0)
+            else if (part == 0)
             {
                 this.gameObject.SetActive(true);
 
@@ -1024,7 +1024,7 @@ namespace Hotfix
 
                 for (int i = 0; i < parts.Length; ++i)
                 {
-                    parts[i].SetActive(_p - 1 == i);
+                    parts[i].SetActive(part - 1 == i);
                 }
             }
         }
