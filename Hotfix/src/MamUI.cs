@@ -19,8 +19,8 @@ namespace Hotfix
 
         private int state = 0;
         private float startSpawn;
-        private int spawnTime = 0;
-        private float nextTime, lastTime;
+        private int spawnCount = 0;
+        private float nextTime, waitTime;
         private config_mam config_mam;
 
         /// <summary>
@@ -34,8 +34,8 @@ namespace Hotfix
                 startSpawn = Time.time;
                 // Each cycle waits addTime longer than the last, e.g. firstTime 60, addTime 30:
                 // 60s, then 90s, then 120s.
-                lastTime = config_mam.firstTime + config_mam.addTime * spawnTime;
-                nextTime = startSpawn + lastTime;
+                waitTime = config_mam.firstTime + config_mam.addTime * spawnCount;
+                nextTime = startSpawn + waitTime;
 
                 mainIText.SetActive(false);
                 mainText.gameObject.SetActive(true);
@@ -43,15 +43,15 @@ namespace Hotfix
                 Main.mainCanvasInst.UpdateMamAnim(false);
 
                 state = 1;
-                // Incremented after computing lastTime, so the first countdown uses spawnTime 0.
-                spawnTime++;
+                // Incremented after computing waitTime, so the first countdown uses spawnCount 0.
+                spawnCount++;
                 MamBuilding.StopMove();
             }
             else if (state == 1) // Wait
             {
                 startSpawn = Time.time;
-                lastTime = config_mam.stayTime;
-                nextTime = startSpawn + lastTime;
+                waitTime = config_mam.stayTime;
+                nextTime = startSpawn + waitTime;
 
                 mainIText.SetActive(true);
                 mainText.gameObject.SetActive(false);
@@ -127,9 +127,9 @@ namespace Hotfix
                         mainSlider.gameObject.SetActive(false);
                         return;
                     }
-                    // Runs from 1 down to 0 as the stay time elapses; lastTime is stayTime, so a
+                    // Runs from 1 down to 0 as the stay time elapses; waitTime is stayTime, so a
                     // zero stayTime divides by zero.
-                    mainSlider.value = (nextTime - Time.time) / lastTime;
+                    mainSlider.value = (nextTime - Time.time) / waitTime;
 
                     if (gameObject.activeSelf)
                     {
