@@ -51,7 +51,7 @@ namespace Hotfix
 
             // The spin period is a random 1.5 to 2 seconds, so envelopes dropped together don't
             // rotate in step.
-            red.transform.DOLocalRotate(new Vector3(0, 360f, 0), Random.Range(RedSpwanY,2), RotateMode.LocalAxisAdd).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
+            red.transform.DOLocalRotate(new Vector3(0, 360f, 0), Random.Range(1.5f,2), RotateMode.LocalAxisAdd).SetLoops(-1, LoopType.Restart).SetEase(Ease.Linear);
 
             // Starting at zero scale makes the envelope grow out of the character over 0.3
             // seconds.

@@ -320,7 +320,7 @@ namespace Hotfix
                 // reach money1 + 1 before the int cast; the cast truncates toward zero.
                 int money = (int)Random.Range(config_mam.diamonds[0], config_mam.diamonds[1] + 1);
 
-                UserDataHelper.User.ChangeDiamond((int)money);
+                UserDataHelper.User.ChangeDiamond(money);
 
                 //播放飘字动画
                 EffectManager.PlayAtPositon("HUDDiamond", red.transform.position);

@@ -57,7 +57,7 @@ namespace Hotfix
             {
                 // Motor index matches seat index; GotoNextPoint_Seated and ServicingSeats read
                 // motors[cseat.idx] or motors[i].
-                motors[i] = (new Motor(allSeats[i].NPC.Find("Motor")));
+                motors[i] = new Motor(allSeats[i].NPC.Find("Motor"));
             }
             Vector3 pos1 = transform.Find("Range0").position;
             Vector3 pos2 = transform.Find("Range1").position;
@@ -106,7 +106,7 @@ namespace Hotfix
                     hm.isAgentStopped = true;
                     hm.isAgentEnabled = false;
                     hm.AniState = CharcterAnimType.Spin;
-                    hm.changeClotheEndTime = Time.time + 0.6f;
+                    hm.changeClotheEndTime = Time.time + Charcter.changeClotheLastTime;
 
                     EffectManager.PlaySpinSmoke(hm.position);
                 }
