@@ -13,7 +13,7 @@ namespace Hotfix
             public Text BuildText;
         }
 
-        RectTransform RTFtemp;
+        RectTransform itemTemp;
         float itemHeight;
         float itemFullHeight;
         ScrollItem[] scrollItems;
@@ -29,8 +29,8 @@ namespace Hotfix
 
             //列表
             content = transform.Find("Scroll View/Viewport/Content").GetComponent<RectTransform>();
-            RTFtemp = content.Find("ItemTemp").GetComponent<RectTransform>();
-            itemHeight = RTFtemp.sizeDelta.y;
+            itemTemp = content.Find("ItemTemp").GetComponent<RectTransform>();
+            itemHeight = itemTemp.sizeDelta.y;
             itemFullHeight = itemHeight + Main.UIItemSpace;
             // Sizes the content for every map row plus one extra row for the placeholder entry,
             // with a trailing gap. For example, with 3 maps, an item height of 200 and a spacing
@@ -40,8 +40,8 @@ namespace Hotfix
             scrollItems = new ScrollItem[config_map.Tabs.Length];
             for (int i = 0; i < config_map.Tabs.Length; i++)
             {
-                config_map _conf = config_map.Tabs[i];
-                var item = Instantiate(RTFtemp);
+                config_map conf = config_map.Tabs[i];
+                var item = Instantiate(itemTemp);
                 item.name += i;
                 item.SetParent(content, false);
                 item.sizeDelta = new Vector2(item.sizeDelta.x, itemHeight);
@@ -49,12 +49,12 @@ namespace Hotfix
                 // plus spacing below the previous row.
                 item.anchoredPosition = new Vector2(0, -itemFullHeight * i - 20);
 
-                item.Find("Logo").GetComponent<Image>().sprite = UserDef.GetLargeSpriteByID(_conf.pictureNum);
+                item.Find("Logo").GetComponent<Image>().sprite = UserDef.GetLargeSpriteByID(conf.pictureNum);
 
                 // A unit whose integer value is zero adds no suffix, so the multiplier reads as a
                 // bare number such as "X2".
-                string unitStr = (int)_conf.buffMulUnit == 0 ? "" : _conf.buffMulUnit.ToString();
-                item.Find("Frame/Icon/Value").GetComponent<Text>().text = string.Format("X{0}{1}", _conf.buffMul, unitStr);
+                string unitStr = (int)conf.buffMulUnit == 0 ? "" : conf.buffMulUnit.ToString();
+                item.Find("Frame/Icon/Value").GetComponent<Text>().text = string.Format("X{0}{1}", conf.buffMul, unitStr);
                 item.Find("Frame/Name").GetComponent<Text>().text = UserDef.GetTextStringByID(11404);
 
                 // Text ids are read by position, 10001 for the first map, so the order of the map
@@ -64,7 +64,7 @@ namespace Hotfix
                 item.Find("Desc").GetComponent<Text>().text = tb_text.text;
 
                 item.Find("Build/Name").GetComponent<Text>().text = UserDef.GetTextStringByID(11405);
-                item.Find("Build/Price").GetComponent<Text>().text = string.Format("{0}{1}", _conf.buildNeed, _conf.moneyUnit);
+                item.Find("Build/Price").GetComponent<Text>().text = string.Format("{0}{1}", conf.buildNeed, conf.moneyUnit);
 
                 // Copies the loop index so that each click handler keeps its own row rather than
                 // sharing the final value of i.
@@ -86,7 +86,7 @@ namespace Hotfix
             // The extra row below all maps is display only. It has no build button, no current-map
             // marker and no status text, and it is not stored in scrollItems, so UpdateStatus
             // never touches it.
-            var Dingzhi = Instantiate(RTFtemp);
+            var Dingzhi = Instantiate(itemTemp);
 
             Dingzhi.SetParent(content, false);
             Dingzhi.sizeDelta = new Vector2(Dingzhi.sizeDelta.x, itemHeight);
@@ -103,7 +103,7 @@ namespace Hotfix
 
             // The template is hidden only after every clone is made, so the clones start out
             // active.
-            RTFtemp.gameObject.SetActive(false);
+            itemTemp.gameObject.SetActive(false);
 
             // _Start may run after OnEnable has already called UpdateStatus, when the rows did not
             // exist yet, so the status is applied here once the rows are built.
@@ -122,10 +122,10 @@ namespace Hotfix
 
         void OnBuiling(int idx)
         {
-            config_map Config = config_map.Tabs[idx];
+            config_map config = config_map.Tabs[idx];
             // The UI refreshes only when BuildMap reports success. On failure the panel stays open
             // and unchanged.
-            if (UserDataHelper.User.BuildMap(Config))
+            if (UserDataHelper.User.BuildMap(config))
             {
                 UpdateStatus();
                 Main.UpdateMainCanvasOutput();
@@ -133,7 +133,7 @@ namespace Hotfix
                 TaskManager.Instance.CheckTask(0u);
 
                 // Building the map with id 2 also completes guide step 7.
-                if (Config.id == 2u)
+                if (config.id == 2u)
                 {
                     UserDataHelper.User.FinishGuide(7);
                 }
