@@ -80,11 +80,11 @@ namespace Hotfix
 
         public void UpdateUI()
         {
-            double out_rt = UserDataHelper.User.GetCardBuffByRedion(CardType.OutTime, RegionType.Other);
-            // out_rt is a multiplier: 1.5 with base 480 gives a cap of 720 minutes, shown as 240
+            double outTimeRate = UserDataHelper.User.GetCardBuffByRedion(CardType.OutTime, RegionType.Other);
+            // outTimeRate is a multiplier: 1.5 with base 480 gives a cap of 720 minutes, shown as 240
             // extra.
-            int addMins = (int)(baseOffLineMins * (out_rt - 1.0));
-            int needMins = (int)(baseOffLineMins * out_rt);
+            int addMins = (int)(baseOffLineMins * (outTimeRate - 1.0));
+            int needMins = (int)(baseOffLineMins * outTimeRate);
             int duration = Convert.ToInt32(leaveMinutes);
             if (duration >= needMins)
             {
@@ -100,12 +100,12 @@ namespace Hotfix
 
         IEnumerator UpdateRewardText()
         {
-            int Count = 100;
+            int stepCount = 100;
             // Counts up from half to the full amount in 100 steps of 0.02s, about 2 seconds.
             double startValue = totalReward / 2.0;
-            double delta = startValue / Count;
+            double delta = startValue / stepCount;
             double result = startValue;
-            for (int i = 0; i < Count; i++)
+            for (int i = 0; i < stepCount; i++)
             {
                 result += delta;
                 rewardText.text = UserDef.GetTextByID(12302).text + UserDef.MoneyString(result, MainCanvas.allOutput_mu);
@@ -169,13 +169,13 @@ namespace Hotfix
             {
                 // realtimeSinceStartup keeps counting while paused, so this gives minutes in the
                 // background.
-                float deltaTime = (Time.realtimeSinceStartup - pausedTime) / 60.0f;
-                if (deltaTime >= offlineMinTime)
+                float pausedMinutes = (Time.realtimeSinceStartup - pausedTime) / 60.0f;
+                if (pausedMinutes >= offlineMinTime)
                 {
                     // Clears the claim flag so a new reward can be collected after each long
                     // enough pause.
                     isGeted = false;
-                    leaveMinutes = deltaTime;
+                    leaveMinutes = pausedMinutes;
                     Main.OpenUI("OffLineRewardUI");
                 }
                 pausedTime = Time.realtimeSinceStartup;
