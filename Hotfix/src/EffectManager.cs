@@ -93,9 +93,9 @@ namespace Hotfix
         {
             // Random.Range with int arguments excludes the upper bound, so every index 0..Length-1
             // can be picked.
-            var emojiID = emojiHappy[UnityEngine.Random.Range(0, emojiHappy.Length)];
-            GameObject go = ResourcesMgr.LoadPrefabWithInstance_Effect(emojiID, _o);
-            go.name = $"e_{emojiID}_{GUID}";
+            var emojiPrefab = emojiHappy[UnityEngine.Random.Range(0, emojiHappy.Length)];
+            GameObject go = ResourcesMgr.LoadPrefabWithInstance_Effect(emojiPrefab, _o);
+            go.name = $"e_{emojiPrefab}_{GUID}";
             go.transform.localPosition = offset;
             go.transform.localScale = emojiScaler;
         }
@@ -113,10 +113,10 @@ namespace Hotfix
         };
         public static void PlayEmojiAngry(Transform _o, Vector3 offset)
         {
-            var emojiID = emojiAngry[UnityEngine.Random.Range(0, emojiAngry.Length)];
+            var emojiPrefab = emojiAngry[UnityEngine.Random.Range(0, emojiAngry.Length)];
 
-            var obj = ResourcesMgr.LoadPrefabWithInstance_Effect(emojiID, _o);
-            obj.name = $"e_{emojiID}_{GUID}";
+            var obj = ResourcesMgr.LoadPrefabWithInstance_Effect(emojiPrefab, _o);
+            obj.name = $"e_{emojiPrefab}_{GUID}";
             obj.transform.localPosition = offset;
             obj.transform.localScale = emojiScaler;
         }
@@ -215,8 +215,8 @@ namespace Hotfix
             // coin arrives.
             inst.transform.DOLocalMove(Main.mainCanvasInst.moveMoneyPosition, 1.0f).OnComplete(() =>
             {
-                var inst2 = ResourcesMgr.LoadPrefabWithInstance_Effect("L21_UIMoveMoney2", Main.mostTopCanvasInst.transform);
-                inst2.transform.localPosition = Main.mainCanvasInst.moveMoneyPosition;
+                var arriveEffect = ResourcesMgr.LoadPrefabWithInstance_Effect("L21_UIMoveMoney2", Main.mostTopCanvasInst.transform);
+                arriveEffect.transform.localPosition = Main.mainCanvasInst.moveMoneyPosition;
                 // If the tween is killed before completion, the money is never added.
                 UserDataHelper.User.AddMoney(m, mu);
             });
@@ -230,31 +230,31 @@ namespace Hotfix
             inst.transform.localPosition += new Vector3(0f, 0f, -100f);
             inst.transform.DOLocalMove(Main.mainCanvasInst.moveDiamondPosition, 1.0f).OnComplete(() =>
             {
-                var inst2 = ResourcesMgr.LoadPrefabWithInstance_Effect("L21_UIMoveDiamond2", Main.mostTopCanvasInst.transform);
-                inst2.transform.localPosition = Main.mainCanvasInst.moveDiamondPosition;
+                var arriveEffect = ResourcesMgr.LoadPrefabWithInstance_Effect("L21_UIMoveDiamond2", Main.mostTopCanvasInst.transform);
+                arriveEffect.transform.localPosition = Main.mainCanvasInst.moveDiamondPosition;
                 // Same as the money version: the diamond change happens only on tween completion.
                 UserDataHelper.User.ChangeDiamond(d);
             });
         }
         public static void PlayMoveMoney3D2UIEffect(double m, MoneyUnitType mu, Vector3 postion3d)
         {
-            Vector2 v;
+            Vector2 localPoint;
             // Projects a world point to screen via the game camera, then into the top canvas's
             // local space, so the coin starts where the 3D object appears.
             UnityEngine.RectTransformUtility.ScreenPointToLocalPointInRectangle(Main.mostTopCanvasInst.transform as RectTransform,
                             RectTransformUtility.WorldToScreenPoint(CameraController.mainCam, postion3d), 
-                            Main.mostTopCanvasInst.worldCamera, out v);
+                            Main.mostTopCanvasInst.worldCamera, out localPoint);
 
 
 
 
             GameObject inst = ResourcesMgr.LoadPrefabWithInstance_Effect("L21_UIMoveMoney", Main.mostTopCanvasInst.transform);
-            inst.transform.localPosition = v;
+            inst.transform.localPosition = localPoint;
             inst.transform.localRotation = Quaternion.identity;
             inst.transform.DOLocalMove(Main.mainCanvasInst.moveMoneyPosition, 1.0f).OnComplete(() =>
             {
-                var inst2 = ResourcesMgr.LoadPrefabWithInstance_Effect("L21_UIMoveMoney2", Main.mostTopCanvasInst.transform);
-                inst2.transform.localPosition = Main.mainCanvasInst.moveMoneyPosition;
+                var arriveEffect = ResourcesMgr.LoadPrefabWithInstance_Effect("L21_UIMoveMoney2", Main.mostTopCanvasInst.transform);
+                arriveEffect.transform.localPosition = Main.mainCanvasInst.moveMoneyPosition;
                 UserDataHelper.User.AddMoney(m, mu);
             });
         }
@@ -262,16 +262,16 @@ namespace Hotfix
         public static void PlayAddBuffUIEffect(Vector3 position,TweenCallback callback)
         {
             Debug.Log(position.ToString());
-            GameObject old = ResourcesMgr.LoadPrefabWithInstance_Effect("L11_Buff_SoulMissileOrange", Main.mostTopCanvasInst.transform);
-            old.transform.localPosition = new Vector3(0,0,0);
+            GameObject buffEffect = ResourcesMgr.LoadPrefabWithInstance_Effect("L11_Buff_SoulMissileOrange", Main.mostTopCanvasInst.transform);
+            buffEffect.transform.localPosition = new Vector3(0,0,0);
             // The callback runs after the flying effect is destroyed and before the explosion
             // spawns.
-            old.transform.DOLocalMove(position, 1.0f).OnComplete(() =>
+            buffEffect.transform.DOLocalMove(position, 1.0f).OnComplete(() =>
             {
-                GameObject.Destroy(old.gameObject);
+                GameObject.Destroy(buffEffect.gameObject);
                 callback?.Invoke();
-                var inst2 = ResourcesMgr.LoadPrefabWithInstance_Effect("L11_Buff_SoulExplosionOrange", Main.mostTopCanvasInst.transform);
-                inst2.transform.localPosition = position;
+                var arriveEffect = ResourcesMgr.LoadPrefabWithInstance_Effect("L11_Buff_SoulExplosionOrange", Main.mostTopCanvasInst.transform);
+                arriveEffect.transform.localPosition = position;
             });
         }
         #endregion
