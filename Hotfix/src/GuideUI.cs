@@ -336,12 +336,12 @@ namespace Hotfix
 			// value closes this segment only and switches the manager into tips mode.
 			if (guideInfo.nextID > 0)
 			{
-				var GuideInfoNext = GuideManager.GetGuideInfo(guideInfo.nextID);
+				var nextGuideInfo = GuideManager.GetGuideInfo(guideInfo.nextID);
 				// A next step marked "NewSeg" is started through GuideManager as a new segment
 				// instead of being shown directly here.
-				if (GuideInfoNext.startEvent == "NewSeg")
+				if (nextGuideInfo.startEvent == "NewSeg")
 				{
-					InstanceMonoBase<GuideManager>.Instance.StartGuideSeg(GuideInfoNext);
+					InstanceMonoBase<GuideManager>.Instance.StartGuideSeg(nextGuideInfo);
 				}
 				else
 				{
@@ -395,7 +395,6 @@ namespace Hotfix
 			freeNotice.gameObject.SetActive(false);
 			arrow.DOKill();
 			arrow.localRotation = Quaternion.identity;
-			var parent = Main.mostTopCanvasInst;
 			if (target == null)
 			{
 				Debug.Log("ShowArrow : target == null");
@@ -448,15 +447,15 @@ namespace Hotfix
 		/// <summary>
 		/// 在玩家身上加入箭头
 		/// </summary>
-		/// <param name="s"></param>
-		public void ShowBuildingArrow(string s = "")
+		/// <param name="timerKey"></param>
+		public void ShowBuildingArrow(string timerKey = "")
 		{
 			buildingArrow.gameObject.SetActive(true);
 			buildingArrow.DOKill();
 			var guideInfo = GuideManager.GetGuideInfo(currGuideId);
 			buildingArrow.localPosition = new Vector3(guideInfo.trans.position.x, guideInfo.trans.position.y, guideInfo.trans.position.z);
 			// The building marker bobs up and down, 20 above its anchored y, for as long as it is shown.
-			buildingArrow.DOAnchorPosY(buildingArrow.anchoredPosition.y + 20, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
+			buildingArrow.DOAnchorPosY(buildingArrow.anchoredPosition.y + arrowRange, 0.5f).SetEase(Ease.Linear).SetLoops(-1, LoopType.Yoyo);
 		}
 		public void HideCloseArrow()
 		{
@@ -490,10 +489,10 @@ namespace Hotfix
 		/// Passing false only hides the transition. Passing true also resets both panels to hidden
 		/// before playing.
 		/// </summary>
-		private void Zhuangchang(bool v)
+		private void Zhuangchang(bool show)
 		{
-			zhuanchang.SetActive(v);
-			if (v)
+			zhuanchang.SetActive(show);
+			if (show)
 			{
 				zhuanchang_cs0.gameObject.SetActive(false);
 				zhuanchang_cs1.gameObject.SetActive(false);
