@@ -138,10 +138,10 @@ namespace Hotfix
                 {
                     // GameObject.Find only sees active objects, so inactive targets are reached
                     // through FindHideGo.
-                    var tempGO = GameObject.Find(TABLES.config_guide.Tabs[i].clickUrl);
-                    if (tempGO != null)
+                    var clickTarget = GameObject.Find(TABLES.config_guide.Tabs[i].clickUrl);
+                    if (clickTarget != null)
                     {
-                        AddGuideInfoDict(new GuideInfo(TABLES.config_guide.Tabs[i], tempGO.transform));
+                        AddGuideInfoDict(new GuideInfo(TABLES.config_guide.Tabs[i], clickTarget.transform));
                     }
                     else
                     {
@@ -175,16 +175,16 @@ namespace Hotfix
         /// </summary>
         public static Transform FindHideGo(string goUrl)
         {
-            string newUrl = "";
+            string childUrl = "";
             // Splits at the first '/': "Canvas/Panel/Btn" looks up the root "Canvas", then its
             // child path "Panel/Btn", which Transform.Find resolves even when inactive. A path
             // without '/' gives null, and so does a root that is inactive or not there.
             if (goUrl.IndexOf('/') != -1)
             {
-                string startUrl = goUrl.Substring(0, goUrl.IndexOf('/'));
-                newUrl = goUrl.Substring(goUrl.IndexOf('/') + 1);
-                GameObject root = GameObject.Find(startUrl);
-                return root ? root.transform.Find(newUrl) : null;
+                string rootUrl = goUrl.Substring(0, goUrl.IndexOf('/'));
+                childUrl = goUrl.Substring(goUrl.IndexOf('/') + 1);
+                GameObject root = GameObject.Find(rootUrl);
+                return root ? root.transform.Find(childUrl) : null;
             }
             return null;
         }
@@ -299,12 +299,12 @@ namespace Hotfix
             {
                 if (segid == TABLES.config_guide.Tabs[i].segId)
                 {
-                    var gi = GetGuideInfo(TABLES.config_guide.Tabs[i].id);
+                    var guideInfo = GetGuideInfo(TABLES.config_guide.Tabs[i].id);
                     // Any pending delayed guide is cancelled, compared by reference. A different
                     // one is cached and re-armed with its full delay when this segment ends.
                     if (delayCallGuideInfo != null)
                     {
-                        if(delayCallGuideInfo == gi)
+                        if(delayCallGuideInfo == guideInfo)
                         {
                             delayCallGuideInfo = null;
                         }else
@@ -313,7 +313,7 @@ namespace Hotfix
                         }
                         delayCallTime = 0;
                     }
-                    ImmediateStartGuideSeg(gi);
+                    ImmediateStartGuideSeg(guideInfo);
                     return;
                 }
             }
@@ -436,7 +436,7 @@ namespace Hotfix
             this.human = human.transform;
         }
 
-        public void BindingHuman(string s = "")
+        public void BindingHuman(string timerKey = "")
         {
             human = CharctorManager.firstVehicle.transform;
         }
