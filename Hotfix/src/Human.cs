@@ -150,17 +150,17 @@ namespace Hotfix
                     if (equipId < 100)
                     {
                         // Created far below the map so it is not seen before being parented.
-                        var g = ResourcesMgr.LoadPrefabWithInstance_Humans(cfg.prefab, new Vector3(0, -1000, 0));
+                        var equipGO = ResourcesMgr.LoadPrefabWithInstance_Humans(cfg.prefab, new Vector3(0, -1000, 0));
                         if (cfg.anim > 0)
                         {
                             // Only the last equipment with an animation is kept as equipAnimator.
-                            equipAnimator = new EquipAnimator(cfg, g);
+                            equipAnimator = new EquipAnimator(cfg, equipGO);
                         }
-                        g.transform.SetParent(transform.Find(cfg.path));
-                        g.transform.localPosition = cfg.position;
-                        g.transform.localScale = cfg.scale;
-                        g.transform.localRotation = Quaternion.Euler(cfg.rotation);
-                        genEquips.Add(g);
+                        equipGO.transform.SetParent(transform.Find(cfg.path));
+                        equipGO.transform.localPosition = cfg.position;
+                        equipGO.transform.localScale = cfg.scale;
+                        equipGO.transform.localRotation = Quaternion.Euler(cfg.rotation);
+                        genEquips.Add(equipGO);
                     }
                     else
                     {
@@ -282,14 +282,14 @@ namespace Hotfix
 
             public bool AutoPlay()
             {
-                float delta_dif = Time.time - nextTime;
-                if (delta_dif >= 0)
+                float overshoot = Time.time - nextTime;
+                if (overshoot >= 0)
                 {
                     animator.playbackTime = 0;
                     animator.Play(config.prefab, 0, 0);
                     // The overshoot is subtracted so the period does not drift, e.g. anim 2 and
                     // 0.1 late gives the next time 1.9 seconds ahead.
-                    nextTime = Time.time + config.anim - delta_dif;
+                    nextTime = Time.time + config.anim - overshoot;
                     return true;
                 }
                 return false;
