@@ -40,9 +40,9 @@ namespace Hotfix
             GameObject gob = GameObject.Instantiate(HUDBarTemp, transform);
             gob.gameObject.SetActive(false);
             gob.transform.position = _o.position + offset;
-            HUDBar hb = new HUDBar(gob);
-            hb.circle = gob.transform.Find("Circle").GetComponent<Image>();
-            return hb;
+            HUDBar bar = new HUDBar(gob);
+            bar.circle = gob.transform.Find("Circle").GetComponent<Image>();
+            return bar;
         }
 
         public void GenHeadAME(double m, MoneyUnitType mu, Transform _o,Vector3 offset)
@@ -75,20 +75,20 @@ namespace Hotfix
         /// </summary>
         public void GenHeadADE(int d,Transform _o,Vector3 offset)
         {
-            Text ame = null;
+            Text ade = null;
             if (headAddTexts.Count > 0)
-                ame = headAddTexts.Dequeue();
+                ade = headAddTexts.Dequeue();
             else
-                ame = GameObject.Instantiate(headAddTextTemp, transform);
-            ame.gameObject.SetActive(true);
-            ame.transform.position = _o.position + offset;
-            ame.text = string.Format("+{0}", d);
-            ame.color = MainCanvas.adeColor;
-            ame.transform.DOMoveY(ame.transform.position.y + 1.5f, 1f).OnComplete(() =>
+                ade = GameObject.Instantiate(headAddTextTemp, transform);
+            ade.gameObject.SetActive(true);
+            ade.transform.position = _o.position + offset;
+            ade.text = string.Format("+{0}", d);
+            ade.color = MainCanvas.adeColor;
+            ade.transform.DOMoveY(ade.transform.position.y + 1.5f, 1f).OnComplete(() =>
             {
-                ame.DOFade(0, 0.5f).OnComplete(() => {
-                    headAddTexts.Enqueue(ame);
-                    ame.gameObject.SetActive(false);
+                ade.DOFade(0, 0.5f).OnComplete(() => {
+                    headAddTexts.Enqueue(ade);
+                    ade.gameObject.SetActive(false);
                 });
             });
         }
