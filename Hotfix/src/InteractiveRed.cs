@@ -13,7 +13,7 @@ namespace Hotfix
             sort = InteractiveObjSort.Mamred;
             emojiOffset = new Vector3(0, 1.5f, 0);
             // Random.Range with ints excludes the upper bound, so this picks currency 0 or 1.
-            currencyType = (CurrencyType)Random.Range(0, 2);
+            currencyType = (CurrencyType)Random.Range(0, (int)CurrencyType.Max);
             disappearTime = Time.time + TABLES.config_mam.Tabs[0].redStayTime;
         }
         public override void OnInteractived()
