@@ -173,9 +173,9 @@ namespace Hotfix
                             {
                                 // Status -1 shows a prerequisite; item.id - 2 treats the table as
                                 // indexed by id - 1 and takes the building listed before this one.
-                                var preID = TABLES.config_building.Tabs[item.id - 2].text;
+                                var preNameID = TABLES.config_building.Tabs[item.id - 2].text;
                                 item.Tips.GetComponent<UnityEngine.UI.Text>().text =
-                                    string.Format(UserDef.GetTextStringByID(11507), UserDef.GetTextStringByID((uint)preID));
+                                    string.Format(UserDef.GetTextStringByID(11507), UserDef.GetTextStringByID((uint)preNameID));
                                 item.Build.gameObject.SetActive(false);
                                 item.Tips.SetActive(true);
                                 item.Builded.SetActive(false);

@@ -8,7 +8,7 @@ namespace Hotfix
     /// </summary>
     public class InteractiveAutomat : InteractiveObj
     {
-        private const float per = 0.25f;
+        private const float outputShare = 0.25f;
         public AutomatBuilding automatBuilding;
         private Vector3 srcPostion;
 
@@ -26,8 +26,8 @@ namespace Hotfix
             transform.DOLocalMoveY(srcPostion.y + .5f, .3f);
             transform.DOLocalRotate(new Vector3(0, 700, 0), .5f, RotateMode.FastBeyond360).SetEase(Ease.InSine).OnComplete(() =>
             {
-                Debug.Log($"售货机领取{MainCanvas.allOutput_m * per}{MainCanvas.allOutput_mu}");
-                EffectManager.PlayMoveMoney3D2UIEffect(MainCanvas.allOutput_m * per, MainCanvas.allOutput_mu, transform.position);
+                Debug.Log($"售货机领取{MainCanvas.allOutput_m * outputShare}{MainCanvas.allOutput_mu}");
+                EffectManager.PlayMoveMoney3D2UIEffect(MainCanvas.allOutput_m * outputShare, MainCanvas.allOutput_mu, transform.position);
                 // Restores the height raised by the pickup hop so the next Show starts from the
                 // same spot.
                 transform.localPosition = srcPostion;

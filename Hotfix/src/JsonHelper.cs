@@ -13,9 +13,9 @@ namespace Hotfix
             return JsonMapper.ToJson(o);
         }
 
-        public static T ToObject<T>(string jsons)
+        public static T ToObject<T>(string json)
         {
-            return JsonMapper.ToObject<T>(jsons);
+            return JsonMapper.ToObject<T>(json);
         }
     }
 }
