@@ -6,7 +6,7 @@ namespace Hotfix
     {
         protected override void _Start()
         {
-            // Runs inside Start before the first UpdateSeatsCount? No: runs after it, so it only
+            // Start calls this after the first UpdateSeatsCount, so it only
             // stops the camera effect on later seat additions.
             playAddSeatEffect = false;
         }
