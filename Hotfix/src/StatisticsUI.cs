@@ -70,7 +70,7 @@ namespace Hotfix
 			rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, this.itemHeight);
 			// Rows are placed by building id, with id 3 at the top, so this assumes row order
 			// matches ids from 3 upward.
-			rectTransform.anchoredPosition = new Vector2(0f, -this.itemFullHeight * (float)(bi.id - 3U));
+			rectTransform.anchoredPosition = new Vector2(0f, -this.itemFullHeight * (bi.id - 3U));
 			rectTransform.Find("Logo").GetComponent<Image>().sprite = UserDef.GetLargeSpriteByID(buildingConfig.titlePicture);
 			rectTransform.Find("Title").GetComponent<Text>().text = UserDef.GetTextStringByID((uint)buildingConfig.text);
 			StatisticsUI.ScrollItem scrollItem = new StatisticsUI.ScrollItem
@@ -106,28 +106,28 @@ namespace Hotfix
 				return;
 			}
 			this.CheckAddItems();
-			this.content.sizeDelta = new Vector2(this.content.sizeDelta.x, this.itemFullHeight * (float)this.scrollItems.Count);
+			this.content.sizeDelta = new Vector2(this.content.sizeDelta.x, this.itemFullHeight * this.scrollItems.Count);
 			this.profits[0].text = UserDataHelper.User.GetAllCommonBuildingOutputAdString();
 			// Stays 0 when there is no parking building, which makes every row's effective rate
 			// below 0.
-			double a = 0.0;
+			double parkingEfficiency = 0.0;
 			if (BuildingManager.parkingBuilding)
 			{
 				if (BuildingManager.parkingBuilding && BuildingManager.parkingBuilding.inited)
 				{
 					this.profits[1].text = string.Format("{0}/{1}", BuildingManager.parkingBuilding.allUsedSeatCount, UserDataHelper.User.GetParkingBuildingSeatCount());
 				}
-				a = (double)UserDataHelper.User.GetParkingBuildingEfficiencyAd();
-				this.profits[2].text = string.Format("{0:f1}{1}", a, UserDef.GetTextStringByID(13415U));
+				parkingEfficiency = UserDataHelper.User.GetParkingBuildingEfficiencyAd();
+				this.profits[2].text = string.Format("{0:f1}{1}", parkingEfficiency, UserDef.GetTextStringByID(13415U));
 			}
-			double num = (double)UserDataHelper.User.GetAllReceptionistEfficiencyAd();
-			this.profits[3].text = string.Format("{0:f1}{1}", num, UserDef.GetTextStringByID(13415U));
-			int num2 = 0;
-			double num3 = 0.0;
-			MoneyUnitType moneyUnitType = MoneyUnitType.G;
-			int num4 = 0;
-			double num5 = 0.0;
-			MoneyUnitType moneyUnitType2 = MoneyUnitType.G;
+			double receptionistEfficiency = UserDataHelper.User.GetAllReceptionistEfficiencyAd();
+			this.profits[3].text = string.Format("{0:f1}{1}", receptionistEfficiency, UserDef.GetTextStringByID(13415U));
+			int bestIdx = 0;
+			double bestOutput = 0.0;
+			MoneyUnitType bestUnit = MoneyUnitType.G;
+			int worstIdx = 0;
+			double worstOutput = 0.0;
+			MoneyUnitType worstUnit = MoneyUnitType.G;
 			for (int i = 0; i < this.scrollItems.Count; i++)
 			{
 				StatisticsUI.ScrollItem scrollItem = this.scrollItems[i];
@@ -136,24 +136,24 @@ namespace Hotfix
 				UserDataHelper.User.GetCommonBuildingOutputAd(scrollItem.bi, out commonBuildingOutputAd, out commonBuildingOutputUnitAd);
 				// Building capacity is per-seat efficiency times seat count, e.g. 1.5 × 4 seats =
 				// 6.0.
-				float num6 = UserDataHelper.User.GetCommonBuildingEfficiencyAd(scrollItem.bi.id) * (float)scrollItem.bi.seatNum;
+				float buildingEfficiency = UserDataHelper.User.GetCommonBuildingEfficiencyAd(scrollItem.bi.id) * scrollItem.bi.seatNum;
 				// The effective rate is capped by the slowest stage of building, receptionists and
 				// parking, then multiplied by the per-customer output.
-				double num7 = Math.Min((double)num6, Math.Min(num, a));
-				num7 *= commonBuildingOutputAd;
-				MoneyUnitType moneyUnitType3 = commonBuildingOutputUnitAd;
+				double effectiveOutput = Math.Min(buildingEfficiency, Math.Min(receptionistEfficiency, parkingEfficiency));
+				effectiveOutput *= commonBuildingOutputAd;
+				MoneyUnitType effectiveUnit = commonBuildingOutputUnitAd;
 				// Normalises to a mantissa below 1000 by moving up one unit per factor of 1000,
 				// e.g. 2500 K becomes 2.5 of the next unit.
-				while (num7 >= 1000.0)
+				while (effectiveOutput >= 1000.0)
 				{
-					num7 /= 1000.0;
-					moneyUnitType3 += 1;
+					effectiveOutput /= 1000.0;
+					effectiveUnit += 1;
 				}
 				scrollItem.worthMax.SetActive(false);
 				scrollItem.worthMin.SetActive(false);
 				scrollItem.values[0].text = UserDef.MoneyString(commonBuildingOutputAd, commonBuildingOutputUnitAd);
-				scrollItem.values[1].text = UserDef.MoneyString(num7, moneyUnitType3) + UserDef.GetTextStringByID(13419U);
-				scrollItem.values[2].text = string.Format("{0:f1}{1}", num6, UserDef.GetTextStringByID(13415U));
+				scrollItem.values[1].text = UserDef.MoneyString(effectiveOutput, effectiveUnit) + UserDef.GetTextStringByID(13419U);
+				scrollItem.values[2].text = string.Format("{0:f1}{1}", buildingEfficiency, UserDef.GetTextStringByID(13415U));
 				scrollItem.values[3].text = scrollItem.bi.seatNum.ToString();
 				int commonBuildingQueuedHumanCount = BuildingManager.GetCommonBuildingQueuedHumanCount(scrollItem.bi.id);
 				int crowdImgColorIdx = this.GetCrowdImgColorIdx(commonBuildingQueuedHumanCount);
@@ -165,35 +165,35 @@ namespace Hotfix
 				// earlier row.
 				if (i == 0)
 				{
-					num3 = num7;
-					num5 = num7;
-					moneyUnitType = moneyUnitType3;
-					moneyUnitType2 = moneyUnitType3;
+					bestOutput = effectiveOutput;
+					worstOutput = effectiveOutput;
+					bestUnit = effectiveUnit;
+					worstUnit = effectiveUnit;
 				}
 				else
 				{
-					if (UserDef.IsM0BigerM1(num7, moneyUnitType3, num3, moneyUnitType))
+					if (UserDef.IsM0BigerM1(effectiveOutput, effectiveUnit, bestOutput, bestUnit))
 					{
-						num2 = i;
-						num3 = num7;
-						moneyUnitType = moneyUnitType3;
+						bestIdx = i;
+						bestOutput = effectiveOutput;
+						bestUnit = effectiveUnit;
 					}
-					if (UserDef.IsM0BigerM1(num5, moneyUnitType2, num7, moneyUnitType3))
+					if (UserDef.IsM0BigerM1(worstOutput, worstUnit, effectiveOutput, effectiveUnit))
 					{
-						num4 = i;
-						num5 = num7;
-						moneyUnitType2 = moneyUnitType3;
+						worstIdx = i;
+						worstOutput = effectiveOutput;
+						worstUnit = effectiveUnit;
 					}
 				}
 			}
 			// When every row has the same value both indices stay 0, so no badge is shown. A
 			// single row gets no badge either.
-			if (num2 != num4)
+			if (bestIdx != worstIdx)
 			{
-				this.scrollItems[num2].worthMax.SetActive(true);
-				this.scrollItems[num4].worthMin.SetActive(true);
-				this.scrollItems[num2].worthMax.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11613U);
-				this.scrollItems[num4].worthMin.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11614U);
+				this.scrollItems[bestIdx].worthMax.SetActive(true);
+				this.scrollItems[worstIdx].worthMin.SetActive(true);
+				this.scrollItems[bestIdx].worthMax.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11613U);
+				this.scrollItems[worstIdx].worthMin.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11614U);
 			}
 		}
 
