@@ -171,7 +171,7 @@ namespace Hotfix
 		public void AdsSuccess(config_box config)
 		{
 			UserDataHelper.User.SetShopData(config.id, 1);
-			if (UserDataHelper.User.GetShopData(config.id) >= (long)((ulong)config.frequency))
+			if (UserDataHelper.User.GetShopData(config.id) >= config.frequency)
 			{
 				this.GetClick(config);
 				return;
@@ -198,14 +198,14 @@ namespace Hotfix
 						}
 					}
 				}
-				else if (UserDataHelper.User.Diamond >= (long)((ulong)config.frequency))
+				else if (UserDataHelper.User.Diamond >= config.frequency)
 				{
 					return true;
 				}
 			}
 			else
 			{
-				if (UserDataHelper.User.GetShopData(config.id) >= (long)((ulong)config.frequency))
+				if (UserDataHelper.User.GetShopData(config.id) >= config.frequency)
 				{
 					return true;
 				}
@@ -298,7 +298,7 @@ namespace Hotfix
 			public void SetUI(config_box config)
 			{
 				this.config = config;
-				int num = UserDataHelper.User.GetShopData(config.id);
+				int watchedAds = UserDataHelper.User.GetShopData(config.id);
 				this.btnText.text = UserDef.GetTextStringByID(12604U);
 				this.rewardTypeImg.sprite = UserDef.GetLargeSpriteByID(config.pictureNum);
 				this.rewardTypeImg.SetNativeSize();
@@ -329,13 +329,13 @@ namespace Hotfix
 					// needed.
 					if (config.frequency > 1U)
 					{
-						if (num >= (long)((ulong)config.frequency))
+						if (watchedAds >= config.frequency)
 						{
 							this.btnText.text = UserDef.GetTextStringByID(12604U);
 						}
 						else
 						{
-							this.btnText.text = string.Format("{0}\n{1}/{2}", UserDef.GetTextStringByID(12604U), num, config.frequency);
+							this.btnText.text = string.Format("{0}\n{1}/{2}", UserDef.GetTextStringByID(12604U), watchedAds, config.frequency);
 						}
 					}
 				}
@@ -365,7 +365,7 @@ namespace Hotfix
 				}
 				// Disabled while a cooldown is running or when diamonds cannot cover the price.
 				// Money-priced items are never disabled here for lack of money.
-				if (UserDataHelper.User.GetShopCountDownData(config.id) > 0f || (config.consumeType == 1U && UserDataHelper.User.Diamond < (long)((ulong)config.frequency)))
+				if (UserDataHelper.User.GetShopCountDownData(config.id) > 0f || (config.consumeType == 1U && UserDataHelper.User.Diamond < config.frequency))
 				{
 					this.lastCount.text = "";
 					this.getBtn.interactable = false;
