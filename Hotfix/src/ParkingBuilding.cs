@@ -69,7 +69,7 @@ namespace Hotfix
             seatManagers = new SeatManager[seatTypePoints.Length];
             for (int i = 0; i < seatTypePoints.Length; ++i)
             {
-                Transform carTypePoint = transform.Find(seatTypePoints[i]);
+                Transform seatTypePoint = transform.Find(seatTypePoints[i]);
                 SeatManager smg = seatManagers[i] = new SeatManager();
                 // The array has three entries. Bikes fill only 0 (enter) and 1 (exit). Cars also
                 // fill 2, their second exit, which ByVehicle_Leaving uses for cars that turn away.
@@ -77,9 +77,9 @@ namespace Hotfix
                 // seatEnvs has fixed length 12, so each seat root must have at most 12 children.
                 // The Update*SeatEnvs methods also read all 12 entries, so exactly 12 are
                 // expected.
-                for (int j = 0; j < carTypePoint.childCount; ++j)
+                for (int j = 0; j < seatTypePoint.childCount; ++j)
                 {
-                    Transform t = carTypePoint.GetChild(j);
+                    Transform t = seatTypePoint.GetChild(j);
                     ParkingSeatEnv seatEnv = new ParkingSeatEnv
                     {
                         seatobj = t.Find("Seat").gameObject,
@@ -105,12 +105,12 @@ namespace Hotfix
                         // gives targetPoint1 x=9.1 for k=0 and targetPoint0 x=7.8.
                         s.targetPoint0 = s.targetPoint1 + (k % 2 == 0 ? -t.right : t.right) * seatTypeParkDistances[i];
                         Vector3 dirv = (s.targetPoint1 - s.targetPoint0).normalized;
-                        // The angle is in degrees despite the variable name. Atan2(x, z) measures
+                        // The angle is in degrees. Atan2(x, z) measures
                         // the heading from +Z around the Y axis. correctDirt is the rotation for
                         // parking, and reverseCorrectDirt is used when bikes leave.
-                        float radians = Mathf.Atan2(dirv.x, dirv.z) * Mathf.Rad2Deg;
-                        s.correctDirt = Quaternion.AngleAxis(radians, Vector3.up);
-                        s.reverseCorrectDirt = Quaternion.AngleAxis(-radians, Vector3.up);
+                        float degrees = Mathf.Atan2(dirv.x, dirv.z) * Mathf.Rad2Deg;
+                        s.correctDirt = Quaternion.AngleAxis(degrees, Vector3.up);
+                        s.reverseCorrectDirt = Quaternion.AngleAxis(-degrees, Vector3.up);
                         // Seats are queued in child order and then in offset order.
                         // UpdateSeatsCount dequeues them in that order as capacity grows.
                         smg.allQueueSeats.Enqueue(s);
@@ -127,8 +127,7 @@ namespace Hotfix
             seatManagers[1].mainEnterExitPoints[0] = transform.Find("CarEnter").position;
             seatManagers[1].mainEnterExitPoints[1] = transform.Find("CarExit").position;
             seatManagers[1].mainEnterExitPoints[2] = transform.Find("CarExit2").position;
-            Transform t2 = transform.Find("MainBackPoint");
-            mainBackPoint = t2.position;
+            mainBackPoint = transform.Find("MainBackPoint").position;
 
             string[] pointTypes = new string[] { "BikePoints", "CarPoints" };
             for (int i = 0; i < pointTypes.Length; ++i)
@@ -257,10 +256,10 @@ namespace Hotfix
                     for (int i = 0; i < smgr.backedHumans.Count; ++i)
                     {
 
-                        Human h9 = smgr.backedHumans[i];
-                        smgr.backingHumans.Remove(h9);
+                        Human hm = smgr.backedHumans[i];
+                        smgr.backingHumans.Remove(hm);
                         // BackVehicle runs only after the human is out of backingHumans.
-                        h9.BackVehicle();
+                        hm.BackVehicle();
                     }
                     smgr.backedHumans.Clear();
                 }
@@ -272,10 +271,10 @@ namespace Hotfix
                 {
                     for (int i = 0; i < smgr.leavedVehicles.Count; ++i)
                     {
-                        Vehicle v_2 = smgr.leavedVehicles[i];
-                        smgr.leavingVehicles.Remove(v_2);
+                        Vehicle vehicle = smgr.leavedVehicles[i];
+                        smgr.leavingVehicles.Remove(vehicle);
                         // The vehicle goes back to CharctorManager and is not destroyed.
-                        CharctorManager.FreeVehicle(v_2);
+                        CharctorManager.FreeVehicle(vehicle);
                     }
                     smgr.leavedVehicles.Clear();
                 }
@@ -288,9 +287,9 @@ namespace Hotfix
             {
                 for (int i = 0; i < walkManager.playingHumans.Count; ++i)
                 {
-                    Human h_4 = walkManager.playingHumans[i];
-                    walkManager.comingHumans.Remove(h_4);
-                    h_4.GotoCheckinBuilding();
+                    Human hm = walkManager.playingHumans[i];
+                    walkManager.comingHumans.Remove(hm);
+                    hm.GotoCheckinBuilding();
                 }
                 walkManager.playingHumans.Clear();
             }
@@ -302,12 +301,12 @@ namespace Hotfix
             {
                 for (int i = 0; i < walkManager.backedHumans.Count; ++i)
                 {
-                    Human h_5 = walkManager.backedHumans[i];
-                    walkManager.backingHumans.Remove(h_5);
+                    Human hm = walkManager.backedHumans[i];
+                    walkManager.backingHumans.Remove(hm);
                     // A human is hidden before being freed. The walking count drops here, matching
                     // the increment in Comming.
-                    h_5.gameObject.SetActive(false);
-                    CharctorManager.FreeHuman(h_5);
+                    hm.gameObject.SetActive(false);
+                    CharctorManager.FreeHuman(hm);
                     --walkManager.walkPlayingHumanCount;
                 }
                 walkManager.backedHumans.Clear();
@@ -383,7 +382,7 @@ namespace Hotfix
         {
                 // The return value picks which walk entrance and exit objects are shown. Above 72
                 // the "Show" objects are active; otherwise the "Hide" objects are.
-                int parltype = UserDataHelper.User.GetParkingBuildingSeatCount(out int bikeSeatCount, out int carSeatCount);
+                int allSeatCount = UserDataHelper.User.GetParkingBuildingSeatCount(out int bikeSeatCount, out int carSeatCount);
                 SeatManager smgr1 = seatManagers[0];
                 // Capacity counts both free and occupied seats, so parked vehicles are never
                 // counted twice.
@@ -396,7 +395,7 @@ namespace Hotfix
                 while (diffcount-- > 0)
                     smgr2.leftSeats.Add(smgr2.allQueueSeats.Dequeue());
                 UpdateCarSeatEnvs(smgr2);
-            if (parltype <= 72)
+            if (allSeatCount <= 72)
             {
                 walkManager.walkEnterObjs[0].SetActive(false);
                 walkManager.walkEnterObjs[1].SetActive(true);
