@@ -18,7 +18,7 @@ namespace Hotfix
             public GameObject LvMax;
             public Text Lv;
             public Text LvValue;
-            public Text timeValue;
+            public Text statValue;
         }
         private ParkingItem[] parkingItems;
 
@@ -46,7 +46,7 @@ namespace Hotfix
                 LvMax = panel.Find("LvMax").gameObject,
                 Lv = panel.Find("Logo/Level").GetComponent<Text>(),
                 LvValue = panel.Find("LvValue/Text").GetComponent<Text>(),
-                timeValue = panel.Find("LeftSeat/Text").GetComponent<Text>(),
+                statValue = panel.Find("LeftSeat/Text").GetComponent<Text>(),
             };
 
             //效率
@@ -62,7 +62,7 @@ namespace Hotfix
                 LvNeed = btn.transform.Find("Price").GetComponent<Text>(),
                 LvMax = panel2.Find("LvMax").gameObject,
                 Lv = panel2.Find("Logo/Level").GetComponent<Text>(),
-                timeValue = panel2.Find("Customs/Text").GetComponent<Text>(),
+                statValue = panel2.Find("Customs/Text").GetComponent<Text>(),
             };
 
             UpdateStatus();
@@ -131,16 +131,16 @@ namespace Hotfix
             {
                 // Remaining seats are shown only after the parking building exists and has
                 // finished initialising. Until then the field is blank.
-                parkingItem.timeValue.text = string.Format("{0}", BuildingManager.parkingBuilding.allLeftSeatCount);
+                parkingItem.statValue.text = string.Format("{0}", BuildingManager.parkingBuilding.allLeftSeatCount);
             }
             else
             {
-                parkingItem.timeValue.text = string.Format("{0}", "");
+                parkingItem.statValue.text = string.Format("{0}", "");
             }
             // The last entry of lvlSplit is the maximum level. The check is an exact match, so it
             // relies on the level never going past that value.
-            var mx = conf.lvlSplit[conf.lvlSplit.Length - 1];
-            if (info.level == mx)
+            var maxLevel = conf.lvlSplit[conf.lvlSplit.Length - 1];
+            if (info.level == maxLevel)
             {
                 parkingItem.LvUp.gameObject.SetActive(false);
                 parkingItem.LvMax.SetActive(true);
@@ -166,7 +166,7 @@ namespace Hotfix
             var buffValue = (float)UserProperty.GetPassengerAddition();
             // The shown efficiency is the base value times the passenger buff. For example, a base
             // of 2.5 times a buff of 1.2 shows as "3.0", followed by the unit text.
-            parkingItem.timeValue.text = string.Format("{0:f1}{1}", baseEff * buffValue, UserDef.GetTextStringByID(13415));
+            parkingItem.statValue.text = string.Format("{0:f1}{1}", baseEff * buffValue, UserDef.GetTextStringByID(13415));
 
             // The maximum is judged on the base efficiency without the buff, so a buff never hides
             // the upgrade button.

@@ -38,11 +38,11 @@ namespace Hotfix
         /// </summary>
         Vector3 GenRandomwMovePoint(CommonSeat cseat)
         {
-            var arr = new List<int>(randomwMoveIdxs);
-            arr.Remove(cseat.moveIdx);
+            var otherIdxs = new List<int>(randomwMoveIdxs);
+            otherIdxs.Remove(cseat.moveIdx);
             // Random.Range with int arguments excludes the upper bound, so every remaining index
             // can be drawn.
-            cseat.moveIdx = arr[Random.Range(0, arr.Count)];
+            cseat.moveIdx = otherIdxs[Random.Range(0, otherIdxs.Count)];
             return randomwMovePoints[cseat.moveIdx];
         }
 

@@ -42,7 +42,7 @@ namespace Hotfix
             UpdateItems();
         }
 
-        void DoItemEffect(int i, bool go)
+        void DoItemEffect(int i, bool claimable)
         {
             // Killing tweens and resetting colour and scale first stops repeated calls from
             // stacking loops or freezing mid-fade.
@@ -50,8 +50,8 @@ namespace Hotfix
             upItems[i].Can.color = Color.white;
             upItems[i].Can.transform.DOKill();
             upItems[i].Can.transform.localScale = Vector3.one;
-            upItems[i].Can.gameObject.SetActive(go);
-            if (go)
+            upItems[i].Can.gameObject.SetActive(claimable);
+            if (claimable)
             {
                 upItems[i].Can.DOFade(0.0f, 1f).From().SetLoops(-1, LoopType.Yoyo);
                 // The day-seven icon pulses less, 1.05 against 1.1.

@@ -124,11 +124,11 @@ namespace Hotfix
                             seq.Append(skiCar.DOMove(skiCarPathPoints[idx][0], skiCarPathPers[idx][0] * cseat.serviceTime).SetEase(Ease.Linear)); //回转上升阶段
                             seq.Append(skiCar.DOMove(skiCarPathPoints[idx][1], skiCarPathPers[idx][1] * cseat.serviceTime).SetEase(Ease.InCubic));//第一段下滑
                             seq.Append(skiCar.DOMove(skiCarPathPoints[idx][2], skiCarPathPers[idx][2] * cseat.serviceTime).SetEase(Ease.OutCubic).OnComplete(SkiCarMoveOver));//第二段下滑
-                            float tt = 0.5f;
+                            float tiltTime = 0.5f;
                             // Tilts forward where the first drop starts, then levels out in half
                             // the time where the second drop starts.
-                            seq.Insert(skiCarPathPers[idx][0] * cseat.serviceTime, skiCar.DOLocalRotate(new Vector3(-30, 0, 0), tt).SetEase(Ease.InOutBack));
-                            seq.Insert((skiCarPathPers[idx][0] + skiCarPathPers[idx][1]) * cseat.serviceTime, skiCar.DOLocalRotate(new Vector3(0, 0, 0), tt / 2).SetEase(Ease.InOutBack));
+                            seq.Insert(skiCarPathPers[idx][0] * cseat.serviceTime, skiCar.DOLocalRotate(new Vector3(-30, 0, 0), tiltTime).SetEase(Ease.InOutBack));
+                            seq.Insert((skiCarPathPers[idx][0] + skiCarPathPers[idx][1]) * cseat.serviceTime, skiCar.DOLocalRotate(new Vector3(0, 0, 0), tiltTime / 2).SetEase(Ease.InOutBack));
 
                             break;
                         case 6:
