@@ -86,10 +86,10 @@ namespace Hotfix
             var conf = UserDef.Parking.Config;
             if (idx == 0)
             {
-                UserDef.LvUpNeedConvertMax(info.level, conf.lvlupNeed, conf.lvlupNeedUnit, out double num, out MoneyUnitType unit);
+                UserDef.LvUpNeedConvertMax(info.level, conf.lvlupNeed, conf.lvlupNeedUnit, out double cost, out MoneyUnitType unit);
                 // The level rises and the effects run only after the money has been taken
                 // successfully.
-                if (UserDataHelper.User.ReduceMoney(num, unit, true))
+                if (UserDataHelper.User.ReduceMoney(cost, unit, true))
                 {
                     BuildingManager.PlayAddLvEffect(conf.id);
                     info.level++;
@@ -102,8 +102,8 @@ namespace Hotfix
             }
             else
             {
-                UserDef.LvUpNeedConvertMax(info.efficiency, conf.efficImpNeed[0], conf.efficImpNeedUnit[0], out double num, out MoneyUnitType unit);
-                if (UserDataHelper.User.ReduceMoney(num, unit, true))
+                UserDef.LvUpNeedConvertMax(info.efficiency, conf.efficImpNeed[0], conf.efficImpNeedUnit[0], out double cost, out MoneyUnitType unit);
+                if (UserDataHelper.User.ReduceMoney(cost, unit, true))
                 {
                     info.efficiency++;
                     UpdateStatus();
@@ -149,9 +149,9 @@ namespace Hotfix
             {
                 parkingItem.LvUp.gameObject.SetActive(true);
                 parkingItem.LvMax.SetActive(false);
-                UserDef.LvUpNeedConvertMax(info.level, conf.lvlupNeed, conf.lvlupNeedUnit, out double num, out MoneyUnitType unit);
-                parkingItem.LvNeed.text = UserDef.MoneyString(num, unit);
-                parkingItem.LvUp.interactableColor = UserDataHelper.User.CheckMoney(num, unit);
+                UserDef.LvUpNeedConvertMax(info.level, conf.lvlupNeed, conf.lvlupNeedUnit, out double cost, out MoneyUnitType unit);
+                parkingItem.LvNeed.text = UserDef.MoneyString(cost, unit);
+                parkingItem.LvUp.interactableColor = UserDataHelper.User.CheckMoney(cost, unit);
             }
         }
         void UpdateStatus_EfficiencyPanel()
@@ -181,9 +181,9 @@ namespace Hotfix
                 parkingItem.LvMax.SetActive(false);
                 // Only the first entry of the efficiency cost arrays is used for every efficiency
                 // level.
-                UserDef.LvUpNeedConvertMax(info.efficiency, conf.efficImpNeed[0], conf.efficImpNeedUnit[0], out double num, out MoneyUnitType unit);
-                parkingItem.LvNeed.text = UserDef.MoneyString(num, unit);
-                parkingItem.LvUp.interactableColor = UserDataHelper.User.CheckMoney(num, unit);
+                UserDef.LvUpNeedConvertMax(info.efficiency, conf.efficImpNeed[0], conf.efficImpNeedUnit[0], out double cost, out MoneyUnitType unit);
+                parkingItem.LvNeed.text = UserDef.MoneyString(cost, unit);
+                parkingItem.LvUp.interactableColor = UserDataHelper.User.CheckMoney(cost, unit);
             }
         }
 
