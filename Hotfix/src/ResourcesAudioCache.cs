@@ -13,10 +13,10 @@ namespace Hotfix
         List<Object> lsReference = new List<Object>();
         Dictionary<string, Object> dicCache = new Dictionary<string, Object>();
 
-        public ResourcesAudioCache(string _t, int mcc)
+        public ResourcesAudioCache(string cacheType, int maxCount)
         {
-            type = _t;
-            maxCacheCount = mcc;
+            type = cacheType;
+            maxCacheCount = maxCount;
         }
         public void Add(string name, Object ob)
         {

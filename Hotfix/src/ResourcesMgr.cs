@@ -111,16 +111,16 @@ namespace Hotfix
 
         static void AddPrefab(string type, string name, UnityEngine.Object ob)
         {
-            if (prefabCaches.TryGetValue(type, out var rinst))
+            if (prefabCaches.TryGetValue(type, out var cache))
             {
-                rinst.AddPrefab(name, ob);
+                cache.AddPrefab(name, ob);
             }
         }
         static UnityEngine.Object GetPrefab(string type, string name)
         {
-            if (prefabCaches.TryGetValue(type, out var rinst))
+            if (prefabCaches.TryGetValue(type, out var cache))
             {
-                return rinst.GetPrefab(name);
+                return cache.GetPrefab(name);
             }
             return null;
         }
@@ -342,8 +342,8 @@ namespace Hotfix
         {
             if (loadedAssetBundles.TryGetValue(video_type, out var assetBundle))
             {
-                VideoClip go = assetBundle.LoadAsset<VideoClip>(name);
-                return go;
+                VideoClip clip = assetBundle.LoadAsset<VideoClip>(name);
+                return clip;
             }
             Debug.LogError("未找到视频AB => videos/" + name + ".ab");
             return null;

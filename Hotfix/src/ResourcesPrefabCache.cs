@@ -14,10 +14,10 @@ namespace Hotfix
         public List<Object> lsPrefabReference = new List<Object>();
         public Dictionary<string, Object> dicPrefabCache = new Dictionary<string, Object>();
 
-        public ResourcesPrefabCache(string _t, int mcc)
+        public ResourcesPrefabCache(string cacheType, int maxCount)
         {
-            type = _t;
-            maxCacheCount = mcc;
+            type = cacheType;
+            maxCacheCount = maxCount;
         }
         public void AddPrefab(string name, Object ob)
         {
