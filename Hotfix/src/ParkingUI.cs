@@ -18,7 +18,7 @@ namespace Hotfix
             public GameObject LvMax;
             public Text Lv;
             public Text LvValue;
-            public Text timeValue;
+            public Text statValue;
         }
         private ParkingItem[] parkingItems;
 
@@ -46,7 +46,7 @@ namespace Hotfix
                 LvMax = panel.Find("LvMax").gameObject,
                 Lv = panel.Find("Logo/Level").GetComponent<Text>(),
                 LvValue = panel.Find("LvValue/Text").GetComponent<Text>(),
-                timeValue = panel.Find("LeftSeat/Text").GetComponent<Text>(),
+                statValue = panel.Find("LeftSeat/Text").GetComponent<Text>(),
             };
 
             //效率
@@ -62,7 +62,7 @@ namespace Hotfix
                 LvNeed = btn.transform.Find("Price").GetComponent<Text>(),
                 LvMax = panel2.Find("LvMax").gameObject,
                 Lv = panel2.Find("Logo/Level").GetComponent<Text>(),
-                timeValue = panel2.Find("Customs/Text").GetComponent<Text>(),
+                statValue = panel2.Find("Customs/Text").GetComponent<Text>(),
             };
 
             UpdateStatus();
@@ -86,10 +86,10 @@ namespace Hotfix
             var conf = UserDef.Parking.Config;
             if (idx == 0)
             {
-                UserDef.LvUpNeedConvertMax(info.level, conf.lvlupNeed, conf.lvlupNeedUnit, out double num, out MoneyUnitType unit);
+                UserDef.LvUpNeedConvertMax(info.level, conf.lvlupNeed, conf.lvlupNeedUnit, out double cost, out MoneyUnitType unit);
                 // The level rises and the effects run only after the money has been taken
                 // successfully.
-                if (UserDataHelper.User.ReduceMoney(num, unit, true))
+                if (UserDataHelper.User.ReduceMoney(cost, unit, true))
                 {
                     BuildingManager.PlayAddLvEffect(conf.id);
                     info.level++;
@@ -102,8 +102,8 @@ namespace Hotfix
             }
             else
             {
-                UserDef.LvUpNeedConvertMax(info.efficiency, conf.efficImpNeed[0], conf.efficImpNeedUnit[0], out double num, out MoneyUnitType unit);
-                if (UserDataHelper.User.ReduceMoney(num, unit, true))
+                UserDef.LvUpNeedConvertMax(info.efficiency, conf.efficImpNeed[0], conf.efficImpNeedUnit[0], out double cost, out MoneyUnitType unit);
+                if (UserDataHelper.User.ReduceMoney(cost, unit, true))
                 {
                     info.efficiency++;
                     UpdateStatus();
@@ -131,16 +131,16 @@ namespace Hotfix
             {
                 // Remaining seats are shown only after the parking building exists and has
                 // finished initialising. Until then the field is blank.
-                parkingItem.timeValue.text = string.Format("{0}", BuildingManager.parkingBuilding.allLeftSeatCount);
+                parkingItem.statValue.text = string.Format("{0}", BuildingManager.parkingBuilding.allLeftSeatCount);
             }
             else
             {
-                parkingItem.timeValue.text = string.Format("{0}", "");
+                parkingItem.statValue.text = string.Format("{0}", "");
             }
             // The last entry of lvlSplit is the maximum level. The check is an exact match, so it
             // relies on the level never going past that value.
-            var mx = conf.lvlSplit[conf.lvlSplit.Length - 1];
-            if (info.level == mx)
+            var maxLevel = conf.lvlSplit[conf.lvlSplit.Length - 1];
+            if (info.level == maxLevel)
             {
                 parkingItem.LvUp.gameObject.SetActive(false);
                 parkingItem.LvMax.SetActive(true);
@@ -149,9 +149,9 @@ namespace Hotfix
             {
                 parkingItem.LvUp.gameObject.SetActive(true);
                 parkingItem.LvMax.SetActive(false);
-                UserDef.LvUpNeedConvertMax(info.level, conf.lvlupNeed, conf.lvlupNeedUnit, out double num, out MoneyUnitType unit);
-                parkingItem.LvNeed.text = UserDef.MoneyString(num, unit);
-                parkingItem.LvUp.interactableColor = UserDataHelper.User.CheckMoney(num, unit);
+                UserDef.LvUpNeedConvertMax(info.level, conf.lvlupNeed, conf.lvlupNeedUnit, out double cost, out MoneyUnitType unit);
+                parkingItem.LvNeed.text = UserDef.MoneyString(cost, unit);
+                parkingItem.LvUp.interactableColor = UserDataHelper.User.CheckMoney(cost, unit);
             }
         }
         void UpdateStatus_EfficiencyPanel()
@@ -166,7 +166,7 @@ namespace Hotfix
             var buffValue = (float)UserProperty.GetPassengerAddition();
             // The shown efficiency is the base value times the passenger buff. For example, a base
             // of 2.5 times a buff of 1.2 shows as "3.0", followed by the unit text.
-            parkingItem.timeValue.text = string.Format("{0:f1}{1}", baseEff * buffValue, UserDef.GetTextStringByID(13415));
+            parkingItem.statValue.text = string.Format("{0:f1}{1}", baseEff * buffValue, UserDef.GetTextStringByID(13415));
 
             // The maximum is judged on the base efficiency without the buff, so a buff never hides
             // the upgrade button.
@@ -181,9 +181,9 @@ namespace Hotfix
                 parkingItem.LvMax.SetActive(false);
                 // Only the first entry of the efficiency cost arrays is used for every efficiency
                 // level.
-                UserDef.LvUpNeedConvertMax(info.efficiency, conf.efficImpNeed[0], conf.efficImpNeedUnit[0], out double num, out MoneyUnitType unit);
-                parkingItem.LvNeed.text = UserDef.MoneyString(num, unit);
-                parkingItem.LvUp.interactableColor = UserDataHelper.User.CheckMoney(num, unit);
+                UserDef.LvUpNeedConvertMax(info.efficiency, conf.efficImpNeed[0], conf.efficImpNeedUnit[0], out double cost, out MoneyUnitType unit);
+                parkingItem.LvNeed.text = UserDef.MoneyString(cost, unit);
+                parkingItem.LvUp.interactableColor = UserDataHelper.User.CheckMoney(cost, unit);
             }
         }
 
