@@ -64,8 +64,8 @@ namespace Hotfix
             // unvisited entry.
             for (int i = 0; i < taskShowList.Count; i++)
             {
-                var user = UserDataHelper.User.GetTask(taskShowList[i].id);
-                if (user.successStatus && !user.getStatus)
+                var taskInfo = UserDataHelper.User.GetTask(taskShowList[i].id);
+                if (taskInfo.successStatus && !taskInfo.getStatus)
                 {
                     var config = taskShowList[i];
                     taskShowList.RemoveAt(i);
@@ -168,28 +168,28 @@ namespace Hotfix
             }
         }
 
-        public void Check(config_task e)
+        public void Check(config_task config)
         {
             // Each case returns early while its goal is unmet. Breaking out of the switch means
             // the goal is met, and task types not listed here count as met immediately.
-            switch (e.taskType)
+            switch (config.taskType)
             {
                 case (uint)TaskType.UpMap:
                 {
-                    if (UserDataHelper.User.MapLv < e.map)
+                    if (UserDataHelper.User.MapLv < config.map)
                     {
                         // Invoke is called directly, so this throws if no handler is subscribed to
                         // the event.
-                        UpdateTaskEvent.Invoke(this, e.id);
+                        UpdateTaskEvent.Invoke(this, config.id);
                         return;
                     }
                     break;
                 }
                 case (uint)TaskType.CreateBuilding:
                 {
-                    if (UserDataHelper.User.GetBuildingInfo(e.region) == null)
+                    if (UserDataHelper.User.GetBuildingInfo(config.region) == null)
                     {
-                        UpdateTaskEvent.Invoke(this, e.id);
+                        UpdateTaskEvent.Invoke(this, config.id);
                         return;
                     }
                     break;
@@ -198,9 +198,9 @@ namespace Hotfix
                 {
                     // GetBuildingInfo is dereferenced without a null check, so the building must
                     // already exist for this region.
-                    if (UserDataHelper.User.GetBuildingInfo(e.region).level < e.demandLevel)
+                    if (UserDataHelper.User.GetBuildingInfo(config.region).level < config.demandLevel)
                     {
-                        UpdateTaskEvent.Invoke(this, e.id);
+                        UpdateTaskEvent.Invoke(this, config.id);
                         return;
                     }
                     break;
@@ -211,25 +211,25 @@ namespace Hotfix
                     // A staff level task is checked as an efficiency task. For reception, one
                     // receptionist at or above demandLevel is enough, and
                     // success is set here without going through the auto-done notice below.
-                    if (e.region == (int)RegionType.Checkin)
+                    if (config.region == (int)RegionType.Checkin)
                     {
                         for (int i = 0; i < UserDataHelper.User.receptionists.Count; i++)
                         {
-                            if (UserDataHelper.User.receptionists[i].level >= e.demandLevel)
+                            if (UserDataHelper.User.receptionists[i].level >= config.demandLevel)
                             {
-                                UserDataHelper.User.GetTask(e.id).SetSuccessStatus(true);
-                                FinishTaskEvent.Invoke(this,e.id);
+                                UserDataHelper.User.GetTask(config.id).SetSuccessStatus(true);
+                                FinishTaskEvent.Invoke(this,config.id);
                                 return;
                             }
                         }
-                        UpdateTaskEvent.Invoke(this,e.id);
+                        UpdateTaskEvent.Invoke(this,config.id);
                         return;
                     }
                     else
                     {
-                        if (UserDataHelper.User.GetBuildingInfo(e.region).efficiency < e.demandLevel)
+                        if (UserDataHelper.User.GetBuildingInfo(config.region).efficiency < config.demandLevel)
                         {
-                            UpdateTaskEvent.Invoke(this,e.id);
+                            UpdateTaskEvent.Invoke(this,config.id);
                             return;
                         }
                     }
@@ -237,19 +237,19 @@ namespace Hotfix
                 }
                 case (uint)TaskType.BuildingStaffNum:
                 {
-                    if (e.region == (int)RegionType.Checkin)
+                    if (config.region == (int)RegionType.Checkin)
                     {
-                        if (UserDataHelper.User.receptionists.Count < e.demandLevel)
+                        if (UserDataHelper.User.receptionists.Count < config.demandLevel)
                         {
-                            UpdateTaskEvent.Invoke(this,e.id);
+                            UpdateTaskEvent.Invoke(this,config.id);
                             return;
                         }
                     }
                     else
                     {
-                        if (UserDataHelper.User.GetBuildingInfo(e.region).seatNum < e.demandLevel)
+                        if (UserDataHelper.User.GetBuildingInfo(config.region).seatNum < config.demandLevel)
                         {
-                            UpdateTaskEvent.Invoke(this,e.id);
+                            UpdateTaskEvent.Invoke(this,config.id);
                             return;
                         }
                     }
@@ -260,12 +260,12 @@ namespace Hotfix
 
             // The notice box is shown only when AutoDoNoticed says so, before the task is marked
             // as succeeded.
-            if(UserDataHelper.User.AutoDoNoticed(e.id))
+            if(UserDataHelper.User.AutoDoNoticed(config.id))
             {
                 MessageBoxUI.Show(UserDef.GetTextStringByID(11705));
             }
-            UserDataHelper.User.GetTask(e.id).SetSuccessStatus(true);
-            FinishTaskEvent.Invoke(this,e.id);
+            UserDataHelper.User.GetTask(config.id).SetSuccessStatus(true);
+            FinishTaskEvent.Invoke(this,config.id);
         }
 
         public void GetReward(config_task config, bool isAds)
