@@ -26,8 +26,8 @@ namespace Hotfix
         {
             // These handlers are attached in _Start, so rows only refresh from these events after
             // the panel has started once.
-            InstanceMonoBase<TaskManager>.Instance.FinishTaskEvent += FinishTaskEvent;
-            InstanceMonoBase<TaskManager>.Instance.RewardTaskEvent += RewardTaskEvent;
+            InstanceMonoBase<TaskManager>.Instance.FinishTaskEvent += OnTaskFinished;
+            InstanceMonoBase<TaskManager>.Instance.RewardTaskEvent += OnTaskRewarded;
 
             transform.Find("Title/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13505);
             transform.Find("des").GetComponent<Text>().text = UserDef.GetTextStringByID(11706);
@@ -52,7 +52,7 @@ namespace Hotfix
         /// Redraws every row currently showing the finished task, so its buttons switch from
         /// jump-to to claim.
         /// </summary>
-        private void FinishTaskEvent(object sender, uint id)
+        private void OnTaskFinished(object sender, uint id)
         {
             for (int i = 0; i < scrollItems.Count; i++)
             {
@@ -63,7 +63,7 @@ namespace Hotfix
             }
         }
 
-        private void RewardTaskEvent(object sender, uint id)
+        private void OnTaskRewarded(object sender, uint id)
         {
         }
 
@@ -171,16 +171,16 @@ namespace Hotfix
         /// </summary>
         public bool CheckTaskType(config_task config)
         {
-            bool state = false;
+            bool found = false;
             for (int i = 0; i < scrollItems.Count; i++)
             {
                 if (scrollItems[i].used && scrollItems[i].config.taskType == config.taskType && scrollItems[i].config.region == config.region)
                 {
-                    state = true;
+                    found = true;
                     break;
                 }
             }
-            return state;
+            return found;
         }
         public void UpdateStatus()
         {
@@ -195,7 +195,7 @@ namespace Hotfix
             {
                 config_task config = config_task.Tabs[i];
 
-                ScrollItem su = null;
+                ScrollItem freeItem = null;
                 // Fewer than three rows exist during the first fills, so new rows are created.
                 // After that, a config can only take a row that has been freed. When none is free
                 // the scan stops, and later configs wait for the next refresh.
@@ -205,11 +205,11 @@ namespace Hotfix
                     {
                         if (scrollItems[j].used == false)
                         {
-                            su = scrollItems[j];
+                            freeItem = scrollItems[j];
                             break;
                         }
                     }
-                    if (su == null)
+                    if (freeItem == null)
                     {
                         break;
                     }
@@ -219,7 +219,7 @@ namespace Hotfix
                 if (CheckTaskShow(config) && !CheckTaskType(config) )
                 {
                     InstanceMonoBase<TaskManager>.Instance.AddTaskDic(config);
-                    if (su == null)
+                    if (freeItem == null)
                     {
                         RectTransform rtf = Instantiate(RTFtemp);
                         rtf.gameObject.SetActive(true);
@@ -257,13 +257,13 @@ namespace Hotfix
                     }
                     else
                     {
-                        su.used = true;
-                        su.config = config;
+                        freeItem.used = true;
+                        freeItem.config = config;
                         // Moves the refilled row to the end of both the hierarchy and the list, so
                         // list order follows hierarchy order.
-                        su.rtf.SetAsLastSibling();
-                        scrollItems.Remove(su);
-                        scrollItems.Add(su);
+                        freeItem.rtf.SetAsLastSibling();
+                        scrollItems.Remove(freeItem);
+                        scrollItems.Add(freeItem);
                     }
                 }
             }
