@@ -154,7 +154,7 @@ namespace Hotfix
                 return false;
             }
 
-            if (UserDataHelper.User.GetBuildingInfo(config.region) == null && config.taskType != 1)
+            if (UserDataHelper.User.GetBuildingInfo(config.region) == null && config.taskType != (uint)TaskType.CreateBuilding)
             {
                 return false;
             }
@@ -321,7 +321,7 @@ namespace Hotfix
                 title.text = UserDef.GetTextStringByID((uint)config.LanguageText);
                 // Type 1 text has no level placeholder. Other types insert demandLevel into the
                 // format string.
-                if (config.taskType == 1)
+                if (config.taskType == (uint)TaskType.CreateBuilding)
                 {
                     des.text = UserDef.GetTitleStringByID((uint)config.LanguageText);
                 }
@@ -329,7 +329,7 @@ namespace Hotfix
                 {
                     des.text = string.Format(UserDef.GetTitleStringByID((uint)config.LanguageText), config.demandLevel);
                 }
-                if (config.rewardType == 0)
+                if (config.rewardType == CurrencyType.Money)
                 {
                     awardType.sprite = SpriteAtlasManager.GetSprite("qian1", "SpriteAtlasIcons");
                     awardCount.text = string.Format("{0}{1}", config.reward, config.rewardUnit);
@@ -342,19 +342,19 @@ namespace Hotfix
 
                 switch (config.taskType)
                 {
-                    case 0:
+                    case (uint)TaskType.UpMap:
                         // Table ids start at 1, so map 1 reads entry 0. A map or region of 0 would
                         // index out of range.
                         logo.sprite = UserDef.GetLargeSpriteByID(config_map.Tabs[config.map - 1].pictureNum);
                         corner.gameObject.SetActive(false);
                         break;
-                    case 1:
+                    case (uint)TaskType.CreateBuilding:
                         logo.sprite = UserDef.GetLargeSpriteByID(config_building.Tabs[config.region - 1].titlePicture);
                         corner.gameObject.SetActive(false);
                         break;
-                    case 2:
-                    case 3:
-                    case 4:
+                    case (uint)TaskType.BuildingLevelUp:
+                    case (uint)TaskType.BuildingOutPut:
+                    case (uint)TaskType.BuildingStaffNum:
                         logo.sprite = UserDef.GetLargeSpriteByID(config_building.Tabs[config.region - 1].titlePicture);
                         corner.gameObject.SetActive(true);
                         // Types 2, 3 and 4 pick corner pictures 0, 1 and 2.
