@@ -13,7 +13,7 @@ namespace Hotfix
     {
         public float Speed = 1000f;
         bool _isRotate;
-        string getDownTimeStr = "";
+        string countDownPrefix = "";
 
         public int rewardIdx;
 
@@ -29,7 +29,7 @@ namespace Hotfix
 
         protected override void _Start()
         {
-            getDownTimeStr = UserDef.GetTextStringByID(12403);
+            countDownPrefix = UserDef.GetTextStringByID(12403);
             Speed = 1000f;
 
             text_turntable_downTime = transform.Find("CountDownText").GetComponent<Text>();
@@ -69,11 +69,11 @@ namespace Hotfix
             // Running totals of the probabilities. For example, 50, 30 and 20 become 50, 80 and
             // 100, and AdsSuccess draws a number from 0 to 99 against them.
             rates = new int[config_turntable.Tabs.Length];
-            int tempRate = 0;
+            int rateSum = 0;
             for (int i = 0; i < config_turntable.Tabs.Length; i++)
             {
-                tempRate += (int)config_turntable.Tabs[i].probability;
-                rates[i] = tempRate;
+                rateSum += (int)config_turntable.Tabs[i].probability;
+                rates[i] = rateSum;
             }
             // If the stored window has ended, spins are refilled and a new window starts now.
             if (UserDataHelper.User.turntableEndTime <= TimeTool.GetServerTimeSpanSecondsNow())
@@ -126,9 +126,9 @@ namespace Hotfix
             for (int i = 0; i < config_turntable.Tabs.Length; i++)
             {
                 config_turntable config = config_turntable.Tabs[i];
-                Image im = rotateGo.Find("Reward" + i + "/Type").GetComponent<Image>();
-                im.sprite = SpriteAtlasManager.GetSprite(UserDef.GetLargePictureByID(config.pictureNum), "SpriteAtlasIcons");
-                im.SetNativeSize();
+                Image icon = rotateGo.Find("Reward" + i + "/Type").GetComponent<Image>();
+                icon.sprite = SpriteAtlasManager.GetSprite(UserDef.GetLargePictureByID(config.pictureNum), "SpriteAtlasIcons");
+                icon.SetNativeSize();
                 switch (config.getType)
                 {
                     case 0:
@@ -156,7 +156,7 @@ namespace Hotfix
             // skipped.
             if(gameObject.activeSelf)
             {
-                text_turntable_downTime.text = getDownTimeStr + TimeTool.FormatTime(remainTime);
+                text_turntable_downTime.text = countDownPrefix + TimeTool.FormatTime(remainTime);
             }
         }
 
@@ -180,14 +180,14 @@ namespace Hotfix
             }
             UpdateUI();
 
-            System.Random rd = new System.Random();
-            int ranRate = rd.Next(0, 100);
+            System.Random random = new System.Random();
+            int draw = random.Next(0, 100);
             rewardIdx = 0;
             // Picks the highest index whose lower bound is at or below the draw. With totals 50,
             // 80 and 100, a draw of 85 gives index 2, and a draw of 49 gives index 0.
             for (int i = rates.Length - 1; i > 0; i--)
             {
-                if (ranRate >= rates[i - 1])
+                if (draw >= rates[i - 1])
                 {
                     rewardIdx = i;
                     break;
@@ -196,7 +196,7 @@ namespace Hotfix
             float oneSection = 360f / config_turntable.Tabs.Length;
             // With 6 rewards each section is 60 degrees. For index 2 the offset is 150 minus a
             // random 0 to 59, which gives a final angle between 210 and 269 degrees.
-            float rotRange = 360f - (oneSection * rewardIdx + oneSection / 2f - rd.Next(0, (int)oneSection));
+            float landingAngle = 360f - (oneSection * rewardIdx + oneSection / 2f - random.Next(0, (int)oneSection));
             // Resets the wheel first so that the tween's end angle alone decides where it lands.
             rotateGo.localRotation = Quaternion.Euler(0f, 0f, 0f);
             _isRotate = true;
@@ -206,7 +206,7 @@ namespace Hotfix
             lightSpeedScale = showPanelAnimTime;
             // 1440 adds four full turns before the landing angle. FastBeyond360 keeps those turns
             // instead of taking the shortest path.
-            rotateGo.DOLocalRotate(new Vector3(0f, 0f, -(1440 + rotRange)), ContinuousTime, RotateMode.FastBeyond360).OnComplete(ShowReward);
+            rotateGo.DOLocalRotate(new Vector3(0f, 0f, -(1440 + landingAngle)), ContinuousTime, RotateMode.FastBeyond360).OnComplete(ShowReward);
         }
 
         public void ShowReward()
@@ -215,13 +215,13 @@ namespace Hotfix
             config_turntable config = config_turntable.Tabs[rewardIdx];
             Debug.Log("获得奖励" + config.name + config.number);
 
-            switch (config_turntable.Tabs[rewardIdx].getType)
+            switch (config.getType)
             {
                 case 0://金币
                     EffectManager.PlayMoveMoneyUIEffect(config.number * MainCanvas.allOutput_m, MainCanvas.allOutput_mu);
                     break;
                 case 1://钻石
-                    EffectManager.PlayMoveDiamondUIEffect(((int)config.number));
+                    EffectManager.PlayMoveDiamondUIEffect((int)config.number);
                     break;
                 case 2://卡包
                     CardboxUI.AutoShow((int)config.number, false);
