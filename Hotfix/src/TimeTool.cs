@@ -10,7 +10,7 @@ namespace Hotfix
     public static class TimeTool
     {
         private const string LeaveTimeKey = "_LeaveTime_";
-        private static readonly DateTime startSpanTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
+        private static readonly DateTime unixEpoch = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc);
 
         private static DateTime startTime;
         private static DateTime leaveTime;
@@ -51,7 +51,7 @@ namespace Hotfix
 
         public static double GetServerTimeSpanSecondsNow()
         {
-            return (DateTime.UtcNow - startSpanTime).TotalSeconds;
+            return (DateTime.UtcNow - unixEpoch).TotalSeconds;
         }
 
         /// <summary>
@@ -65,7 +65,7 @@ namespace Hotfix
             {
                 if ((long)GetServerTimeSpanSecondsNow() > tomorrowSpanSeconds)
                 {
-                    tomorrowSpanSeconds = (long)(DateTime.Today.AddDays(1).ToUniversalTime() - startSpanTime).TotalSeconds;
+                    tomorrowSpanSeconds = (long)(DateTime.Today.AddDays(1).ToUniversalTime() - unixEpoch).TotalSeconds;
                 }
                 return tomorrowSpanSeconds;
             }
