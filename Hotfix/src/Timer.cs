@@ -57,11 +57,11 @@ public class Timer
     }
 
     //光子中游戏暂停
-    public void OnApplicationPause(int gameHTtime)
+    public void OnApplicationPause(int pausedSeconds)
     {
         // Subtracts whole seconds spent paused without firing Tick or TimeOver; the next Update
         // reports any overrun.
-        this.f_CurTime -= gameHTtime;
+        this.f_CurTime -= pausedSeconds;
     }
 
     //停止计时   
