@@ -17,21 +17,21 @@ namespace Hotfix
 
         protected void Read(System.IO.TextReader sr)
         {
-            string sTemp;
-            while ((sTemp = sr.ReadLine()) != null)
+            string line;
+            while ((line = sr.ReadLine()) != null)
             {
                 // 注释行和空行跳过, 同 CfgReader
-                if (sTemp.StartsWith(CfgReader.FLAG_COMMENT) || string.Empty == sTemp.Trim())
+                if (line.StartsWith(CfgReader.FLAG_COMMENT) || string.Empty == line.Trim())
                     continue;
-                string[] arrString = sTemp.Split(FLAG_FIELD);
+                string[] fields = line.Split(FLAG_FIELD);
                 // 第一行是列名
                 if (m_dictColumn.Count == 0)
                 {
-                    for (int i = 0; i < arrString.Length; ++i)
-                        m_dictColumn[arrString[i]] = i;
+                    for (int i = 0; i < fields.Length; ++i)
+                        m_dictColumn[fields[i]] = i;
                     continue;
                 }
-                m_listRecord.Add(arrString);
+                m_listRecord.Add(fields);
             }
         }
 
