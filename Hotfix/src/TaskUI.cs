@@ -26,8 +26,8 @@ namespace Hotfix
         {
             // These handlers are attached in _Start, so rows only refresh from these events after
             // the panel has started once.
-            InstanceMonoBase<TaskManager>.Instance.FinishTaskEvent += FinishTaskEvent;
-            InstanceMonoBase<TaskManager>.Instance.RewardTaskEvent += RewardTaskEvent;
+            InstanceMonoBase<TaskManager>.Instance.FinishTaskEvent += OnTaskFinished;
+            InstanceMonoBase<TaskManager>.Instance.RewardTaskEvent += OnTaskRewarded;
 
             transform.Find("Title/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13505);
             transform.Find("des").GetComponent<Text>().text = UserDef.GetTextStringByID(11706);
@@ -52,7 +52,7 @@ namespace Hotfix
         /// Redraws every row currently showing the finished task, so its buttons switch from
         /// jump-to to claim.
         /// </summary>
-        private void FinishTaskEvent(object sender, uint id)
+        private void OnTaskFinished(object sender, uint id)
         {
             for (int i = 0; i < scrollItems.Count; i++)
             {
@@ -63,7 +63,7 @@ namespace Hotfix
             }
         }
 
-        private void RewardTaskEvent(object sender, uint id)
+        private void OnTaskRewarded(object sender, uint id)
         {
         }
 
@@ -154,7 +154,7 @@ namespace Hotfix
                 return false;
             }
 
-            if (UserDataHelper.User.GetBuildingInfo(config.region) == null && config.taskType != 1)
+            if (UserDataHelper.User.GetBuildingInfo(config.region) == null && config.taskType != (uint)TaskType.CreateBuilding)
             {
                 return false;
             }
@@ -171,16 +171,16 @@ namespace Hotfix
         /// </summary>
         public bool CheckTaskType(config_task config)
         {
-            bool state = false;
+            bool found = false;
             for (int i = 0; i < scrollItems.Count; i++)
             {
                 if (scrollItems[i].used && scrollItems[i].config.taskType == config.taskType && scrollItems[i].config.region == config.region)
                 {
-                    state = true;
+                    found = true;
                     break;
                 }
             }
-            return state;
+            return found;
         }
         public void UpdateStatus()
         {
@@ -195,7 +195,7 @@ namespace Hotfix
             {
                 config_task config = config_task.Tabs[i];
 
-                ScrollItem su = null;
+                ScrollItem freeItem = null;
                 // Fewer than three rows exist during the first fills, so new rows are created.
                 // After that, a config can only take a row that has been freed. When none is free
                 // the scan stops, and later configs wait for the next refresh.
@@ -205,11 +205,11 @@ namespace Hotfix
                     {
                         if (scrollItems[j].used == false)
                         {
-                            su = scrollItems[j];
+                            freeItem = scrollItems[j];
                             break;
                         }
                     }
-                    if (su == null)
+                    if (freeItem == null)
                     {
                         break;
                     }
@@ -219,7 +219,7 @@ namespace Hotfix
                 if (CheckTaskShow(config) && !CheckTaskType(config) )
                 {
                     InstanceMonoBase<TaskManager>.Instance.AddTaskDic(config);
-                    if (su == null)
+                    if (freeItem == null)
                     {
                         RectTransform rtf = Instantiate(RTFtemp);
                         rtf.gameObject.SetActive(true);
@@ -257,13 +257,13 @@ namespace Hotfix
                     }
                     else
                     {
-                        su.used = true;
-                        su.config = config;
+                        freeItem.used = true;
+                        freeItem.config = config;
                         // Moves the refilled row to the end of both the hierarchy and the list, so
                         // list order follows hierarchy order.
-                        su.rtf.SetAsLastSibling();
-                        scrollItems.Remove(su);
-                        scrollItems.Add(su);
+                        freeItem.rtf.SetAsLastSibling();
+                        scrollItems.Remove(freeItem);
+                        scrollItems.Add(freeItem);
                     }
                 }
             }
@@ -321,7 +321,7 @@ namespace Hotfix
                 title.text = UserDef.GetTextStringByID((uint)config.LanguageText);
                 // Type 1 text has no level placeholder. Other types insert demandLevel into the
                 // format string.
-                if (config.taskType == 1)
+                if (config.taskType == (uint)TaskType.CreateBuilding)
                 {
                     des.text = UserDef.GetTitleStringByID((uint)config.LanguageText);
                 }
@@ -329,7 +329,7 @@ namespace Hotfix
                 {
                     des.text = string.Format(UserDef.GetTitleStringByID((uint)config.LanguageText), config.demandLevel);
                 }
-                if (config.rewardType == 0)
+                if (config.rewardType == CurrencyType.Money)
                 {
                     awardType.sprite = SpriteAtlasManager.GetSprite("qian1", "SpriteAtlasIcons");
                     awardCount.text = string.Format("{0}{1}", config.reward, config.rewardUnit);
@@ -342,19 +342,19 @@ namespace Hotfix
 
                 switch (config.taskType)
                 {
-                    case 0:
+                    case (uint)TaskType.UpMap:
                         // Table ids start at 1, so map 1 reads entry 0. A map or region of 0 would
                         // index out of range.
                         logo.sprite = UserDef.GetLargeSpriteByID(config_map.Tabs[config.map - 1].pictureNum);
                         corner.gameObject.SetActive(false);
                         break;
-                    case 1:
+                    case (uint)TaskType.CreateBuilding:
                         logo.sprite = UserDef.GetLargeSpriteByID(config_building.Tabs[config.region - 1].titlePicture);
                         corner.gameObject.SetActive(false);
                         break;
-                    case 2:
-                    case 3:
-                    case 4:
+                    case (uint)TaskType.BuildingLevelUp:
+                    case (uint)TaskType.BuildingOutPut:
+                    case (uint)TaskType.BuildingStaffNum:
                         logo.sprite = UserDef.GetLargeSpriteByID(config_building.Tabs[config.region - 1].titlePicture);
                         corner.gameObject.SetActive(true);
                         // Types 2, 3 and 4 pick corner pictures 0, 1 and 2.
