@@ -14,12 +14,12 @@ namespace Hotfix
         {
             get
             {
-                if (CSingleton<T>._instance == null)
+                if (_instance == null)
                 {
-                    CSingleton<T>._instance = new T();
+                    _instance = new T();
                 }
 
-                return CSingleton<T>._instance;
+                return _instance;
             }
         }
     }
