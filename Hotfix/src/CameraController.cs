@@ -46,8 +46,8 @@ namespace Hotfix
         private Vector3 cameraSrcPosition;
         private float src2touchLenth;
         private float curr2touchLenth;
-        private const float zoomSpeed1 = 1000;
-        private const float zoomSpeed2 = 0.02f;
+        private const float scrollZoomSpeed = 1000;
+        private const float pinchZoomSpeed = 0.02f;
 
         private const float deviationDistance = -200f;
 
@@ -112,7 +112,7 @@ namespace Hotfix
         /// </summary>
         private float GetMoveDistanceScale()
         {
-            return (mainCam.orthographicSize - orthographicSizeMM.x) / move_dist_scale_range * 1f + 1;
+            return (mainCam.orthographicSize - orthographicSizeMM.x) / move_dist_scale_range * moveDistanceScale + 1;
         }
 
         private static Ray cornerRay;
@@ -267,7 +267,7 @@ namespace Hotfix
                 if (scroll != 0 && !GuideManager.IsGuide)
                 {
                     // Scrolling up gives a positive axis value and shrinks the size, zooming in.
-                    ScaleCameraOrthographicSize(mainCam.orthographicSize - Time.deltaTime * scroll * zoomSpeed1);
+                    ScaleCameraOrthographicSize(mainCam.orthographicSize - Time.deltaTime * scroll * scrollZoomSpeed);
                 }
             }
             else if (Input.touchCount > 0)
@@ -341,7 +341,7 @@ namespace Hotfix
                             curr2touchLenth = Vector2.Distance(t0.position, t1.position);
                             // Scale is relative to the size at pinch start: spreading 100 pixels
                             // farther apart reduces it by 2.
-                            ScaleCameraOrthographicSize(orthographicSize + (src2touchLenth - curr2touchLenth) * zoomSpeed2);
+                            ScaleCameraOrthographicSize(orthographicSize + (src2touchLenth - curr2touchLenth) * pinchZoomSpeed);
                         }
                     }
                     // When one finger lifts, dragging continues from the remaining finger's
@@ -370,13 +370,13 @@ namespace Hotfix
             RaycastHit[] hits = Physics.RaycastAll(mainCam.ScreenPointToRay(position), farClipPlane, hitLayer);
             if (hits.Length > 0)
             {
-                InteractiveObj temp = hits[0].collider.GetComponent<InteractiveObj>();
+                InteractiveObj top = hits[0].collider.GetComponent<InteractiveObj>();
                 for (int i = 1; i < hits.Length; i++)
                 {
-                    InteractiveObj r = hits[i].collider.GetComponent<InteractiveObj>();
-                    if (temp.sort < r.sort) temp = r;
+                    InteractiveObj other = hits[i].collider.GetComponent<InteractiveObj>();
+                    if (top.sort < other.sort) top = other;
                 }
-                if (temp) temp.OnInteractived();
+                if (top) top.OnInteractived();
             }
             isDownOpt = false;
         }
@@ -391,10 +391,10 @@ namespace Hotfix
             }
             else if (Input.touchCount == 1)
             {
-                Touch t = Input.GetTouch(0);
-                if (t.phase == TouchPhase.Ended && isDownOpt)
+                Touch touch = Input.GetTouch(0);
+                if (touch.phase == TouchPhase.Ended && isDownOpt)
                 {
-                    CheckInteractive(t.position);
+                    CheckInteractive(touch.position);
                 }
             }
         }
@@ -435,7 +435,7 @@ namespace Hotfix
             });
         }
 
-        private const float moveCameraDefaultduration = 0.035f;
+        private const float moveCameraSecondsPerUnit = 0.035f;
         /// <summary>
         /// Duration scales with travel distance: 20 units from the current look-at point takes 0.7
         /// seconds; 0.5 seconds if the view ray misses Ground.
@@ -443,7 +443,7 @@ namespace Hotfix
         public static void MoveCameraDefaultOrthographicSize(Vector3 pos, TweenCallback OnMoveEnd = null)
         {
             float duration = 0.5f;
-            if (Physics.Raycast(new Ray(mainCam.transform.position, mainCam.transform.forward), out RaycastHit hit, farClipPlane, hitGroundLayer)) duration = Vector3.Distance(pos, hit.point) * moveCameraDefaultduration;
+            if (Physics.Raycast(new Ray(mainCam.transform.position, mainCam.transform.forward), out RaycastHit hit, farClipPlane, hitGroundLayer)) duration = Vector3.Distance(pos, hit.point) * moveCameraSecondsPerUnit;
             mainCam.orthographicSize = defaultOrthographicSize;
             mainCam.transform.DOComplete(true);
             Main.ShieldOperationMask(true);
