@@ -141,7 +141,7 @@ namespace Hotfix
         {
             // Resets zoom and waits a frame so the UI corners and the camera are settled before
             // raycasting.
-            CameraController.mainCam.orthographicSize = 10f;
+            CameraController.mainCam.orthographicSize = CameraController.defaultOrthographicSize;
 
             yield return new WaitForEndOfFrame();
 
@@ -185,7 +185,7 @@ namespace Hotfix
         public void LookAtTargetAndBackWithHalfScreenUI(Vector3 target, TweenCallback OnMoveEnd, float duration, float delay = 0.8f)
         {
             //备份原座标系              
-            Vector3 t = CameraController.GetCurrLookAtPosition();
+            Vector3 backupLookAt = CameraController.GetCurrLookAtPosition();
 
             transform.Find("BottomHalfScreen").GetComponent<RectTransform>().GetWorldCorners(fourCornersArray);
 

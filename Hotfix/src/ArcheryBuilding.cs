@@ -65,41 +65,40 @@ namespace Hotfix
         {
             var arrow_prefab_data = config_Equipe_Arrows[Random.Range(0, config_Equipe_Arrows.Length)];
 
-            Transform trf = ResourcesMgr.LoadPrefabWithInstance_Humans(arrow_prefab_data.prefab).transform;
-            arrowCache.Enqueue(trf);
+            Transform arrow = ResourcesMgr.LoadPrefabWithInstance_Humans(arrow_prefab_data.prefab).transform;
+            arrowCache.Enqueue(arrow);
             if (arrowCache.Count > maxArrowCount)//超出一定量时，删除多余的箭矢
             {
                 Transform des_arrow = arrowCache.Dequeue();
                 des_arrow.DOScale(0, arrowDisappearTime).SetDelay(arrowDisappearDelayTime).SetEase(Ease.Linear).OnComplete(() => GameObject.Destroy(des_arrow.gameObject));
             }
-            Transform br = _seat.owner.transform.Find(arrow_prefab_data.path);
-            Vector3 pos = br.position + new Vector3(0.075f, -0.1f, 0.2f);
-            trf.position = pos;
+            Transform hand = _seat.owner.transform.Find(arrow_prefab_data.path);
+            Vector3 pos = hand.position + new Vector3(0.075f, -0.1f, 0.2f);
+            arrow.position = pos;
             float offsetZ = Random.Range(0, 360);
-            const float time_z = arrowFlyTimeBase;
             Sequence seq = DOTween.Sequence();
             float endz = Random.Range(arrowFlyRangeZ.x, arrowFlyRangeZ.y);
             // Flight time scales with distance, but is never below 0.7s. For example, 6.5 units
             // would give 0.5s, which is raised to 0.7s. 12 units gives about 0.92s.
             float actualTime_Z = endz / arrowFlyDistBase * arrowFlyTimeBase;
-            actualTime_Z = actualTime_Z >= time_z * 0.7f ? actualTime_Z : time_z * 0.7f;
+            actualTime_Z = actualTime_Z >= arrowFlyTimeBase * 0.7f ? actualTime_Z : arrowFlyTimeBase * 0.7f;
             // Half the flight is spent rising and half falling to y = -1, so the arc peaks at the
             // midpoint.
-            float _t = actualTime_Z * 0.5f;
-            seq.Append(trf.DOMoveZ(endz + pos.z, actualTime_Z).SetEase(Ease.Linear));
+            float halfTime = actualTime_Z * 0.5f;
+            seq.Append(arrow.DOMoveZ(endz + pos.z, actualTime_Z).SetEase(Ease.Linear));
             var endx = Random.Range(arrowFlyRangeX.x, arrowFlyRangeX.y);
-            seq.Insert(0, trf.DOMoveX(endx + pos.x, actualTime_Z).SetEase(Ease.Linear));
+            seq.Insert(0, arrow.DOMoveX(endx + pos.x, actualTime_Z).SetEase(Ease.Linear));
             var endy = Random.Range(arrowFlyRangeY.x, arrowFlyRangeY.y);
-            seq.Insert(0, trf.DOMoveY(pos.y + endy, _t).SetEase(Ease.OutCirc));
-            seq.Insert(_t, trf.DOMoveY(-1, _t).SetEase(Ease.InCirc));
+            seq.Insert(0, arrow.DOMoveY(pos.y + endy, halfTime).SetEase(Ease.OutCirc));
+            seq.Insert(halfTime, arrow.DOMoveY(-1, halfTime).SetEase(Ease.InCirc));
             // Maps the spreads into tilt angles. Y maps 0.5–1.5 to 0–15 degrees, so 1.0 gives 7.5.
             // X maps -0.5..0.5 to -5..0.
             endx = (endx + arrowFlyRangeX.x) / (arrowFlyRangeX.y - arrowFlyRangeX.x) * 5f;
             endy = (endy - arrowFlyRangeY.x) / (arrowFlyRangeY.y - arrowFlyRangeY.x) * 15f;
-            seq.Insert(0, trf.DOLocalRotate(new Vector3(-endy, endx * 0.5f, offsetZ * 0.5f), _t).SetEase(Ease.Linear));
-            seq.Insert(_t, trf.DOLocalRotate(new Vector3(endy * 3, endx, offsetZ), _t).SetEase(Ease.Linear));
+            seq.Insert(0, arrow.DOLocalRotate(new Vector3(-endy, endx * 0.5f, offsetZ * 0.5f), halfTime).SetEase(Ease.Linear));
+            seq.Insert(halfTime, arrow.DOLocalRotate(new Vector3(endy * 3, endx, offsetZ), halfTime).SetEase(Ease.Linear));
             // Hitting any trigger stops the flight, and the arrow stays where it landed.
-            ArrowTrigger arrowTrigger = trf.gameObject.AddComponent<ArrowTrigger>();
+            ArrowTrigger arrowTrigger = arrow.gameObject.AddComponent<ArrowTrigger>();
             arrowTrigger.callBack = () =>
             {
                 seq.Kill();
