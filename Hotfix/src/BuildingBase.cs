@@ -34,11 +34,11 @@ namespace Hotfix
 
         public override void _Awake()
         {
-            var strs = name.Split(new char[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries);
+            var nameParts = name.Split(new char[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries);
             // Names not split into exactly two parts keep the default BuildID and load no config.
-            if (strs.Length == 2)
+            if (nameParts.Length == 2)
             {
-                BuildID = System.Convert.ToUInt32(strs[0]);
+                BuildID = System.Convert.ToUInt32(nameParts[0]);
 
                 if (BuildID > 0)
                 {
@@ -65,8 +65,8 @@ namespace Hotfix
         protected void GencorrectDirt(Transform dirt)
         {
             // Only the arrow's horizontal heading is kept, as a rotation about the up axis.
-            float f = Mathf.Atan2(dirt.forward.x, dirt.forward.z) * Mathf.Rad2Deg;
-            correctDirt = Quaternion.AngleAxis(f, Vector3.up);
+            float yaw = Mathf.Atan2(dirt.forward.x, dirt.forward.z) * Mathf.Rad2Deg;
+            correctDirt = Quaternion.AngleAxis(yaw, Vector3.up);
         }
 
         public virtual void OnReceiveMessage(BuildingMsgType type, int state = 0)
@@ -106,7 +106,7 @@ namespace Hotfix
             // single effect.
             if (Time.time > nextPlayTime)
             {
-                ParticleSystem systemGob = EffectManager.PlayAtPositon(config_Buildingex.lvUpEffect, lookAtPosition + config_Buildingex.lvUpEffectOffset).GetComponent<ParticleSystem>();
+                EffectManager.PlayAtPositon(config_Buildingex.lvUpEffect, lookAtPosition + config_Buildingex.lvUpEffectOffset).GetComponent<ParticleSystem>();
                 nextPlayTime = Time.time + 0.2f;
             }
         }

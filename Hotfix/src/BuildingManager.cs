@@ -43,20 +43,20 @@ namespace Hotfix
             CameraController.CameraRange2 = mapBuildingRoot.Find("CameraPoints/CameraRange2").position;
             CameraController.ImmediateMoveCamera(mapBuildingRoot.Find("CameraPoints/CameraStartLookAtPoint").position);
             //抖动建筑物
-            Transform sb = mapBuildingRoot.Find("Environment/ShakeBuildings");
+            Transform shakeRoot = mapBuildingRoot.Find("Environment/ShakeBuildings");
             // Indexed by ID minus 1. Child names must start with "<id>_", with IDs from 1 up to
             // the table length, or the store is out of range.
             shakeBuildings = new Transform[config_building.Tabs.Length];
-            if (sb)
+            if (shakeRoot)
             {
-                for (int i = 0; i < sb.childCount; i++)
+                for (int i = 0; i < shakeRoot.childCount; i++)
                 {
-                    Transform nsb = sb.GetChild(i);
-                    uint sbId = System.Convert.ToUInt32(nsb.name.Split(new char[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries)[0]);
+                    Transform shakeBuilding = shakeRoot.GetChild(i);
+                    uint buildID = System.Convert.ToUInt32(shakeBuilding.name.Split(new char[] { '_' }, System.StringSplitOptions.RemoveEmptyEntries)[0]);
                     // The renamed child no longer carries its ID, so this mapping happens only
                     // once.
-                    nsb.name = "ShakeBuildings";
-                    shakeBuildings[sbId - 1] = nsb;
+                    shakeBuilding.name = "ShakeBuildings";
+                    shakeBuildings[buildID - 1] = shakeBuilding;
                 }
             }
             Transform nBuildings = mapBuildingRoot.Find("Buildings");
@@ -207,7 +207,7 @@ namespace Hotfix
             {
                 CommonBuilding cb = bb as CommonBuilding;
                 if (cb.inited)
-                    return (float)cb.queuedHumans.Count / (float)cb.config.queueMax >= 0.75f;
+                    return (float)cb.queuedHumans.Count / cb.config.queueMax >= 0.75f;
             }
             return false;
         }
