@@ -121,15 +121,15 @@ namespace Hotfix
             for (int i = 0; i < this.fitemnames.Length; i++)
             {
                 Transform sfather = transform.Find(fitemnames[i]);
-                var ssbt = sfather.Find("LvUp").GetComponent<SpriteSwapButton>();
-                ssbt.transform.Find("Text (1)").GetComponent<Text>().text = UserDef.GetTextByID((uint)(13407 + i)).text;
+                var lvUpBtn = sfather.Find("LvUp").GetComponent<SpriteSwapButton>();
+                lvUpBtn.transform.Find("Text (1)").GetComponent<Text>().text = UserDef.GetTextByID((uint)(13407 + i)).text;
                 upItems[i] = new UpItem()
                 {
-                    Btn = ssbt,
+                    Btn = lvUpBtn,
                     LvMax = sfather.Find("LvMax").gameObject,
                     name = i == 0 ? sfather.Find("bg/Name").GetComponent<Text>() : sfather.Find("Name").GetComponent<Text>(),
                     desc = i == 0 ? sfather.Find("bg/Desc").GetComponent<Text>() : sfather.Find("Image/Desc").GetComponent<Text>(),
-                    cost = ssbt.transform.Find("Price").GetComponent<Text>(),
+                    cost = lvUpBtn.transform.Find("Price").GetComponent<Text>(),
                     lv = i == 2 ? sfather.Find("Image/LvBG/Level").GetComponent<Text>() : null
                 };
                 upItems[i].descColor = upItems[i].desc.color;
@@ -138,13 +138,13 @@ namespace Hotfix
                 int idx = i;
                 // A long-press button fires through onLongClick instead of onClick, so only one
                 // listener is added and one press never buys twice.
-                if(ssbt.GetComponent<LongClickSSButton>())
+                if(lvUpBtn.GetComponent<LongClickSSButton>())
                 {
-                    ssbt.GetComponent<LongClickSSButton>().onLongClick.AddListener(() => { OnLvUp(idx); });
+                    lvUpBtn.GetComponent<LongClickSSButton>().onLongClick.AddListener(() => { OnLvUp(idx); });
                 }
                 else
                 {
-                    ssbt.onClick.AddListener(() => { OnLvUp(idx); });
+                    lvUpBtn.onClick.AddListener(() => { OnLvUp(idx); });
                 }
             }
 
@@ -186,7 +186,7 @@ namespace Hotfix
         private void InfoClick()
         {
             int configid = currSelectedIdx + pageIdxsStart;
-            var BuildingInfo = UserDataHelper.User.GetBuildingInfo((uint)(configid + 1));
+            var buildingInfo = UserDataHelper.User.GetBuildingInfo((uint)(configid + 1));
             config_building config = config_building.Tabs[configid];
             int nextLv = -1;
             for (int i = 0; i < config.lvlSplit.Length; i++)
@@ -208,7 +208,7 @@ namespace Hotfix
                 addObj.gameObject.SetActive(true);
                 addObj.Find("Lock").gameObject.SetActive(true);
                 addObj.Find("Line").gameObject.SetActive(true);
-                if(BuildingInfo.level >= config.lvlSplit[i])
+                if(buildingInfo.level >= config.lvlSplit[i])
                 {
                     addObj.Find("Lock").gameObject.SetActive(false);
                 }
@@ -239,7 +239,7 @@ namespace Hotfix
         /// </summary>
         void OnLvUp(int idx)
         {
-            var sfather = upItems[idx];
+            var upItem = upItems[idx];
             int configID = currSelectedIdx + pageIdxsStart;
             int buildingID = configID + 1;
 
@@ -269,16 +269,16 @@ namespace Hotfix
 
                     // Kills a running pulse first so a rapid second buy restarts from the current
                     // scale instead of stacking tweens.
-                    sfather.desc.rectTransform.DOKill();
+                    upItem.desc.rectTransform.DOKill();
                     // The colour restored is the one read at setup, as a pulse cut short leaves the
                     // highlight colour on the text.
-                    var srcColor = sfather.descColor;
-                    sfather.desc.color = config_colors.Tabs[2].color;
-                    sfather.desc.rectTransform.DOScale(1.2f, 0.1f).OnComplete(() =>
+                    var srcColor = upItem.descColor;
+                    upItem.desc.color = config_colors.Tabs[2].color;
+                    upItem.desc.rectTransform.DOScale(1.2f, 0.1f).OnComplete(() =>
                     {
-                        sfather.desc.rectTransform.DOScale(1f, 0.1f).SetDelay(showPanelAnimTime).OnComplete(() =>
+                        upItem.desc.rectTransform.DOScale(1f, 0.1f).SetDelay(showPanelAnimTime).OnComplete(() =>
                         {
-                            sfather.desc.color = srcColor;
+                            upItem.desc.color = srcColor;
                         });
                     });
                 }
@@ -382,7 +382,7 @@ namespace Hotfix
             // Past the last milestone nextLv stays -1, so the last picture is used; otherwise the
             // picture of the milestone just reached, e.g. milestones {1,25,50} at level 30 give
             // pictureNum[0] + 1.
-            int nextId = myConfig.pictureNum[0] + (curBuildingNextLevel < 0 ? myConfig.lvlSplit.Length - 1 : curLvlIdx);
+            int pictureId = myConfig.pictureNum[0] + (curBuildingNextLevel < 0 ? myConfig.lvlSplit.Length - 1 : curLvlIdx);
             // The shrink-and-swap animation plays only when the milestone index rose on the same
             // building; paging to another building or the first fill just swaps the sprite.
             if (lastLvIdx >= 0 && lastLvIdx < curLvlIdx && lastCongigId == configID)
@@ -391,13 +391,13 @@ namespace Hotfix
                 Icon.transform.DOComplete();
                 float srcScale = Icon.rectTransform.localScale.x;
                 Icon.rectTransform.DOScale(0f, 0.35f).OnComplete(()=>{
-                    Icon.sprite = SpriteAtlasManager.GetSprite(UserDef.GetLargePictureByID(nextId), "SpriteAtlasIcons");
+                    Icon.sprite = SpriteAtlasManager.GetSprite(UserDef.GetLargePictureByID(pictureId), "SpriteAtlasIcons");
                     Icon.rectTransform.DOScale(srcScale, 0.35f);
                 });
             }
             else
             {
-                Icon.sprite = SpriteAtlasManager.GetSprite(UserDef.GetLargePictureByID(nextId), "SpriteAtlasIcons");
+                Icon.sprite = SpriteAtlasManager.GetSprite(UserDef.GetLargePictureByID(pictureId), "SpriteAtlasIcons");
             }
             lastLvIdx = curLvlIdx;
             lastCongigId = configID;
@@ -415,7 +415,7 @@ namespace Hotfix
                 LvCurr.text = string.Format("{0}{1}", UserDef.GetTextByID(13401).text, myInfo.level);
                 // Progress inside the current milestone band, e.g. band 25..50 at level 30 gives
                 // (30-25)/(50-25) = 0.2.
-                LvSlider.value = (float)(myInfo.level - curBuildingCurLevel) / (float)(curBuildingNextLevel - curBuildingCurLevel);
+                LvSlider.value = (float)(myInfo.level - curBuildingCurLevel) / (curBuildingNextLevel - curBuildingCurLevel);
                 NextTimes.text = "x" + UserDef.MoneyStringIII(curBuildingNextLevelTimes, curBuildingNextLevelTimesUnit);
             }
 
@@ -429,8 +429,8 @@ namespace Hotfix
             }
 
             //产出和排队人数
-            UserDataHelper.User.GetCommonBuildingOutputAd(myInfo, out double myOutput, out MoneyUnitType mount);
-            showItems[0].text = UserDef.MoneyString(myOutput, mount);
+            UserDataHelper.User.GetCommonBuildingOutputAd(myInfo, out double myOutput, out MoneyUnitType outputUnit);
+            showItems[0].text = UserDef.MoneyString(myOutput, outputUnit);
             showItems[1].text = BuildingManager.GetCommonBuildingQueuedHumanCount((uint)(configID + 1)).ToString();
 
             //计算最多的收益
@@ -440,7 +440,7 @@ namespace Hotfix
             // the receptionists' and the parking limit, then scaled by output.
             double show_my_min_efficiency = System.Math.Min(UserDataHelper.User.GetCommonBuildingEfficiencyAd(myInfo.id) * myInfo.seatNum, System.Math.Min(receptioningBuilding_efficiency, parkingBuilding_parking));
             show_my_min_efficiency *= myOutput;
-            var show_my_min_mu = mount;
+            var show_my_min_mu = outputUnit;
             // Normalises to below 1000 by moving up one money unit per division, e.g. 2,500,000 in
             // unit U becomes 2.5 in unit U+2; this assumes the enum's units step by a factor of
             // 1000 in declaration order.
@@ -477,37 +477,37 @@ namespace Hotfix
 
             //升级和购买
             int ok = -100;
-            string ps = "";
+            string priceText = "";
             for (int i = 0; i < this.upItems.Length; i++)
             {
-                var sf = this.upItems[i];
+                var upItem = this.upItems[i];
 
                 if (i == 0)
                 {
                     // The true argument asks only for a check: ok and the price text come back
                     // without buying. -1 means the upgrade is maxed, 1 means it can be bought now.
-                    ok = UserDataHelper.User.AddCommonBuildingLevel((uint)(configID + 1), true, ref ps);
+                    ok = UserDataHelper.User.AddCommonBuildingLevel((uint)(configID + 1), true, ref priceText);
                 }
                 else if (i == 1)
                 {
-                    ok = UserDataHelper.User.AddCommonBuildingSeat((uint)(configID + 1), true, ref ps);
+                    ok = UserDataHelper.User.AddCommonBuildingSeat((uint)(configID + 1), true, ref priceText);
                 }
                 else
                 {
-                    ok = UserDataHelper.User.AddCommonBuildingEfficiency((uint)(configID + 1), true, ref ps);
+                    ok = UserDataHelper.User.AddCommonBuildingEfficiency((uint)(configID + 1), true, ref priceText);
                 }
 
                 if (ok == -1)
                 {
-                    sf.Btn.gameObject.SetActive(false);
-                    sf.LvMax.SetActive(true);
+                    upItem.Btn.gameObject.SetActive(false);
+                    upItem.LvMax.SetActive(true);
                 }
                 else
                 {
-                    sf.Btn.gameObject.SetActive(true);
-                    sf.LvMax.SetActive(false);
-                    sf.cost.text = ps;
-                    sf.Btn.interactableColor = (ok == 1) ? true : false;
+                    upItem.Btn.gameObject.SetActive(true);
+                    upItem.LvMax.SetActive(false);
+                    upItem.cost.text = priceText;
+                    upItem.Btn.interactableColor = ok == 1;
                 }
             }
 
