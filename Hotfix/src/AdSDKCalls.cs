@@ -84,9 +84,9 @@ namespace Hotfix
             }
         }
 
-        public static void ShowAd(CallBack c, string src = "")
+        public static void ShowAd(CallBack onSuccess, string src = "")
         {
-            callBack = c;
+            callBack = onSuccess;
             // A free video for this source, or GM mode, grants the reward at once without showing
             // an ad or touching music.
             if (!string.IsNullOrEmpty(src) && UserDataHelper.User.CheckFreeVideo(src)

@@ -158,7 +158,7 @@ namespace Hotfix
             // config table.
             UserData.CardInfo ci = UserDataHelper.User.cardInfos[(int)config.id - 1];
             rtf.transform.Find("Level").GetComponent<Image>().sprite = SpriteAtlasManager.GetSprite("LV" + ci.level, "SpriteAtlasIcons");
-            string percent = config.describe.Substring(config.describe.Length - 1, 1);
+            string sign = config.describe.Substring(config.describe.Length - 1, 1);
             // Region 1 cards of type 9 show a plain number; every other card shows a percentage.
             string symble = config.region == 1 && config.type == 9 ? "" : "%";
             int nextBuff = UserData.GetNextCardBuff(config, (int)ci.level);
@@ -171,7 +171,7 @@ namespace Hotfix
                 tran.anchoredPosition = new Vector2(0, tran.anchoredPosition.y);
                 tran.sizeDelta = new Vector2(300, tran.sizeDelta.y);
                 tran.GetComponent<Text>().alignment = TextAnchor.MiddleCenter;
-                tran.GetComponent<Text>().text = string.Format("{0}{1}{2} (Max)", percent, currBuff, symble);
+                tran.GetComponent<Text>().text = string.Format("{0}{1}{2} (Max)", sign, currBuff, symble);
                 // The Find check makes the Destroy run only once per item, since this method runs
                 // again on every UpdateStatus.
                 if (rtf.transform.Find("Buffs/A"))
@@ -182,8 +182,8 @@ namespace Hotfix
             }
             else
             {
-                rtf.transform.Find("Buffs/Buff0").GetComponent<Text>().text = string.Format("{0}{1}{2}", percent, currBuff, symble);
-                rtf.transform.Find("Buffs/Buff1").GetComponent<Text>().text = string.Format("{0}{1}{2}", percent, nextBuff, symble);
+                rtf.transform.Find("Buffs/Buff0").GetComponent<Text>().text = string.Format("{0}{1}{2}", sign, currBuff, symble);
+                rtf.transform.Find("Buffs/Buff1").GetComponent<Text>().text = string.Format("{0}{1}{2}", sign, nextBuff, symble);
             }
 
             Slider slider = rtf.transform.Find("Slider").GetComponent<Slider>();
