@@ -106,7 +106,7 @@ namespace Hotfix
             // single effect.
             if (Time.time > nextPlayTime)
             {
-                EffectManager.PlayAtPositon(config_Buildingex.lvUpEffect, lookAtPosition + config_Buildingex.lvUpEffectOffset).GetComponent<ParticleSystem>();
+                EffectManager.PlayAtPositon(config_Buildingex.lvUpEffect, lookAtPosition + config_Buildingex.lvUpEffectOffset);
                 nextPlayTime = Time.time + 0.2f;
             }
         }

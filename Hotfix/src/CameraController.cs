@@ -5,7 +5,7 @@ using UnityEngine.EventSystems;
 namespace Hotfix
 {
     /// <summary>
-    /// Orthographic camera tilted by cameraQuaternion; drags, pinches and scrolls are clamped so
+    /// Orthographic camera tilted by cameraEulerAngles; drags, pinches and scrolls are clamped so
     /// the ground corners stay inside CameraRange0..CameraRange2.
     /// </summary>
     public class CameraController : MonoBehaviour
@@ -25,7 +25,7 @@ namespace Hotfix
         /// </summary>
         private static Vector2 orthographicSizeMM = new Vector2(5, 15);
         public static int hitGroundLayer = 0;
-        public static Vector3 cameraQuaternion = new Vector3(40, -30, 0);
+        public static Vector3 cameraEulerAngles = new Vector3(40, -30, 0);
         /// <summary>
         /// Overwritten in Start with transform.forward * deviationDistance, so this literal only
         /// holds before Start runs.
@@ -71,7 +71,7 @@ namespace Hotfix
             Logger.Log($"moveOptDist:{moveOptDist}");
             beginPositions = new Vector3[2];
             endPositions = new Vector3[2];
-            transform.rotation = Quaternion.Euler(cameraQuaternion);
+            transform.rotation = Quaternion.Euler(cameraEulerAngles);
 
             hitLayer = LayerMask.GetMask("Interactive");
             hitGroundLayer = LayerMask.GetMask("Ground");

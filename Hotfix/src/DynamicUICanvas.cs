@@ -19,7 +19,7 @@ namespace Hotfix
             // The canvas is rotated to the camera's fixed angle so that text and rings placed in
             // world space face the viewer.
             RectTransform rect = transform.GetComponent<RectTransform>();
-            rect.rotation = Quaternion.Euler(CameraController.cameraQuaternion);
+            rect.rotation = Quaternion.Euler(CameraController.cameraEulerAngles);
             rect.pivot = new Vector2(0.5f, 0.5f);
             rect.sizeDelta = Vector2.one;
             HUDBarTemp = transform.Find("HUDBar").gameObject;

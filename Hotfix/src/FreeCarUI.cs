@@ -69,7 +69,7 @@ namespace Hotfix
             geted = false;
             // Only outside this guide step is the pop button rescheduled to reappear after
             // nextTime.
-            if(!GuideManager.guideSegIIs[1])
+            if(!GuideManager.guideSegRunning[1])
                 TimerManager.Instance.Timer("AdPop_" + config.id, config.nextTime, null, Main.mainCanvasInst.ShowPopBtn);
             base.ClosePanel();
         }

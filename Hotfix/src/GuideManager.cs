@@ -76,11 +76,11 @@ namespace Hotfix
         private static GuideUI _guideUI = null;
         public static bool IsGuide = false; //整个游戏是否在引导中
         public static bool IsCreateHuman = true;
-        public static bool [] guideSegIIs = new bool[10];
+        public static bool [] guideSegRunning = new bool[10];
         public static int notGuideId = -1;
         static bool loadedInfo;
         public bool IsTips;
-        public static bool IsGuideEx
+        public static bool IsGuideIdle
         {
             get
             {
@@ -283,7 +283,7 @@ namespace Hotfix
             IsGuide = true; // 整个游戏处于引导中标记
             UserDataHelper.User.guideSeg = guideInfo.segId; //用于记录玩家处于第几阶段
             // segId indexes a 10-entry array, so it must be 0–9.
-            guideSegIIs[guideInfo.segId] = true; //段落开始标记
+            guideSegRunning[guideInfo.segId] = true; //段落开始标记
             GuideUI.ShowGuideById(guideInfo.guideID);    //显示引导内容
         }
 
@@ -349,7 +349,7 @@ namespace Hotfix
             GuideUI.HidePanel();
             Main.mainCanvasInst.ShowUIPart(0);               //关闭教程UI显示控件
             UserDataHelper.User.FinishGuide(guideInfo.segId);       //完成此阶段教程，设置存档
-            guideSegIIs[guideInfo.segId] = false;                   //段落结束标记
+            guideSegRunning[guideInfo.segId] = false;                   //段落结束标记
             IsGuide = false;                                        //整个游戏结束教程标记
 
             // The guide put aside by StartGuideSegBySegId waits its full segDelay again, counted
@@ -388,9 +388,9 @@ namespace Hotfix
             Debug.Log("AllGuideOver");
             Main.mainCanvasInst.ShowUIPart(0);
             IsGuide = false;
-            for (int i = 0; i < guideSegIIs.Length; i++) //段落结束标记
+            for (int i = 0; i < guideSegRunning.Length; i++) //段落结束标记
             {
-                guideSegIIs[i] = false;
+                guideSegRunning[i] = false;
             }
         }
 

@@ -25,7 +25,7 @@ namespace Hotfix
         private void Start()
         {
             hudText = transform.Find("HUD").gameObject;
-            hudText.transform.rotation = Quaternion.Euler(CameraController.cameraQuaternion);
+            hudText.transform.rotation = Quaternion.Euler(CameraController.cameraEulerAngles);
             hudText.gameObject.SetActive(false);
             text_sb = new System.Text.StringBuilder();
         }
@@ -44,7 +44,7 @@ namespace Hotfix
                 {
                     // Live bubbles are turned to the camera rotation every step so they stay
                     // readable.
-                    emojis[i].gobj.transform.rotation = Quaternion.Euler(CameraController.cameraQuaternion);
+                    emojis[i].gobj.transform.rotation = Quaternion.Euler(CameraController.cameraEulerAngles);
                 }
                 else
                 {

@@ -24,6 +24,6 @@ namespace Hotfix
         /// False while disappearTime is zero or less, so a packet with no expiry never counts as
         /// expired.
         /// </summary>
-        public bool IsArrived { get { return disappearTime > 0 && Time.time >= disappearTime; } }
+        public bool IsExpired { get { return disappearTime > 0 && Time.time >= disappearTime; } }
     }
 }

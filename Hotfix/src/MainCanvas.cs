@@ -697,7 +697,7 @@ namespace Hotfix
                 UpdateTexts();
                 if (msgType == UIMsgType.ChangeMoney)
                 {
-                    if (GuideManager.IsGuideEx)
+                    if (GuideManager.IsGuideIdle)
                     {
                         //新手引导-> 第三次升级建筑 后的P弹窗  
                         if (UserDataHelper.User.CheckFinishGuide(6) == false && !InstanceMonoBase<GuideManager>.Instance.IsTips && UserDataHelper.User.CheckCreateCommonBuilding(4) == 0)
@@ -746,8 +746,8 @@ namespace Hotfix
             config_ad config = config_ad.Tabs[index - 1];
             DoHideAdBtnAnim(index - 1);
 
-            // The next pop is scheduled nextTime seconds later only while guideSegIIs[1] is false.
-            if (GuideManager.guideSegIIs[1] == false)
+            // The next pop is scheduled nextTime seconds later only while guideSegRunning[1] is false.
+            if (GuideManager.guideSegRunning[1] == false)
             {
                 InstanceMonoBase<TimerManager>.Instance.Timer("AdPop_" + config.id, config.nextTime, null, ShowPopBtn);
             }
@@ -879,7 +879,7 @@ namespace Hotfix
                     break;
             }
 
-            if (GuideManager.guideSegIIs[1] == false)
+            if (GuideManager.guideSegRunning[1] == false)
             {
                 InstanceMonoBase<TimerManager>.Instance.Timer("AdPop_" + config.id, config.nextTime, null, ShowPopBtn);
             }

@@ -186,12 +186,12 @@ namespace Hotfix
                         break;
                 }
 
-                // This runs every fixed step; clearing disappearTime starts an arrived
+                // This runs every fixed step; clearing disappearTime starts an expired
                 // envelope's shrink tween only once before its callback removes it.
                 for (int i = 0; i < leftReds.Count; i++)
                 {
                     InteractiveRed red = leftReds[i];
-                    if (red.IsArrived)
+                    if (red.IsExpired)
                     {
                         red.disappearTime = 0;
                         red.transform.DOScale(0, 0.2f).OnComplete(() =>

@@ -95,7 +95,7 @@ namespace Hotfix
                         // Even-numbered slots use enter/back/exit route 0 and odd-numbered slots
                         // use route 1.
                         ParkingSeat s = new ParkingSeat { id = (uint)k,
-                            pointRange = j % 2,
+                            routeIdx = j % 2,
                         };
                         s.targetPoint1 = t.position + seatTypeOffsets[i][k];
                         // targetPoint0 is the approach point. It sits sideways from the spot: to
@@ -134,7 +134,7 @@ namespace Hotfix
             {
                 Transform tpt = transform.Find(pointTypes[i]);
                 Transform t = tpt.Find("Enter0");
-                // Each route set holds two paths, indexed by ParkingSeat.pointRange (0 or 1). Any
+                // Each route set holds two paths, indexed by ParkingSeat.routeIdx (0 or 1). Any
                 // path may be empty, and callers check its length first.
                 seatManagers[i].enterPoints = new Vector3[2][];
                 seatManagers[i].enterPoints[0] = new Vector3[t.childCount];
@@ -501,10 +501,10 @@ namespace Hotfix
             if (vehicle.pointState == 0)
             {
                 vehicle.pathPointIdx = 0;
-                if (vehicle.pathPointIdx < smgr.enterPoints[ps.pointRange].Length)
+                if (vehicle.pathPointIdx < smgr.enterPoints[ps.routeIdx].Length)
                 {
                     vehicle.pointState = 1;
-                    vehicle.SetAgentDestination(smgr.enterPoints[ps.pointRange][vehicle.pathPointIdx++]);
+                    vehicle.SetAgentDestination(smgr.enterPoints[ps.routeIdx][vehicle.pathPointIdx++]);
                 }
                 else
                 {
@@ -515,9 +515,9 @@ namespace Hotfix
             {
                 if (vehicle.IsArrivedPoint)
                 {
-                    if (vehicle.pathPointIdx < smgr.enterPoints[ps.pointRange].Length)
+                    if (vehicle.pathPointIdx < smgr.enterPoints[ps.routeIdx].Length)
                     {
-                        vehicle.SetAgentDestination(smgr.enterPoints[ps.pointRange][vehicle.pathPointIdx++]);
+                        vehicle.SetAgentDestination(smgr.enterPoints[ps.routeIdx][vehicle.pathPointIdx++]);
                     }
                     else
                     {
@@ -587,9 +587,9 @@ namespace Hotfix
                 {
                     ParkingSeat ps = hm.vehicle.servedSeat as ParkingSeat;
                     SeatManager smgr = seatManagers[(int)hm.vehicle.charcterType];
-                    if (hm.vehicle.pathPointIdx < smgr.backPoints[ps.pointRange].Length)
+                    if (hm.vehicle.pathPointIdx < smgr.backPoints[ps.routeIdx].Length)
                     {
-                        hm.SetAgentDestination(smgr.backPoints[ps.pointRange][hm.vehicle.pathPointIdx++]);
+                        hm.SetAgentDestination(smgr.backPoints[ps.routeIdx][hm.vehicle.pathPointIdx++]);
                     }
                     else
                     {
@@ -715,7 +715,7 @@ namespace Hotfix
                     {
                         ParkingSeat ps = vehicle.servedSeat as ParkingSeat;
                         SeatManager smgr = seatManagers[(int)vehicle.charcterType];
-                        Vector3[] exitPoints = smgr.exitPoints[ps.pointRange];
+                        Vector3[] exitPoints = smgr.exitPoints[ps.routeIdx];
                         if (exitPoints.Length > vehicle.pathPointIdx)
                         {
                             vehicle.SetAgentDestination(exitPoints[vehicle.pathPointIdx++]);

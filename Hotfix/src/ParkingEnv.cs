@@ -10,7 +10,7 @@ namespace Hotfix
         public Vector3 targetPoint0;
         public Vector3 targetPoint1;
         public Quaternion reverseCorrectDirt;
-        public int pointRange;
+        public int routeIdx;
     }
 
     /// <summary>

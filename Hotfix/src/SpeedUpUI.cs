@@ -72,7 +72,7 @@ namespace Hotfix
             // flag only describes the latest showing.
             geted = false;
             // While this guide step is unfinished no popup timer is scheduled.
-            if (!GuideManager.guideSegIIs[1])
+            if (!GuideManager.guideSegRunning[1])
             {
                 TimerManager.Instance.Timer("AdPop_" + config.id, config.nextTime, null, Main.mainCanvasInst.ShowPopBtn);
             }

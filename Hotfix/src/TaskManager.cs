@@ -16,7 +16,7 @@ namespace Hotfix
         // Start is called before the first frame update
         void Start()
         {
-            // The list exists only after Start runs, so calling AddTaskDic or CheckTask earlier in
+            // The list exists only after Start runs, so calling AddShowTask or CheckTask earlier in
             // the same frame as Initialize finds it null.
             taskShowList = new List<config_task>();
         }
@@ -33,7 +33,7 @@ namespace Hotfix
         /// Null configs are ignored. The same config can be added twice, and a duplicate stays in
         /// the list.
         /// </summary>
-        public void AddTaskDic(config_task config)
+        public void AddShowTask(config_task config)
         {
             if (config==null)
             {
@@ -43,7 +43,7 @@ namespace Hotfix
             SortTaskShowList();
         }
 
-        public void RemoveTaskDic(config_task config)
+        public void RemoveShowTask(config_task config)
         {
             if (config==null)
             {

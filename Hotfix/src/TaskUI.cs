@@ -116,7 +116,7 @@ namespace Hotfix
 
             InstanceMonoBase<TaskManager>.Instance.GetReward(item.config, false);
             item.DesItem();
-            InstanceMonoBase<TaskManager>.Instance.RemoveTaskDic(item.config);
+            InstanceMonoBase<TaskManager>.Instance.RemoveShowTask(item.config);
 
             UpdateStatus();
         }
@@ -131,7 +131,7 @@ namespace Hotfix
         {
             InstanceMonoBase<TaskManager>.Instance.GetReward(item.config, true);
             item.DesItem();
-            InstanceMonoBase<TaskManager>.Instance.RemoveTaskDic(item.config);
+            InstanceMonoBase<TaskManager>.Instance.RemoveShowTask(item.config);
             UpdateStatus();
         }
 
@@ -218,7 +218,7 @@ namespace Hotfix
                 // it stays free for the next config.
                 if (CheckTaskShow(config) && !CheckTaskType(config) )
                 {
-                    InstanceMonoBase<TaskManager>.Instance.AddTaskDic(config);
+                    InstanceMonoBase<TaskManager>.Instance.AddShowTask(config);
                     if (freeItem == null)
                     {
                         RectTransform rtf = Instantiate(RTFtemp);

@@ -58,7 +58,7 @@ namespace Hotfix
             // Reset so a later showing recomputes its reward and reports not taken unless the ad
             // is watched again.
             geted = false;
-            if (!GuideManager.guideSegIIs[1])
+            if (!GuideManager.guideSegRunning[1])
             {
                 TimerManager.Instance.Timer("AdPop_" + config.id.ToString(), config.nextTime,null, Main.mainCanvasInst.ShowPopBtn);
             }
@@ -70,7 +70,7 @@ namespace Hotfix
             EffectManager.PlayMoveMoneyUIEffect(money, moneyUnitType);
             // Unlike SpeedUpUI, a reward here also re-arms the popup timer since there is no buff
             // countdown to do it.
-            if (!GuideManager.guideSegIIs[1])
+            if (!GuideManager.guideSegRunning[1])
             {
                 TimerManager.Instance.Timer("AdPop_" + config.id.ToString(), config.nextTime, null, Main.mainCanvasInst.ShowPopBtn);
             }
