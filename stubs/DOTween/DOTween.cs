@@ -10,7 +10,7 @@ namespace DG.Tweening
     public static class DOTween
     {
         internal static readonly List<Tween> tweens = new List<Tween>();
-        static DOTweenRunner runner;
+        static DOTweenComponent runner;
 
         public static Sequence Sequence()
         {
@@ -47,7 +47,7 @@ namespace DG.Tweening
             {
                 var go = new GameObject("[DOTween]");
                 UnityEngine.Object.DontDestroyOnLoad(go);
-                runner = go.AddComponent<DOTweenRunner>();
+                runner = go.AddComponent<DOTweenComponent>();
             }
         }
 
@@ -71,7 +71,7 @@ namespace DG.Tweening
     }
 
     /// <summary>Hidden object that drives the tweens from the frame loop.</summary>
-    internal sealed class DOTweenRunner : MonoBehaviour
+    internal sealed class DOTweenComponent : MonoBehaviour
     {
         void Update() => DOTween.Tick();
     }
