@@ -151,8 +151,7 @@ namespace UnityEngine
                     if (stack.Count == 0) done = true;
                     continue;
                 }
-                var y = stack.Peek().Current;
-                switch (y)
+                switch (stack.Peek().Current)
                 {
                     case IEnumerator nested: stack.Push(nested); continue;
                     case WaitForSeconds w: var until = Time.time + w.seconds; ready = () => Time.time >= until; break;
