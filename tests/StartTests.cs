@@ -30,7 +30,7 @@ public class StartTests
         {
             Assert.True(Game.RunUntil(() => Game.Text(Money) == "20.0K"), "money shown: " + Game.Text(Money));
             PlayerHost.Tap("MainCanvas/DownPanel/ShopUIBtn");
-            Game.RunUntil(() => false, 1);
+            Game.Run(1);
             PlayerHost.Tap("SecondBottomCanvas/ShopUI/Scroll View/Viewport/Content/CoinContent/CoinItemTemp(Clone)/GetBtn");
             Assert.True(Game.RunUntil(() => Game.Text(Money) != "20.0K", 5), "no ad reward");
         }
@@ -51,7 +51,7 @@ public class StartTests
         {
             Assert.True(Game.RunUntil(() => Game.Text(Money) == "50.0K"), "money shown: " + Game.Text(Money));
             PlayerHost.Tap("MainCanvas/DownPanel/ShopUIBtn");
-            Game.RunUntil(() => false, 1);
+            Game.Run(1);
             PlayerHost.Tap("SecondBottomCanvas/ShopUI/Scroll View/Viewport/Content/CoinContent/CoinItemTemp(Clone)/GetBtn");
             Assert.True(Game.RunUntil(() => Game.Text(Money) != "50.0K", 5), "no ad reward");
             earned = Game.Text(Money);
