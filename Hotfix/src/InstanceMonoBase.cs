@@ -19,7 +19,7 @@ public class InstanceMonoBase<T>  : MonoBehaviour where T : MonoBehaviour
             Destroy(Instance.gameObject);
 
         // Assigned before _Awake so subclasses can already reach Instance from their own setup.
-        Instance = base.GetComponent<T>();
+        Instance = GetComponent<T>();
 
         _Awake();
     }

@@ -18,34 +18,34 @@ namespace Hotfix
 		{
 			// UpdateUI and InitUI return early while this list is null, so OnEnable calls that
 			// come before _Start change nothing.
-			this.scrollItems = new List<ShopUI.Item>();
-			base.transform.Find("Title/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13508U);
-			this.cardContent = base.transform.Find("Scroll View/Viewport/Content/CardContent").GetComponent<RectTransform>();
-			this.cardContent.Find("Image/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(12703U);
-			this.diamondContent = base.transform.Find("Scroll View/Viewport/Content/DiamondContent").GetComponent<RectTransform>();
-			this.diamondContent.Find("Image/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(12702U);
-			this.coinContent = base.transform.Find("Scroll View/Viewport/Content/CoinContent").GetComponent<RectTransform>();
-			this.coinContent.Find("Image/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13509U);
-			this.cardItemTemp = base.transform.Find("CardItemTemp").GetComponent<RectTransform>();
-			this.coinItemTemp = base.transform.Find("CoinItemTemp").GetComponent<RectTransform>();
-			this.diamondItemTemp = base.transform.Find("DiamondItemTemp").GetComponent<RectTransform>();
-			base.transform.Find("Des").GetComponent<Text>().text = UserDef.GetTextStringByID(12608U);
+			scrollItems = new List<Item>();
+			transform.Find("Title/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13508U);
+			cardContent = transform.Find("Scroll View/Viewport/Content/CardContent").GetComponent<RectTransform>();
+			cardContent.Find("Image/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(12703U);
+			diamondContent = transform.Find("Scroll View/Viewport/Content/DiamondContent").GetComponent<RectTransform>();
+			diamondContent.Find("Image/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(12702U);
+			coinContent = transform.Find("Scroll View/Viewport/Content/CoinContent").GetComponent<RectTransform>();
+			coinContent.Find("Image/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13509U);
+			cardItemTemp = transform.Find("CardItemTemp").GetComponent<RectTransform>();
+			coinItemTemp = transform.Find("CoinItemTemp").GetComponent<RectTransform>();
+			diamondItemTemp = transform.Find("DiamondItemTemp").GetComponent<RectTransform>();
+			transform.Find("Des").GetComponent<Text>().text = UserDef.GetTextStringByID(12608U);
 			// Grid cells take the template's size so spawned items keep the size laid out on the
 			// template.
-			this.cardContent.GetComponent<GridLayoutGroup>().cellSize = this.cardItemTemp.sizeDelta;
-			this.coinContent.GetComponent<GridLayoutGroup>().cellSize = this.coinItemTemp.sizeDelta;
-			this.diamondContent.GetComponent<GridLayoutGroup>().cellSize = this.diamondItemTemp.sizeDelta;
-			this.InitUI();
+			cardContent.GetComponent<GridLayoutGroup>().cellSize = cardItemTemp.sizeDelta;
+			coinContent.GetComponent<GridLayoutGroup>().cellSize = coinItemTemp.sizeDelta;
+			diamondContent.GetComponent<GridLayoutGroup>().cellSize = diamondItemTemp.sizeDelta;
+			InitUI();
 		}
 
 		private void OnEnable()
 		{
-			this.UpdateUI();
+			UpdateUI();
 		}
 
 		private void UpdateUI()
 		{
-			if (this.scrollItems == null || this.cardContent == null)
+			if (scrollItems == null || cardContent == null)
 			{
 				return;
 			}
@@ -54,8 +54,8 @@ namespace Hotfix
 			for (int i = 0; i < config_box.Tabs.Length; i++)
 			{
 				config_box config = config_box.Tabs[i];
-				this.scrollItems[i].SetUI(config);
-				this.scrollItems[i].ContinueCountDown(config);
+				scrollItems[i].SetUI(config);
+				scrollItems[i].ContinueCountDown(config);
 			}
 		}
 
@@ -64,7 +64,7 @@ namespace Hotfix
 		/// </summary>
 		private void InitUI()
 		{
-			if (this.scrollItems == null || this.cardContent == null)
+			if (scrollItems == null || cardContent == null)
 			{
 				return;
 			}
@@ -74,29 +74,29 @@ namespace Hotfix
 				RectTransform rectTransform;
 				if (config.getType == 0U)
 				{
-					rectTransform = UnityEngine.Object.Instantiate<RectTransform>(this.coinItemTemp);
-					rectTransform.SetParent(this.coinContent, false);
+					rectTransform = Instantiate(coinItemTemp);
+					rectTransform.SetParent(coinContent, false);
 				}
 				else if (config.getType == 1U)
 				{
-					rectTransform = UnityEngine.Object.Instantiate<RectTransform>(this.diamondItemTemp);
-					rectTransform.SetParent(this.diamondContent, false);
+					rectTransform = Instantiate(diamondItemTemp);
+					rectTransform.SetParent(diamondContent, false);
 				}
 				else
 				{
-					rectTransform = UnityEngine.Object.Instantiate<RectTransform>(this.cardItemTemp);
-					rectTransform.SetParent(this.cardContent, false);
+					rectTransform = Instantiate(cardItemTemp);
+					rectTransform.SetParent(cardContent, false);
 				}
 				rectTransform.gameObject.SetActive(true);
-				ShopUI.Item item = new ShopUI.Item(rectTransform);
+				Item item = new Item(rectTransform);
 				// The lambda captures the per-iteration config, so each button claims its own
 				// entry and not the last entry in the table.
 				item.getBtn.onClick.AddListener(delegate()
 				{
-					this.GetClick(config);
+					GetClick(config);
 				});
 				item.SetUI(config);
-				this.scrollItems.Add(item);
+				scrollItems.Add(item);
 			}
 		}
 
@@ -106,7 +106,7 @@ namespace Hotfix
 		/// </summary>
 		private void GetClick(config_box config)
 		{
-			if (this.CheckCanGet(config))
+			if (CheckCanGet(config))
 			{
 				UserDataHelper.User.ClearShopDataById(config.id);
 				if (config.consumeType == 1U)
@@ -151,8 +151,8 @@ namespace Hotfix
 				}
 				// This assumes ids run from 1 with no gaps, in the same order as config_box.Tabs,
 				// so id - 1 is the item's index.
-				this.scrollItems[(int)config.id - 1].StartCountDown(config);
-				this.scrollItems[(int)config.id - 1].SetUI(config);
+				scrollItems[(int)config.id - 1].StartCountDown(config);
+				scrollItems[(int)config.id - 1].SetUI(config);
 			}
 		}
 
@@ -160,7 +160,7 @@ namespace Hotfix
 		{
 			AdSDKCalls.ShowAd(delegate()
 			{
-				this.AdsSuccess(config);
+				AdsSuccess(config);
 			}, "");
 		}
 
@@ -173,10 +173,10 @@ namespace Hotfix
 			UserDataHelper.User.SetShopData(config.id, 1);
 			if (UserDataHelper.User.GetShopData(config.id) >= config.frequency)
 			{
-				this.GetClick(config);
+				GetClick(config);
 				return;
 			}
-			this.UpdateUI();
+			UpdateUI();
 		}
 
 		/// <summary>
@@ -211,7 +211,7 @@ namespace Hotfix
 				}
 				// Not enough ads watched yet, so another ad is started and the result is false.
 				// Each ad's success callback re-enters GetClick until the count is reached.
-				this.AdsShow(config);
+				AdsShow(config);
 			}
 			return false;
 		}
@@ -222,7 +222,7 @@ namespace Hotfix
 		/// </summary>
 		public void RemoveCountDown()
 		{
-			if (this.scrollItems == null || this.cardContent == null)
+			if (scrollItems == null || cardContent == null)
 			{
 				return;
 			}
@@ -234,15 +234,15 @@ namespace Hotfix
 
 		public override void ClosePanel()
 		{
-			this.RemoveCountDown();
-			base.transform.parent.Find("CardUI").GetComponent<CardUI>().UpdateStatus();
+			RemoveCountDown();
+			transform.parent.Find("CardUI").GetComponent<CardUI>().UpdateStatus();
 			// When opened from CardUI, closing goes back to CardUI and clears the flag so later
 			// closes take the normal path.
 			if (ShopUI.FormCardUI)
 			{
 				Main.OpenUINoAnim("CardUI");
 				ShopUI.FormCardUI = false;
-				this.HidePanel();
+				HidePanel();
 				return;
 			}
 			base.ClosePanel();
@@ -256,7 +256,7 @@ namespace Hotfix
 		{
 			if (msgType == UIMsgType.ChangeDiamond)
 			{
-				this.UpdateUI();
+				UpdateUI();
 			}
 		}
 
@@ -268,7 +268,7 @@ namespace Hotfix
 
 		private RectTransform diamondItemTemp;
 
-		private List<ShopUI.Item> scrollItems;
+		private List<Item> scrollItems;
 
 		private RectTransform cardContent;
 
@@ -285,23 +285,23 @@ namespace Hotfix
 			public Item(RectTransform rtf)
 			{
 				this.rtf = rtf;
-				this.title = rtf.Find("Title").GetComponent<Text>();
-				this.lastCount = rtf.Find("LastCount").GetComponent<Text>();
-				this.countDownText = rtf.Find("CountDownTime").GetComponent<Text>();
-				this.rewardCount = rtf.Find("RewardCount").GetComponent<Text>();
-				this.getBtn = rtf.Find("GetBtn").GetComponent<Button>();
-				this.btnText = rtf.Find("GetBtn/Text").GetComponent<Text>();
-				this.BtnImg = rtf.Find("GetBtn/TypeImg").GetComponent<Image>();
-				this.rewardTypeImg = rtf.Find("RewardTypeImg").GetComponent<Image>();
+				title = rtf.Find("Title").GetComponent<Text>();
+				lastCount = rtf.Find("LastCount").GetComponent<Text>();
+				countDownText = rtf.Find("CountDownTime").GetComponent<Text>();
+				rewardCount = rtf.Find("RewardCount").GetComponent<Text>();
+				getBtn = rtf.Find("GetBtn").GetComponent<Button>();
+				btnText = rtf.Find("GetBtn/Text").GetComponent<Text>();
+				BtnImg = rtf.Find("GetBtn/TypeImg").GetComponent<Image>();
+				rewardTypeImg = rtf.Find("RewardTypeImg").GetComponent<Image>();
 			}
 
 			public void SetUI(config_box config)
 			{
 				this.config = config;
 				int watchedAds = UserDataHelper.User.GetShopData(config.id);
-				this.btnText.text = UserDef.GetTextStringByID(12604U);
-				this.rewardTypeImg.sprite = UserDef.GetLargeSpriteByID(config.pictureNum);
-				this.rewardTypeImg.SetNativeSize();
+				btnText.text = UserDef.GetTextStringByID(12604U);
+				rewardTypeImg.sprite = UserDef.GetLargeSpriteByID(config.pictureNum);
+				rewardTypeImg.SetNativeSize();
 				uint consumeType = config.consumeType;
 				if (consumeType != 0U)
 				{
@@ -309,69 +309,69 @@ namespace Hotfix
 					{
 						if (consumeType == 2U)
 						{
-							this.BtnImg.sprite = SpriteAtlasManager.GetSprite("qian1", "SpriteAtlasIcons");
-							this.lastCount.text = "";
-							this.btnText.text = UserDef.GetTextByID(12901U).text + config.frequency.ToString();
+							BtnImg.sprite = SpriteAtlasManager.GetSprite("qian1", "SpriteAtlasIcons");
+							lastCount.text = "";
+							btnText.text = UserDef.GetTextByID(12901U).text + config.frequency.ToString();
 						}
 					}
 					else
 					{
-						this.BtnImg.sprite = SpriteAtlasManager.GetSprite("zhuanshi", "SpriteAtlasIcons");
-						this.lastCount.text = "";
-						this.btnText.text = UserDef.GetTextByID(12901U).text + config.frequency.ToString();
+						BtnImg.sprite = SpriteAtlasManager.GetSprite("zhuanshi", "SpriteAtlasIcons");
+						lastCount.text = "";
+						btnText.text = UserDef.GetTextByID(12901U).text + config.frequency.ToString();
 					}
 				}
 				else
 				{
-					this.BtnImg.sprite = SpriteAtlasManager.GetSprite("guanggaotubiao", "SpriteAtlasIcons");
-					this.lastCount.text = string.Format(UserDef.GetTextStringByID(12605U), config.frequency);
+					BtnImg.sprite = SpriteAtlasManager.GetSprite("guanggaotubiao", "SpriteAtlasIcons");
+					lastCount.text = string.Format(UserDef.GetTextStringByID(12605U), config.frequency);
 					// A progress counter such as "2/3" is added only when more than one ad is
 					// needed.
 					if (config.frequency > 1U)
 					{
 						if (watchedAds >= config.frequency)
 						{
-							this.btnText.text = UserDef.GetTextStringByID(12604U);
+							btnText.text = UserDef.GetTextStringByID(12604U);
 						}
 						else
 						{
-							this.btnText.text = string.Format("{0}\n{1}/{2}", UserDef.GetTextStringByID(12604U), watchedAds, config.frequency);
+							btnText.text = string.Format("{0}\n{1}/{2}", UserDef.GetTextStringByID(12604U), watchedAds, config.frequency);
 						}
 					}
 				}
 				uint getType = config.getType;
 				if (getType == 0U)
 				{
-					this.title.text = "";
-					this.rewardCount.text = UserDef.MoneyString(MainCanvas.allOutput_m * config.number, MainCanvas.allOutput_mu);
+					title.text = "";
+					rewardCount.text = UserDef.MoneyString(MainCanvas.allOutput_m * config.number, MainCanvas.allOutput_mu);
 				}
 				else if (getType != 1U)
 				{
 					if (getType == 2U)
 					{
-						this.rewardCount.text = "";
-						this.title.text = string.Format(UserDef.GetTextStringByID(12601U), config.number);
+						rewardCount.text = "";
+						title.text = string.Format(UserDef.GetTextStringByID(12601U), config.number);
 					}
 					else if (getType == 3U)
 					{
-						this.rewardCount.text = "";
-						this.title.text = string.Format(UserDef.GetTextStringByID(12602U), config.number);
+						rewardCount.text = "";
+						title.text = string.Format(UserDef.GetTextStringByID(12602U), config.number);
 					}
 				}
 				else
 				{
-					this.title.text = "";
-					this.rewardCount.text = UserDef.GetTextByID(12901U).text + config.number.ToString();
+					title.text = "";
+					rewardCount.text = UserDef.GetTextByID(12901U).text + config.number.ToString();
 				}
 				// Disabled while a cooldown is running or when diamonds cannot cover the price.
 				// Money-priced items are never disabled here for lack of money.
 				if (UserDataHelper.User.GetShopCountDownData(config.id) > 0f || (config.consumeType == 1U && UserDataHelper.User.Diamond < config.frequency))
 				{
-					this.lastCount.text = "";
-					this.getBtn.interactable = false;
+					lastCount.text = "";
+					getBtn.interactable = false;
 					return;
 				}
-				this.getBtn.interactable = true;
+				getBtn.interactable = true;
 			}
 
 			/// <summary>
@@ -383,7 +383,7 @@ namespace Hotfix
 				if (config.coolTime > 0U)
 				{
 					UserDataHelper.User.SetCountDownData((int)config.id, (int)config.coolTime);
-					InstanceMonoBase<TimerManager>.Instance.Timer("Shop_" + config.id.ToString(), config.coolTime, new Timer.EventHandler(this.SetCountDownText), new Timer.EventHandlerTimeOver(this.CountDownOver));
+					InstanceMonoBase<TimerManager>.Instance.Timer("Shop_" + config.id.ToString(), config.coolTime, new Timer.EventHandler(SetCountDownText), new Timer.EventHandlerTimeOver(CountDownOver));
 				}
 			}
 
@@ -394,10 +394,10 @@ namespace Hotfix
 				// the text is cleared.
 				if (config.coolTime > 0U && shopCountDownData > 0f)
 				{
-					InstanceMonoBase<TimerManager>.Instance.Timer("Shop_" + config.id.ToString(), shopCountDownData, new Timer.EventHandler(this.SetCountDownText), new Timer.EventHandlerTimeOver(this.CountDownOver));
+					InstanceMonoBase<TimerManager>.Instance.Timer("Shop_" + config.id.ToString(), shopCountDownData, new Timer.EventHandler(SetCountDownText), new Timer.EventHandlerTimeOver(CountDownOver));
 					return;
 				}
-				this.countDownText.text = "";
+				countDownText.text = "";
 				UserDataHelper.User.SetCountDownData((int)config.id, 0);
 			}
 
@@ -407,14 +407,14 @@ namespace Hotfix
 				{
 					'_'
 				})[1]);
-				this.countDownText.text = TimeTool.FormatTime(remainTime) + UserDef.GetTextStringByID(12606U);
+				countDownText.text = TimeTool.FormatTime(remainTime) + UserDef.GetTextStringByID(12606U);
 			}
 
 			public void CountDownOver(string timerKey)
 			{
-				this.countDownText.text = "";
-				this.lastCount.text = string.Format(UserDef.GetTextStringByID(12605U), this.config.frequency);
-				this.getBtn.interactable = true;
+				countDownText.text = "";
+				lastCount.text = string.Format(UserDef.GetTextStringByID(12605U), config.frequency);
+				getBtn.interactable = true;
 			}
 
 			public Text title;

@@ -16,47 +16,47 @@ namespace Hotfix
 	{
 		protected override void _Start()
 		{
-			this.scrollItems = new List<StatisticsUI.ScrollItem>();
-			base.transform.Find("TopItem/Desc").GetComponent<Text>().text = UserDef.GetTextStringByID(11601U);
-			base.transform.Find("Title/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13504U);
+			scrollItems = new List<ScrollItem>();
+			transform.Find("TopItem/Desc").GetComponent<Text>().text = UserDef.GetTextStringByID(11601U);
+			transform.Find("Title/Text").GetComponent<Text>().text = UserDef.GetTextStringByID(13504U);
 			// Four summary slots in order: total output, parking seats used/total, parking
 			// efficiency, receptionist efficiency.
-			this.profits = new Text[4];
-			for (int i = 0; i < this.profits.Length; i++)
+			profits = new Text[4];
+			for (int i = 0; i < profits.Length; i++)
 			{
-				base.transform.Find(string.Format("TopItem/Frame ({0})/Name", i)).GetComponent<Text>().text = UserDef.GetTextStringByID((uint)(11602 + i));
-				this.profits[i] = base.transform.Find(string.Format("TopItem/Frame ({0})/Icon/Value", i)).GetComponent<Text>();
+				transform.Find(string.Format("TopItem/Frame ({0})/Name", i)).GetComponent<Text>().text = UserDef.GetTextStringByID((uint)(11602 + i));
+				profits[i] = transform.Find(string.Format("TopItem/Frame ({0})/Icon/Value", i)).GetComponent<Text>();
 			}
-			this.content = base.transform.Find("Scroll View/Viewport/Content").GetComponent<RectTransform>();
-			this.itemTemp = this.content.Find("ItemTemp").GetComponent<RectTransform>();
-			this.itemHeight = this.itemTemp.sizeDelta.y;
-			this.itemFullHeight = this.itemHeight + Main.UIItemSpace;
-			this.itemTemp.gameObject.SetActive(false);
+			content = transform.Find("Scroll View/Viewport/Content").GetComponent<RectTransform>();
+			itemTemp = content.Find("ItemTemp").GetComponent<RectTransform>();
+			itemHeight = itemTemp.sizeDelta.y;
+			itemFullHeight = itemHeight + Main.UIItemSpace;
+			itemTemp.gameObject.SetActive(false);
 			// crowdTexts runs in step with crowdColors, so both are indexed by GetCrowdImgColorIdx
 			// (0 to 2).
-			this.crowdTexts = new string[StatisticsUI.crowdColors.Length];
-			this.crowdTexts[0] = UserDef.GetTextStringByID(11610U);
-			this.crowdTexts[1] = UserDef.GetTextStringByID(11611U);
-			this.crowdTexts[2] = UserDef.GetTextStringByID(11612U);
-			this.CheckAddItems();
-			this.UpdateScrollItems();
+			crowdTexts = new string[crowdColors.Length];
+			crowdTexts[0] = UserDef.GetTextStringByID(11610U);
+			crowdTexts[1] = UserDef.GetTextStringByID(11611U);
+			crowdTexts[2] = UserDef.GetTextStringByID(11612U);
+			CheckAddItems();
+			UpdateScrollItems();
 		}
 
 		private void OnEnable()
 		{
-			this.UpdateScrollItems();
+			UpdateScrollItems();
 		}
 
 		private void CheckAddItems()
 		{
-			if (this.scrollItems.Count < UserDataHelper.User.buildingInfos.Count)
+			if (scrollItems.Count < UserDataHelper.User.buildingInfos.Count)
 			{
 				// Starting from Count + 2 skips the first two buildingInfos entries, so rows hold
 				// buildings from index 2 onward. Calling this again only appends rows for
 				// buildings added since the last call.
-				for (int i = this.scrollItems.Count + 2; i < UserDataHelper.User.buildingInfos.Count; i++)
+				for (int i = scrollItems.Count + 2; i < UserDataHelper.User.buildingInfos.Count; i++)
 				{
-					this.AddItem(UserDataHelper.User.buildingInfos[i]);
+					AddItem(UserDataHelper.User.buildingInfos[i]);
 				}
 			}
 		}
@@ -64,16 +64,16 @@ namespace Hotfix
 		private void AddItem(UserData.BuildingInfo bi)
 		{
 			config_building buildingConfig = config_building.Tabs[(int)bi.id - 1];
-			RectTransform rectTransform = UnityEngine.Object.Instantiate<RectTransform>(this.itemTemp);
+			RectTransform rectTransform = Instantiate(itemTemp);
 			rectTransform.gameObject.SetActive(true);
-			rectTransform.SetParent(this.content, false);
-			rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, this.itemHeight);
+			rectTransform.SetParent(content, false);
+			rectTransform.sizeDelta = new Vector2(rectTransform.sizeDelta.x, itemHeight);
 			// Rows are placed by building id, with id 3 at the top, so this assumes row order
 			// matches ids from 3 upward.
-			rectTransform.anchoredPosition = new Vector2(0f, -this.itemFullHeight * (bi.id - 3U));
+			rectTransform.anchoredPosition = new Vector2(0f, -itemFullHeight * (bi.id - 3U));
 			rectTransform.Find("Logo").GetComponent<Image>().sprite = UserDef.GetLargeSpriteByID(buildingConfig.titlePicture);
 			rectTransform.Find("Title").GetComponent<Text>().text = UserDef.GetTextStringByID((uint)buildingConfig.text);
-			StatisticsUI.ScrollItem scrollItem = new StatisticsUI.ScrollItem
+			ScrollItem scrollItem = new ScrollItem
 			{
 				worthMin = rectTransform.Find("WorthMin").gameObject,
 				worthMax = rectTransform.Find("WorthMax").gameObject,
@@ -94,20 +94,20 @@ namespace Hotfix
 			scrollItem.descs[1].text = UserDef.GetTextStringByID(11607U);
 			scrollItem.descs[2].text = UserDef.GetTextStringByID(11608U);
 			scrollItem.descs[3].text = UserDef.GetTextStringByID(11609U);
-			this.scrollItems.Add(scrollItem);
+			scrollItems.Add(scrollItem);
 		}
 
 		private void UpdateScrollItems()
 		{
 			// Does nothing before _Start has run; with no row yet, CheckAddItems still adds the
 			// buildings built since.
-			if (this.scrollItems == null)
+			if (scrollItems == null)
 			{
 				return;
 			}
-			this.CheckAddItems();
-			this.content.sizeDelta = new Vector2(this.content.sizeDelta.x, this.itemFullHeight * this.scrollItems.Count);
-			this.profits[0].text = UserDataHelper.User.GetAllCommonBuildingOutputAdString();
+			CheckAddItems();
+			content.sizeDelta = new Vector2(content.sizeDelta.x, itemFullHeight * scrollItems.Count);
+			profits[0].text = UserDataHelper.User.GetAllCommonBuildingOutputAdString();
 			// Stays 0 when there is no parking building, which makes every row's effective rate
 			// below 0.
 			double parkingEfficiency = 0.0;
@@ -115,22 +115,22 @@ namespace Hotfix
 			{
 				if (BuildingManager.parkingBuilding && BuildingManager.parkingBuilding.inited)
 				{
-					this.profits[1].text = string.Format("{0}/{1}", BuildingManager.parkingBuilding.allUsedSeatCount, UserDataHelper.User.GetParkingBuildingSeatCount());
+					profits[1].text = string.Format("{0}/{1}", BuildingManager.parkingBuilding.allUsedSeatCount, UserDataHelper.User.GetParkingBuildingSeatCount());
 				}
 				parkingEfficiency = UserDataHelper.User.GetParkingBuildingEfficiencyAd();
-				this.profits[2].text = string.Format("{0:f1}{1}", parkingEfficiency, UserDef.GetTextStringByID(13415U));
+				profits[2].text = string.Format("{0:f1}{1}", parkingEfficiency, UserDef.GetTextStringByID(13415U));
 			}
 			double receptionistEfficiency = UserDataHelper.User.GetAllReceptionistEfficiencyAd();
-			this.profits[3].text = string.Format("{0:f1}{1}", receptionistEfficiency, UserDef.GetTextStringByID(13415U));
+			profits[3].text = string.Format("{0:f1}{1}", receptionistEfficiency, UserDef.GetTextStringByID(13415U));
 			int bestIdx = 0;
 			double bestOutput = 0.0;
 			MoneyUnitType bestUnit = MoneyUnitType.G;
 			int worstIdx = 0;
 			double worstOutput = 0.0;
 			MoneyUnitType worstUnit = MoneyUnitType.G;
-			for (int i = 0; i < this.scrollItems.Count; i++)
+			for (int i = 0; i < scrollItems.Count; i++)
 			{
-				StatisticsUI.ScrollItem scrollItem = this.scrollItems[i];
+				ScrollItem scrollItem = scrollItems[i];
 				double commonBuildingOutputAd;
 				MoneyUnitType commonBuildingOutputUnitAd;
 				UserDataHelper.User.GetCommonBuildingOutputAd(scrollItem.bi, out commonBuildingOutputAd, out commonBuildingOutputUnitAd);
@@ -156,9 +156,9 @@ namespace Hotfix
 				scrollItem.values[2].text = string.Format("{0:f1}{1}", buildingEfficiency, UserDef.GetTextStringByID(13415U));
 				scrollItem.values[3].text = scrollItem.bi.seatNum.ToString();
 				int commonBuildingQueuedHumanCount = BuildingManager.GetCommonBuildingQueuedHumanCount(scrollItem.bi.id);
-				int crowdImgColorIdx = this.GetCrowdImgColorIdx(commonBuildingQueuedHumanCount);
-				scrollItem.crowdImg.color = StatisticsUI.crowdColors[crowdImgColorIdx];
-				scrollItem.crowdValue.text = this.crowdTexts[crowdImgColorIdx];
+				int crowdImgColorIdx = GetCrowdImgColorIdx(commonBuildingQueuedHumanCount);
+				scrollItem.crowdImg.color = crowdColors[crowdImgColorIdx];
+				scrollItem.crowdValue.text = crowdTexts[crowdImgColorIdx];
 				scrollItem.crowdCount.text = string.Format(UserDef.GetTextStringByID(13420U), commonBuildingQueuedHumanCount);
 				scrollItem.level.text = "Lv" + scrollItem.bi.level.ToString();
 				// The first row seeds both the maximum and the minimum. After that, ties keep the
@@ -190,10 +190,10 @@ namespace Hotfix
 			// single row gets no badge either.
 			if (bestIdx != worstIdx)
 			{
-				this.scrollItems[bestIdx].worthMax.SetActive(true);
-				this.scrollItems[worstIdx].worthMin.SetActive(true);
-				this.scrollItems[bestIdx].worthMax.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11613U);
-				this.scrollItems[worstIdx].worthMin.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11614U);
+				scrollItems[bestIdx].worthMax.SetActive(true);
+				scrollItems[worstIdx].worthMin.SetActive(true);
+				scrollItems[bestIdx].worthMax.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11613U);
+				scrollItems[worstIdx].worthMin.transform.Find("Text").GetComponent<Text>().text = UserDef.GetTextStringByID(11614U);
 			}
 		}
 
@@ -222,7 +222,7 @@ namespace Hotfix
 				// building exists.
 				if (BuildingManager.parkingBuilding)
 				{
-					this.profits[1].text = string.Format("{0}/{1}", BuildingManager.parkingBuilding.allUsedSeatCount, UserDataHelper.User.GetParkingBuildingSeatCount());
+					profits[1].text = string.Format("{0}/{1}", BuildingManager.parkingBuilding.allUsedSeatCount, UserDataHelper.User.GetParkingBuildingSeatCount());
 					return;
 				}
 			}
@@ -230,20 +230,20 @@ namespace Hotfix
 			{
 				if (msgType == UIMsgType.Buff_Efficiency || msgType == UIMsgType.Buff_Passenger)
 				{
-					if (this.scrollItems == null || this.scrollItems.Count == 0)
+					if (scrollItems == null || scrollItems.Count == 0)
 					{
 						return;
 					}
-					this.UpdateScrollItems();
+					UpdateScrollItems();
 					return;
 				}
 				else if (msgType == UIMsgType.ChangeQueue)
 				{
-					if (this.scrollItems == null || this.scrollItems.Count == 0)
+					if (scrollItems == null || scrollItems.Count == 0)
 					{
 						return;
 					}
-					this.UpdateScrollItems();
+					UpdateScrollItems();
 				}
 			}
 		}
@@ -256,7 +256,7 @@ namespace Hotfix
 
 		private float itemFullHeight;
 
-		private List<StatisticsUI.ScrollItem> scrollItems;
+		private List<ScrollItem> scrollItems;
 
 		private RectTransform content;
 
@@ -275,7 +275,7 @@ namespace Hotfix
 			{
 				get
 				{
-					return this.bi.id;
+					return bi.id;
 				}
 			}
 
